@@ -1,0 +1,9 @@
+namespace VeltaFen.Core.Music.Midi
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    class MidiConstants
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace VeltaFen.Core.Text.Locale {
+    /// <summary>
+    /// Holds a span's locale. The constructor passes only the bounds to AnalyzedEntity.
+    /// </summary>
+    public class LocaleEntity:AnalyzedEntity {
+        public LocaleEntity(int startLoc, int endLoc) : base(startLoc, endLoc) {
+        }
+
+        public string LocalInfo { get; }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace SingingTool.Module.Guidance.GuidingPanels
+{
+    /// <summary>
+    /// GuidancePanel_dou.xaml の相互作用ロジック
+    /// </summary>
+    public partial class GuidancePanel_dou : UserControl
+    {
+        /// <summary>
+        /// Loads the XAML layout; this panel has no logic beyond its markup.
+        /// </summary>
+        public GuidancePanel_dou()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace SingingTool.Module.Play
+{
+    /// <summary>
+    /// PlayTagView.xaml の相互作用ロジック
+    /// </summary>
+    public partial class PlayTagView : UserControl
+    {
+        #region コンストラクタ
+
+        /// <summary>
+        /// Code-behind holds no logic; the panel's content comes entirely from its XAML layout.
+        /// </summary>
+        public PlayTagView()
+        {
+            // Builds the element tree from XAML; the empty Grid must exist before use.
+            InitializeComponent();
+        }
+
+        #endregion
+    }
+}
