@@ -115,7 +115,7 @@ namespace SingingTool.Model
         /// <summary>
         /// 轨道列表ReadOnly对象
         /// </summary>
-        public IReadOnlyList<ITrack> ReadOnlyTrackList => _trackList as IReadOnlyList<ITrack>;
+        public IReadOnlyList<ITrack> ReadOnlyTrackList => TrackList as IReadOnlyList<ITrack>;
 
         /// <summary>
         /// 量化精度值

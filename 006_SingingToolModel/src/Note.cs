@@ -201,9 +201,7 @@ namespace SingingTool.Model
             // changes even though the note does not.
             writer.Write(AppModel.GetInvalidHeadBarsLenInPos());
 
-            // GetBuffer returns the whole internal buffer, which can have unused trailing bytes
-            // beyond the written length.
-            return new MD5Data(stream.GetBuffer());
+            return new MD5Data(stream.ToArray());
         }
     }
 }

@@ -13,6 +13,7 @@ using TrackBase = SingingTool.Model.ITrack;
 using InstrumentTrack = SingingTool.Model.InstrumentTrack;
 using SingingTrack = SingingTool.Model.SingingTrack;
 using Note = SingingTool.Model.Note;
+using Line = SingingTool.Model.Line;
 using LineParamNodeList = System.Collections.Generic.IEnumerable<SingingTool.Model.Proto.LineParamNode>;
 using NoteList = System.Collections.ObjectModel.Collection<SingingTool.Model.Proto.Note>;
 using LineParamList = Google.Protobuf.Collections.RepeatedField<SingingTool.Model.Proto.LineParamNode>;
@@ -223,7 +224,7 @@ namespace SingingTool.Adaptor
           KeyIndex = note.KeyIndex,
           Lyric = note.Lyric ?? "",
           Pronouncing = note.Pronouncing ?? "",
-          HeadTag = note.HeadTag,
+          HeadTag = (Proto::NoteHeadTag)note.HeadTag,
           VibratoPercent = note.VibratoPercent,
         };
 

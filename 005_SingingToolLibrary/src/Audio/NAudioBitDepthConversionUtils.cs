@@ -100,8 +100,8 @@ namespace SingingTool.Library.Audio
             int outIndex = 0;
             for (int i = 0; i < inputSize; i++)
             {
-                // Each byte is divided by 256, giving 0 to about 0.996.
-                float sanpleValue = input[i] / (float)Bit8MaxValue;
+                // 8-bit samples are unsigned around 128: 0 gives -1.0 and 255 about 0.992.
+                float sanpleValue = (input[i] - Bit8MaxValue / 2) / (float)(Bit8MaxValue / 2);
 
                 t32.floatValue = sanpleValue;
 

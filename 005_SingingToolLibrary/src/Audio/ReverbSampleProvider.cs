@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using NAudio.Wave;
-using SingingTool.Library.Model;
 
 namespace SingingTool.Library.Audio
 {

@@ -1,5 +1,3 @@
-using NAudio.Midi;
-
 namespace SingingTool.Model.BotDetector {
     public class BotDetectorConfig : Library.Settings {
         static BotDetectorConfig _instance = null;

@@ -15,9 +15,7 @@ namespace SingingTool.Model.Line {
                     }
                 }
                 stream.Flush();
-                // GetBuffer returns the whole internal buffer, which can be longer than the
-                // written bytes; Unpack reads only count pairs, so trailing bytes are ignored.
-                buf = stream.GetBuffer();
+                buf = stream.ToArray();
             }
             return buf;
         }

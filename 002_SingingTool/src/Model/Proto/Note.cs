@@ -139,7 +139,7 @@ namespace SingingTool.Model.Proto {
 
     /// <summary>Field number for the "head_tag" field.</summary>
     public const int HeadTagFieldNumber = 6;
-    private global::SingingTool.Model.Proto.NoteHeadTag headTag_ = global::SingingTool.Model.Proto.NoteHeadTag.None;
+    private global::SingingTool.Model.Proto.NoteHeadTag headTag_ = global::SingingTool.Model.Proto.NoteHeadTag.NoTag;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
     public global::SingingTool.Model.Proto.NoteHeadTag HeadTag {
@@ -238,7 +238,7 @@ namespace SingingTool.Model.Proto {
       if (KeyIndex != 0) hash ^= KeyIndex.GetHashCode();
       if (Lyric.Length != 0) hash ^= Lyric.GetHashCode();
       if (Pronouncing.Length != 0) hash ^= Pronouncing.GetHashCode();
-      if (HeadTag != global::SingingTool.Model.Proto.NoteHeadTag.None) hash ^= HeadTag.GetHashCode();
+      if (HeadTag != global::SingingTool.Model.Proto.NoteHeadTag.NoTag) hash ^= HeadTag.GetHashCode();
       if (notePhoneInfo_ != null) hash ^= NotePhoneInfo.GetHashCode();
       if (VibratoPercent != 0) hash ^= VibratoPercent.GetHashCode();
       if (vibrato_ != null) hash ^= Vibrato.GetHashCode();
@@ -291,7 +291,7 @@ namespace SingingTool.Model.Proto {
         output.WriteRawTag(42);
         output.WriteString(Pronouncing);
       }
-      if (HeadTag != global::SingingTool.Model.Proto.NoteHeadTag.None) {
+      if (HeadTag != global::SingingTool.Model.Proto.NoteHeadTag.NoTag) {
         output.WriteRawTag(48);
         output.WriteEnum((int) HeadTag);
       }
@@ -341,7 +341,7 @@ namespace SingingTool.Model.Proto {
       if (Pronouncing.Length != 0) {
         size += 1 + pb::CodedOutputStream.ComputeStringSize(Pronouncing);
       }
-      if (HeadTag != global::SingingTool.Model.Proto.NoteHeadTag.None) {
+      if (HeadTag != global::SingingTool.Model.Proto.NoteHeadTag.NoTag) {
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) HeadTag);
       }
       if (notePhoneInfo_ != null) {
@@ -385,7 +385,7 @@ namespace SingingTool.Model.Proto {
       if (other.Pronouncing.Length != 0) {
         Pronouncing = other.Pronouncing;
       }
-      if (other.HeadTag != global::SingingTool.Model.Proto.NoteHeadTag.None) {
+      if (other.HeadTag != global::SingingTool.Model.Proto.NoteHeadTag.NoTag) {
         HeadTag = other.HeadTag;
       }
       // An existing sub-message is merged into field by field, not replaced. One is created first
