@@ -6,15 +6,15 @@ using SingingTool.Const;
 using SingingTool.Library;
 using SingingTool.Library.Audio;
 using SingingTool.Library.UI;
+using SingingTool.Model.Extensions;
 using SingingTool.Model.Line;
 using SingingTool.Model.Serialize;
 
 namespace SingingTool.Model
 {
     /// <summary>
-    /// 演唱轨：an AI singer's notes with the pitch, volume, breath and gender lines the user drew
-    /// over them. Each edited line starts with a node at LineParamLeftBound and ends with one at
-    /// LineParamRightBound, holding the value that means "not edited".
+    /// A singing track: an AI singer's notes with the pitch, volume, breath and gender lines the
+    /// user drew over them. Each edited line holds its two bound nodes.
     /// </summary>
     [Serializable]
     [JsonObject(MemberSerialization.OptIn)]
@@ -62,16 +62,16 @@ namespace SingingTool.Model
         public IReadOnlyList<INote> ReadOnlyNoteList => NoteList;
 
         [JsonProperty]
-        public LineParam EditedPitchLine { get; set; } = NewEditedLine(ToolConstValues.DirectCurrentPitchValue);
+        public LineParam EditedPitchLine { get; set; } = LineParamExtensions.BuildBoundedLineParam(ToolConstValues.DirectCurrentPitchValue);
 
         [JsonProperty]
-        public LineParam EditedVolumeLine { get; set; } = NewEditedLine(ToolConstValues.LineKindParamZeroValue);
+        public LineParam EditedVolumeLine { get; set; } = LineParamExtensions.BuildBoundedLineParam(ToolConstValues.LineKindParamZeroValue);
 
         [JsonProperty]
-        public LineParam EditedBreathLine { get; set; } = NewEditedLine(ToolConstValues.LineKindParamZeroValue);
+        public LineParam EditedBreathLine { get; set; } = LineParamExtensions.BuildBoundedLineParam(ToolConstValues.LineKindParamZeroValue);
 
         [JsonProperty]
-        public LineParam EditedGenderLine { get; set; } = NewEditedLine(ToolConstValues.LineKindParamZeroValue);
+        public LineParam EditedGenderLine { get; set; } = LineParamExtensions.BuildBoundedLineParam(ToolConstValues.LineKindParamZeroValue);
 
         /// <summary>
         /// 得到标识该对象的唯一性Hash数据
@@ -79,14 +79,6 @@ namespace SingingTool.Model
         public MD5Data BuildUniqueMD5Data()
         {
             return new MD5Data(Encoding.UTF8.GetBytes("singing_" + Name + "_" + AISingerId));
-        }
-
-        private static LineParam NewEditedLine(int value)
-        {
-            var line = new LineParam();
-            line.PushBack(new LineParamNode(ToolConstValues.LineParamLeftBound, value));
-            line.PushBack(new LineParamNode(ToolConstValues.LineParamRightBound, value));
-            return line;
         }
     }
 }

@@ -1,12 +1,13 @@
 using System;
+using SingingTool.Model.Extensions;
 using SingingTool.Model.Line;
 
 namespace SingingTool.Model
 {
     /// <summary>
     /// The shape of a note's vibrato: an amplitude curve and a frequency curve over the vibrato's
-    /// length, both in the box MinPos..MaxPos by MinValue..MaxValue, and whether the phase is
-    /// inverted.
+    /// length, their points in the box MinPos..MaxPos by MinValue..MaxValue between the two bound
+    /// nodes, and whether the phase is inverted.
     /// </summary>
     [Serializable]
     public class VibratoStyle
@@ -18,9 +19,9 @@ namespace SingingTool.Model
 
         public bool IsAntiPhase { get; set; }
 
-        public LineParam AmpLine { get; set; } = new LineParam();
+        public LineParam AmpLine { get; set; } = LineParamExtensions.BuildBoundedLineParam(MinValue);
 
-        public LineParam FreqLine { get; set; } = new LineParam();
+        public LineParam FreqLine { get; set; } = LineParamExtensions.BuildBoundedLineParam(MinValue);
 
         /// <summary>
         /// Copies other into this, the curves point by point.

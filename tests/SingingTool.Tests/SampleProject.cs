@@ -36,8 +36,8 @@ namespace SingingTool.Tests
 
             var track = new SingingTrack { AISingerId = "singer-1", Name = "vocal", Volume = 0.5, Pan = -0.25, Solo = true, ReverbPreset = ReverbPreset.PLATECLEAR, ReverbDecibel = -17 };
             var vibrato = new VibratoStyle { IsAntiPhase = true };
-            vibrato.AmpLine.PushBack(new LineParamNode(0, 300));
-            vibrato.AmpLine.PushBack(new LineParamNode(1000, 600));
+            vibrato.AmpLine.InsertNodeInOrder(new LinkedListNode<LineParamNode>(new LineParamNode(1000, 600)));
+            vibrato.AmpLine.InsertNodeInOrder(new LinkedListNode<LineParamNode>(new LineParamNode(0, 300)));
             track.NoteList.InsertListItemsInOrder(new List<Note>
             {
                 new Note(1920, 480, 60, "啊") { Pronouncing = "a", HeadTag = NoteHeadTag.SilTag },
@@ -66,7 +66,7 @@ namespace SingingTool.Tests
                 stroke.PushBack(new LineParamNode(p.Pos, p.Value));
             }
             var newLine = new LineParamEditMgr().BuildNewLineParamWithNewLinePoints(line, stroke);
-            line.ReplaceParamNodesInPosRange(points[0].Pos, points[^1].Pos, newLine);
+            line.ReplaceParamNodesInPosRange(newLine.Begin.Value.Pos, newLine.Back.Pos, newLine);
         }
 
         /// <summary>

@@ -25,8 +25,14 @@ namespace SingingTool.Library.Audio
                 using (WaveStream reader = OpenReader(filePath))
                 using (var raw = new MemoryStream())
                 {
-                    reader.CopyTo(raw);
                     var format = reader.WaveFormat;
+                    // Readers take whole blocks only.
+                    var block = new byte[format.BlockAlign * 4096];
+                    int read;
+                    while ((read = reader.Read(block, 0, block.Length)) > 0)
+                    {
+                        raw.Write(block, 0, read);
+                    }
                     byte[] floatBytes = null;
                     if (format.Encoding == WaveFormatEncoding.IeeeFloat && format.BitsPerSample == 32)
                     {

@@ -4,6 +4,18 @@ using System.Collections.Generic;
 
 namespace SingingTool.Model.Extensions {
     public static class LineParamExtensions {
+        /// <summary>
+        /// A line holding only its two bound nodes, at LineParamLeftBound and LineParamRightBound,
+        /// with the value that means "not edited". Edits go between them, so every pos has a node
+        /// on its left.
+        /// </summary>
+        public static LineParam BuildBoundedLineParam(int value) {
+            var line = new LineParam();
+            line.PushBack(new LineParamNode(ToolConstValues.LineParamLeftBound, value));
+            line.PushBack(new LineParamNode(ToolConstValues.LineParamRightBound, value));
+            return line;
+        }
+
         public static bool IsAbnormalPitchValueAndCanNotBeFixed(
             this LinkedListNode<LineParamNode> node, LineParam ownerLineParam) {
             //node is not abnormal pitch value.

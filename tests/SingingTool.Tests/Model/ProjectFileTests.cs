@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using SingingTool.Model;
 using Xunit;
 
@@ -52,6 +53,22 @@ namespace SingingTool.Tests.Model
             Assert.False(occupied);
             // The refused file is not left held.
             new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+        }
+
+        [Fact]
+        public void ModelRoundTripsThroughJson()
+        {
+            var model = SampleProject.Build();
+            var json = Newtonsoft.Json.JsonConvert.SerializeObject(model);
+            var read = Newtonsoft.Json.JsonConvert.DeserializeObject<AppModel>(json);
+
+            Assert.Equal(new[] { (0, 12000), (3840, 6000) }, read.TempoList.Select(t => (t.Pos, t.Tempo)));
+            Assert.Equal(new[] { "4/4", "3/4" }, read.BeatList.Select(b => b.BeatSize.ToString()));
+            var track = Assert.IsType<SingingTrack>(read.TrackList[0]);
+            var original = (SingingTrack)model.TrackList[0];
+            Assert.Equal(original.NoteList.Select(n => (n.ActualStartPos, n.Lyric, n.HeadTag)), track.NoteList.Select(n => (n.ActualStartPos, n.Lyric, n.HeadTag)));
+            Assert.Equal(SingingTool.Model.Line.LineParamBase64Converter.ToBase64(original.EditedPitchLine), SingingTool.Model.Line.LineParamBase64Converter.ToBase64(track.EditedPitchLine));
+            Assert.Equal("song.wav", Assert.IsType<InstrumentTrack>(read.TrackList[1]).InstrumentFilePath);
         }
     }
 }
