@@ -13,7 +13,25 @@ cleanup() {
 }
 trap cleanup EXIT
 
+# The native stand-ins (libWLWV.so, libSoundEffects.so), found through LD_LIBRARY_PATH.
+bash stubs/native/build.sh
+export LD_LIBRARY_PATH="$PWD/stubs/native/lib${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
+
+# azurite stands in for Azure Table and Blob storage (001); never start it without --disableTelemetry.
+npm ci --prefix tests/services --no-audit --no-fund
+tests/services/node_modules/.bin/azurite --silent --disableTelemetry --location "$work/azurite" \
+  --blobHost 127.0.0.1 --tableHost 127.0.0.1 --queueHost 127.0.0.1 &
+pids+=($!)
+
 dotnet build SingingTool.sln
+
+# azurite's Blob and Table ports.
+for port in 10000 10002; do
+  for i in $(seq 1 100); do
+    (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && break
+    sleep 0.2
+  done
+done
 
 # The settings (AppConfig and the others) go to a folder of this run, not to the user's.
 XDG_DATA_HOME="$work/data" dotnet test tests/SingingTool.Tests/SingingTool.Tests.csproj --no-build

@@ -15,10 +15,10 @@ namespace AzureToolKit.Core
         private readonly string _tableName;
 
         /// <summary>
-        /// Delegates to a constructor taking a table name, passing an empty name.
+        /// Delegates to a constructor taking a table name, naming the table after the row type.
         /// </summary>
         public CloudTableOperator(string connectionStr)
-            : this(connectionStr, string.Empty)
+            : this(connectionStr, typeof(TData).Name)
         { }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using VeltaFen.Core.Music.Schema;
 using System;
+using System.Globalization;
 using System.Linq;
 
 namespace VeltaFen.Core.Music
@@ -228,7 +229,7 @@ namespace VeltaFen.Core.Music
 
         /// <summary>
         /// Sharps and flats are written as half steps, so a sharp 4 becomes "4.5" and a flat 4
-        /// "3.5"; formatting follows the current culture.
+        /// "3.5", always with a point as in the NumberToPitchOffset keys.
         /// </summary>
         protected override string ToNoteString()
         {
@@ -242,11 +243,11 @@ namespace VeltaFen.Core.Music
 
                 case Accidental.Sharp:
                     // Appending 0.5 relies on sharps being one half step above the numbered note.
-                    value = ((int)Key.KeyNotation + 0.5).ToString();
+                    value = ((int)Key.KeyNotation + 0.5).ToString(CultureInfo.InvariantCulture);
                     break;
 
                 case Accidental.Flat:
-                    value = ((int)Key.KeyNotation - 0.5).ToString();
+                    value = ((int)Key.KeyNotation - 0.5).ToString(CultureInfo.InvariantCulture);
                     break;
 
                 default:
@@ -255,6 +256,14 @@ namespace VeltaFen.Core.Music
             }
 
             return value;
+        }
+
+        /// <summary>
+        /// A rest is "0" in numbered notation, the NumberToPitchOffset key of a rest.
+        /// </summary>
+        protected override string ToRestNoteString()
+        {
+            return "0";
         }
 
         public string Lyric { get; set; }

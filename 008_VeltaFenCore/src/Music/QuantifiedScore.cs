@@ -111,6 +111,9 @@ namespace VeltaFen.Core.Music
                                 // unknown base pitch or sign throws and the whole parse returns
                                 // null.
                                 quantifiedNote.PianoKeyIndex = MusicUtility.PianoKeyIndexTable[Header.BasePitch] + MusicUtility.NumberToPitchOffset[noteInfo[0]] + MusicUtility.OctaveSignToPitchOffset[noteInfo[1]];
+                                // The score's own note lines are the origin list that PredictBreath's
+                                // indexes point into.
+                                quantifiedNote.IndexInOriginNoteList = quantifiedNotes.Count;
 
                                 quantifiedNotes.Add(quantifiedNote);
                             }

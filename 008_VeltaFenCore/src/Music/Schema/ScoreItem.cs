@@ -1,5 +1,6 @@
 using VeltaFen.Core.Music.Numbered;
 using System;
+using System.Globalization;
 
 namespace VeltaFen.Core.Music.Schema
 {
@@ -17,17 +18,15 @@ namespace VeltaFen.Core.Music.Schema
         {
         }
         /// <summary>
-        /// A tab-separated line is split and parsed only when its first field is "header" and
+        /// A tab-separated note line is split and parsed when its first field is not "header" and
         /// MusicUtility.CheckScore accepts it; otherwise all properties keep their defaults.
         /// </summary>
         public ScoreItem(string scoreLine)
         {
             String[] s = scoreLine.Split("\t".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
 
-            if (s.Length > 0 && s[0].Equals("header") && MusicUtility.CheckScore(s, s.Length))
+            if (s.Length > 0 && !s[0].Equals("header") && MusicUtility.CheckScore(s, s.Length))
             {
-                // Field 0 is the same text checked as "header" just above, so it goes to
-                // ParseNoteKey as it stands.
                 this.NoteValue = ParseNoteKey(s[0]);
                 this.PitchOffset = ParseNoteOctave(s[1]);
                 this.Beats = Convert.ToSingle(s[2]);
@@ -57,7 +56,7 @@ namespace VeltaFen.Core.Music.Schema
 
         /// <summary>
         /// Gives the numbered digit with a half step shown as .5; a sharp 4 gives "4.5", a flat 4
-        /// gives "3.5". The decimal separator follows the current culture.
+        /// gives "3.5", always with a point as in the NumberToPitchOffset keys.
         /// </summary>
         public string ToNoteValueString()
         {
@@ -70,11 +69,11 @@ namespace VeltaFen.Core.Music.Schema
                     break;
 
                 case Accidental.Sharp:
-                    s = ((int)this.NoteValue.KeyNotation + 0.5).ToString();
+                    s = ((int)this.NoteValue.KeyNotation + 0.5).ToString(CultureInfo.InvariantCulture);
                     break;
 
                 case Accidental.Flat:
-                    s = ((int)this.NoteValue.KeyNotation - 0.5).ToString();
+                    s = ((int)this.NoteValue.KeyNotation - 0.5).ToString(CultureInfo.InvariantCulture);
                     break;
 
                 // Any other accidental gives "0".
