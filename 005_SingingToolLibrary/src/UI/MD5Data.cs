@@ -9,7 +9,6 @@ namespace SingingTool.Library.UI
     /// MD5 digest (RFC 1321) of a data source, compared by value so that a reused view can skip a
     /// rebind when the digest is unchanged.
     /// </summary>
-    [Serializable]
     public sealed class MD5Data : IEquatable<MD5Data>
     {
         private readonly byte[] _hash;
