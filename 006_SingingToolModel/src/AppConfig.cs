@@ -114,5 +114,11 @@ namespace SingingTool.Model
         /// </summary>
         public string RecentProjectListJsonStr { get { return Get("RecentProjectListJsonStr", string.Empty); } set { Set("RecentProjectListJsonStr", value); Save(); } }
         public string RecentExportPath { get { return Get("RecentExportPath", string.Empty); } set { Set("RecentExportPath", value); Save(); } }
+
+        /// <summary>
+        /// The storage account of the version records (AzureToolKit.Core); by default the local
+        /// development storage.
+        /// </summary>
+        public string AzureStorageConnectionString { get { return Get("AzureStorageConnectionString", "UseDevelopmentStorage=true"); } set { Set("AzureStorageConnectionString", value); Save(); } }
     }
 }

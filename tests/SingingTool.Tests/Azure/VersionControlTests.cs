@@ -10,15 +10,16 @@ using Xunit;
 namespace SingingTool.Tests.Azure
 {
     /// <summary>
-    /// Runs against azurite on 127.0.0.1 (started by run-tests.sh) through the default development
-    /// storage connection string; each test works in a table and container of its own.
+    /// Runs against azurite on 127.0.0.1 (started by run-tests.sh) through the connection string
+    /// setting, whose default is the local development storage; each test works in a table and
+    /// container of its own.
     /// </summary>
     public class VersionControlTests
     {
         private static VersionControl NewVersionControl()
         {
             var id = Guid.NewGuid().ToString("N");
-            return new VersionControl("UseDevelopmentStorage=true", "v" + id, "r" + id);
+            return new VersionControl(new SingingTool.Model.AppConfig().AzureStorageConnectionString, "v" + id, "r" + id);
         }
 
         [Fact]
