@@ -23,10 +23,18 @@ tests/services/node_modules/.bin/azurite --silent --disableTelemetry --location 
   --blobHost 127.0.0.1 --tableHost 127.0.0.1 --queueHost 127.0.0.1 &
 pids+=($!)
 
+# The singing service stand-in (singer list, synthesis, feedback) on 127.0.0.1; the tests read its
+# URL from SINGING_SERVICE_URL.
+dotnet build stubs/SingingService/SingingService.csproj -o "$work/singing-service"
+dotnet "$work/singing-service/SingingService.dll" 5077 "$work/feedback" &
+pids+=($!)
+export SINGING_SERVICE_URL=http://127.0.0.1:5077
+export SINGING_SERVICE_FEEDBACK_DIR="$work/feedback"
+
 dotnet build SingingTool.sln
 
-# azurite's Blob and Table ports.
-for port in 10000 10002; do
+# azurite's Blob and Table ports and the singing service's.
+for port in 10000 10002 5077; do
   for i in $(seq 1 100); do
     (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && break
     sleep 0.2

@@ -1,5 +1,4 @@
 using CefSharp;
-using CefSharp.Handler;
 using Newtonsoft.Json;
 using System;
 using System.Net.Http;

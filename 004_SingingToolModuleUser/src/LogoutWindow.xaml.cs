@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using Newtonsoft.Json;
 
 using CefSharp;
-using CefSharp.Handler;
 
 namespace SingingTool.Module.User
 {

@@ -120,5 +120,10 @@ namespace SingingTool.Model
         /// development storage.
         /// </summary>
         public string AzureStorageConnectionString { get { return Get("AzureStorageConnectionString", "UseDevelopmentStorage=true"); } set { Set("AzureStorageConnectionString", value); Save(); } }
+
+        /// <summary>
+        /// Base URL of the singing service (singer list, synthesis, feedback).
+        /// </summary>
+        public string SingingServiceUrl { get { return Get("SingingServiceUrl", SingingTool.Const.ToolConstValues.AiSingerUrl); } set { Set("SingingServiceUrl", value); Save(); } }
     }
 }

@@ -109,6 +109,7 @@ namespace SingingTool.Controller
                 return false;
             }
             HistoryMgr.Instance.SetSavePoint();
+            RecentProjectController.Instance.UpdateRecentProject();
             return true;
         }
 
@@ -355,6 +356,65 @@ namespace SingingTool.Controller
             }
         }
 
+        /// <summary>
+        /// The time signature in force at the bar.
+        /// </summary>
+        public IBeatSize GetBeatSizeAtBarIndex(int bar)
+        {
+            IReadOnlyList<ISongBeat> beats = AppModel.ReadOnlyBeatList;
+            IBeatSize size = beats[0].BeatSize;
+            foreach (ISongBeat songBeat in beats)
+            {
+                if (songBeat.BarIndex <= bar)
+                {
+                    size = songBeat.BeatSize;
+                }
+            }
+            return size;
+        }
+
+        /// <summary>
+        /// The play cursor as ParsePosToBarBeatPos gives it.
+        /// </summary>
+        public void GetPlayCursorBarBeatPos(ref int bar, ref int beat, ref int posIndex)
+        {
+            ParsePosToBarBeatPos((int)AppStatus.PlayCursorPos, out bar, out beat, out posIndex);
+        }
+
+        /// <summary>
+        /// The BPM in force at the play cursor, e.g. "120" or "92.5".
+        /// </summary>
+        public string GetTempoStringForPlayCursor()
+        {
+            ISongTempo tempo = AppModel.ReadOnlyTempoList[0];
+            foreach (ISongTempo songTempo in AppModel.ReadOnlyTempoList)
+            {
+                if (songTempo.Pos <= AppStatus.PlayCursorPos)
+                {
+                    tempo = songTempo;
+                }
+            }
+            return (tempo.Tempo * 0.01).ToString("0.##");
+        }
+
+        /// <summary>
+        /// The time signature in force at the play cursor, e.g. "3/4".
+        /// </summary>
+        public string GetBeatStringForPlayCursor()
+        {
+            int bar = 0, beat = 0, posIndex = 0;
+            GetPlayCursorBarBeatPos(ref bar, ref beat, ref posIndex);
+            return GetBeatSizeAtBarIndex(bar).ToString();
+        }
+
         #endregion
+
+        /// <summary>
+        /// The first start is over: the new-user guidance is no longer offered.
+        /// </summary>
+        public void UnsetNewUser()
+        {
+            Model.AppConfig.Default.IsNewUser = false;
+        }
     }
 }

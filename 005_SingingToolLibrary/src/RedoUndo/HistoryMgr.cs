@@ -116,6 +116,15 @@ namespace SingingTool.Library.RedoUndo
             RaiseChangeRedoUndo();
         }
 
+        /// <summary>
+        /// A project recovered from a backup is on no save point until it is saved.
+        /// </summary>
+        public void ClearSavePoint()
+        {
+            _savePointDepth = -1;
+            RaiseChangeRedoUndo();
+        }
+
         public bool IsOnSavePoint()
         {
             return _undoList.Count == _savePointDepth;

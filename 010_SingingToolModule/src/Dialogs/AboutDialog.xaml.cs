@@ -23,8 +23,9 @@ namespace SingingTool.Module.Dialogs
 
         private void LinkClick(object sender, RoutedEventArgs e)
         {
-            // Opens the hyperlink's address through the shell, so the default browser handles it.
-            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo((sender as Hyperlink).NavigateUri.AbsoluteUri));
+            // Opens the hyperlink's address through the shell, so the default browser handles it;
+            // .NET uses the shell only when asked to.
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo((sender as Hyperlink).NavigateUri.AbsoluteUri) { UseShellExecute = true });
         }
     }
 }

@@ -145,7 +145,7 @@ namespace SingingTool.Module.EditWin
                 case ToolType.Arrow:
                     Cursor = System.Windows.Input.Cursors.Arrow;
                     break;
-                case ToolType.Move:
+                case ToolType.Line:
                     Cursor = System.Windows.Input.Cursors.Cross;
                     break;
                 case ToolType.Eraser:
@@ -330,7 +330,7 @@ namespace SingingTool.Module.EditWin
         {
             // The mask is reset first, so every mode other than ParamEditing hides it.
             maskForParamMode.Visibility = Visibility.Hidden;
-            if (EditWinController.Instance.AppStatus.EditMode == EditMode.ParamEditing)
+            if (EditWinController.Instance.AppStatus.EditMode == EditMode.EditParam)
             {
                 maskForParamMode.Visibility = Visibility.Visible;
             }

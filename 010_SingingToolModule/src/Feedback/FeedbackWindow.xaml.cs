@@ -23,8 +23,9 @@ namespace SingingTool.Module.Feedback
         private void LinkClick(object sender, RoutedEventArgs e)
         {
             // NavigateUri only holds the target here. The hyperlink does not navigate by itself
-            // outside a navigation host, so the URI is opened through the shell.
-            Process.Start(new ProcessStartInfo((sender as Hyperlink).NavigateUri.AbsoluteUri));
+            // outside a navigation host, so the URI is opened through the shell (which .NET does
+            // only when asked to).
+            Process.Start(new ProcessStartInfo((sender as Hyperlink).NavigateUri.AbsoluteUri) { UseShellExecute = true });
         }
 
         private void SendClick(object sender, RoutedEventArgs e)

@@ -10,7 +10,7 @@ namespace SingingTool.Module.InitWin
     /// </summary>
     public enum InitWinAction
     {
-        Cancel,
+        CancelOrEsc,
         NewProject,
         OpenProject,
         OpenRecentProject,

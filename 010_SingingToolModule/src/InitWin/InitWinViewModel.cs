@@ -24,9 +24,9 @@ namespace SingingTool.Module.InitWin
                 // to the controller's list do not show.
                 _recentProjectList.Add(new RecentProjectViewModel() { ProjectFilePath = recentProjectInfo.FilePath });
             }
-            // Cancel is the default, so a window closed without any command, such as from the
-            // title bar, reports Cancel.
-            Action = InitWinAction.Cancel;
+            // CancelOrEsc is the default, so a window closed without any command, such as from the
+            // title bar or with Esc, reports CancelOrEsc.
+            Action = InitWinAction.CancelOrEsc;
         }
         /// <summary>
         /// 窗口本身

@@ -99,7 +99,7 @@ namespace SingingTool.Module.Play
                 // 12.
                 double newPos = Math.Round((pos.X / unitPixel) / quantUnits) * quantUnits;
 
-                AppController.Instance.SetPlayPos(newPos);
+                AppController.Instance.SetPlayPos((int)newPos);
                 e.Handled = true;
             }
         }

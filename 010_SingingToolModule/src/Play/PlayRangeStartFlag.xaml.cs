@@ -12,8 +12,8 @@ namespace SingingTool.Module.Play
     public partial class PlayRangeStartFlag : UserControl
     {
         /// <summary>
-        /// Set by the board from the selection state. It does not change the empty Grid template
-        /// itself.
+        /// Set by the board from the selection state; the XAML draws a selected flag in another
+        /// colour.
         /// </summary>
         public static readonly DependencyProperty ViewModeProperty = DependencyProperty.Register("ViewMode", typeof(FlagViewMode), typeof(PlayRangeStartFlag), new PropertyMetadata(FlagViewMode.Normal));
 

@@ -15,7 +15,7 @@ namespace SingingTool.Module.Play
         /// </summary>
         public PlayTagView()
         {
-            // Builds the element tree from XAML; the empty Grid must exist before use.
+            // Builds the element tree (the marker) from XAML.
             InitializeComponent();
         }
 

@@ -101,7 +101,7 @@ namespace SingingTool.Module.Play
             // A click on an empty area jumps the playhead to the nearest quant multiple at the
             // absolute unit.
             double newPosUnit = Math.Round((pos.X / unitPixel + hOffset) / quantUnits) * quantUnits;
-            AppController.Instance.SetPlayPos(newPosUnit);
+            AppController.Instance.SetPlayPos((int)newPosUnit);
 
             e.Handled = true;
         }

@@ -2,9 +2,9 @@ using System.Windows;
 using System.Windows.Controls;
 
 
-using SingingTool.Util;
 using SingingTool.Const;
 using SingingTool.Controller;
+using SingingTool.Model;
 using SingingTool.Module.Singer;
 
 namespace SingingTool.Module.Preferences
@@ -16,8 +16,8 @@ namespace SingingTool.Module.Preferences
     {
         public AdvancedSettings()
         {
-            // The page only loads its XAML, which is an empty grid with no settings or handlers.
             InitializeComponent();
+            DataContext = AppConfig.Default;
         }
     }
 }

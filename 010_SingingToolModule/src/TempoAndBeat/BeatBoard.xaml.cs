@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
 using SingingTool.Library.UI;
-using static SingingTool.Model.BoardEditMode;
 using static SingingTool.Controller.BaseController;
 
 namespace SingingTool.Module.TempoAndBeat

@@ -38,9 +38,10 @@ namespace SingingTool.Module.TempoAndBeat
 
         private void AppController_ChangeEditModeEvent(object sender, ToolEventArgs e)
         {
-            // The whole lane, markers and floating tags included, takes hits only in tempo/bar
-            // edit mode; every other mode makes it click-through.
-            if (AppController.Instance.AppStatus.EditMode != EditMode.EditBar) // 如果currEditMode不是编辑曲速节拍，那么不可编辑。
+            // The whole lane, markers and floating tags included, takes hits only in note edit
+            // mode (where tempos and time signatures are edited); parameter mode makes it
+            // click-through.
+            if (AppController.Instance.AppStatus.EditMode != EditMode.EditNote) // 如果currEditMode不是编辑曲速节拍，那么不可编辑。
             {
                 this.IsHitTestVisible = false;
             }

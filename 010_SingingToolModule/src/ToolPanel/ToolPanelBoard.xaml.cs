@@ -21,7 +21,7 @@ namespace SingingTool.Module.ToolPanel
             // defaults are also written into AppController.
             SetQuantizeBox(AppController.Instance.GetQuantize());
             SetEditModeBtn(EditMode.EditNote);
-            SetPlayModeBtn(PlayMode.Sound);
+            SetPlayModeBtn(PlayMode.Singing);
             SetToolTypeBtn(ToolType.Pencil);
             SetPlayStopBtnWithPlayStatus();
 
@@ -277,7 +277,7 @@ namespace SingingTool.Module.ToolPanel
         {
             switch (mode)
             {
-                case PlayMode.Sound:
+                case PlayMode.Singing:
                     // As with the edit mode toggle, setting IsChecked here re-enters through
                     // playModeBtn_Checked or playModeBtn_Unchecked. That handler passes the same
                     // mode back in.
@@ -372,8 +372,8 @@ namespace SingingTool.Module.ToolPanel
         private void playBtn_Click(object sender, RoutedEventArgs e)
         {
             var playStatus = AppController.Instance.AppStatus.PlaybackStatus;
-            // Only the Stopped state starts playback, and any running guidance is stopped first.
-            if (playStatus == PlaybackStatus.Stopped)
+            // Only the Stoped state starts playback, and any running guidance is stopped first.
+            if (playStatus == PlaybackStatus.Stoped)
             {
                 // Guidance 중지
                 if (GuidanceController.Instance.IsGuiding())
@@ -385,9 +385,9 @@ namespace SingingTool.Module.ToolPanel
             else
             {
                 var lineParamInput = AppController.Instance.AppStatus.LineParamInputMode;
-                // While playing with line input in the piano roll, this button fully stops
-                // playback. Every other non-stopped state goes to Pause.
-                if (playStatus == PlaybackStatus.Playing && lineParamInput == LineParamInputMode.PianoRoll)
+                // While playing with the pen input of the vibrato editor (hand-drawn lines), this
+                // button fully stops playback. Every other non-stopped state goes to Pause.
+                if (playStatus == PlaybackStatus.Playing && lineParamInput == LineParamInputMode.VibratoEditPreview)
                 {
                     PlayControllerMgr.StopPlay();
                 }
@@ -468,7 +468,7 @@ namespace SingingTool.Module.ToolPanel
             // playmode soundが選ばれた
             if(AppController.Instance.IsPlaying() == false)
             {
-                SetPlayModeBtn(PlayMode.Sound);
+                SetPlayModeBtn(PlayMode.Singing);
             }
         }
 
@@ -488,6 +488,13 @@ namespace SingingTool.Module.ToolPanel
 
         private void editModeBtn_Unchecked(object sender, RoutedEventArgs e)
         {
+            // As in editParamBtn_Click, overlapping notes keep note mode (the toggle is checked
+            // again).
+            if (AppController.Instance.AppStatus.EditMode == EditMode.EditNote && ValidationController.Instance.ValidateOverlapedNotes(true))
+            {
+                SetEditModeBtn(EditMode.EditNote);
+                return;
+            }
             SetEditModeBtn(EditMode.EditParam);
         }
     }

@@ -6,6 +6,10 @@ using System.Windows.Controls;
 
 using System.Windows.Media.Effects;
 using System.Reflection;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using SingingTool.Controller;
+using SingingTool.Library;
 
 namespace SingingTool.Module.TrackWin {
     /// <summary>
@@ -13,11 +17,28 @@ namespace SingingTool.Module.TrackWin {
     /// </summary>
     public partial class TrackChannelControlPanel : UserControl {
         /// <summary>
-        /// Only loads the XAML-defined content, which is an empty Grid, so this panel currently
-        /// shows nothing and has no behaviour of its own.
+        /// One row of the track list: name, mute, solo, volume, pan and, for a singing track, the
+        /// singer panel. Its height follows the track rows' height at the current zoom.
         /// </summary>
         public TrackChannelControlPanel() {
             InitializeComponent();
+            Loaded += (sender, e) => {
+                UpdateHeight();
+                TrackWinController.ChangeTrackWinZoomEvent += TrackWinController_ChangeTrackWinZoomEvent;
+            };
+            Unloaded += (sender, e) => TrackWinController.ChangeTrackWinZoomEvent -= TrackWinController_ChangeTrackWinZoomEvent;
+        }
+
+        private void TrackWinController_ChangeTrackWinZoomEvent(object sender, ToolEventArgs e) {
+            UpdateHeight();
+        }
+
+        private void UpdateHeight() {
+            Height = TrackWinController.Instance.TrackWinScrollZoomInfoProvider.CurrentVerticalPixPerUnit();
+        }
+
+        private void Slider_Commit(object sender, RoutedEventArgs e) {
+            BindingOperations.GetBindingExpression((Slider)sender, RangeBase.ValueProperty)?.UpdateSource();
         }
     }
 }

@@ -2,12 +2,10 @@ using System.Windows;
 using System.Windows.Controls;
 using SingingTool.Controller;
 
+using SingingTool.Controller.ViewModel;
 using SingingTool.Library;
-using SingingTool.Library.Drawing;
 using SingingTool.Model;
-using SingingTool.Model.Render;
 
-using SingingTool.Library.form;
 using Button = System.Windows.Controls.Button;
 
 namespace SingingTool.Module.TrackWin {
@@ -16,11 +14,14 @@ namespace SingingTool.Module.TrackWin {
     /// </summary>
     public partial class TrackSingerPanel : UserControl {
         /// <summary>
-        /// The singer-switch button declared in XAML has no click handler wired here, so it
-        /// currently does nothing.
+        /// Sits in a track list row; its DataContext is the row's TrackChannelViewModel.
         /// </summary>
         public TrackSingerPanel() {
             InitializeComponent();
+        }
+
+        private void switchSingerButton_Click(object sender, RoutedEventArgs e) {
+            (DataContext as TrackChannelViewModel)?.SwitchSinger();
         }
 
         /// <summary>

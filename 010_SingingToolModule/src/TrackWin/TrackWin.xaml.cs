@@ -206,9 +206,9 @@ namespace SingingTool.Module.TrackWin
 
         private void InsertSingingTrackCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            // Allowed only when stopped and in free edit mode.
+            // Allowed only when stopped and in note edit mode.
             e.CanExecute = !AppController.Instance.IsPlaying()
-                           && AppController.Instance.AppStatus.EditMode == EditMode.Free;
+                           && AppController.Instance.AppStatus.EditMode == EditMode.EditNote;
         }
 
         private void InsertSingingTrackCmd_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -245,12 +245,19 @@ namespace SingingTool.Module.TrackWin
         private void InsertInstrumentCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = !AppController.Instance.IsPlaying()
-                           && AppController.Instance.AppStatus.EditMode == EditMode.Free;
+                           && AppController.Instance.AppStatus.EditMode == EditMode.EditNote;
         }
 
+        /// <summary>
+        /// The accompaniment comes from a file the user picks, as with the main menu's import.
+        /// </summary>
         private void InsertInstrumentCmd_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            TrackWinController.Instance.AddInstrumentTrack();
+            var openFileDialog = new Microsoft.Win32.OpenFileDialog { Filter = "伴奏文件|*.wav;*.mp3;*.aiff", Title = "导入伴奏" };
+            if (openFileDialog.ShowDialog() == true)
+            {
+                InstrumentController.Instance.ReadInstrumentFile(openFileDialog.FileName);
+            }
             e.Handled = true;
         }
 

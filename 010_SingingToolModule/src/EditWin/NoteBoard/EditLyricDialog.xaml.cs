@@ -16,7 +16,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
         {
             InitializeComponent();
             // Owning the main window keeps the dialog above it.
-            this.Owner = App.Current.MainWindow;
+            this.Owner = Application.Current.MainWindow;
             lyricTextBox.Text = lyric;
             _initialLyric = lyric;//这里只保存歌词初始显示值用于对比文本是否有修改
             ValidatedLyric = lyric;//这里保存一份歌词

@@ -178,13 +178,13 @@ namespace SingingTool.Module.EditWin.NoteBoard
 
         void SetSilHeadTagCmd_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            EditWinController.Instance.SetHeadTagForSelectedNotes(NoteHeadTag.Sil);
+            EditWinController.Instance.SetHeadTagForSelectedNotes(NoteHeadTag.SilTag);
             e.Handled = true;
         }
 
         void SetSpHeadTagCmd_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            EditWinController.Instance.SetHeadTagForSelectedNotes(NoteHeadTag.Sp);
+            EditWinController.Instance.SetHeadTagForSelectedNotes(NoteHeadTag.SpTag);
             e.Handled = true;
         }
         void EditLyricCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -200,7 +200,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
         }
         void SetNoHeadTagCmd_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            EditWinController.Instance.SetHeadTagForSelectedNotes(NoteHeadTag.None);
+            EditWinController.Instance.SetHeadTagForSelectedNotes(NoteHeadTag.NoTag);
             e.Handled = true;
         }
         
@@ -237,6 +237,18 @@ namespace SingingTool.Module.EditWin.NoteBoard
             ClipboardController.Instance.Copy();
             e.Handled = true;
         }
+        /// <summary>
+        /// Opens the vibrato dialog on the selected notes, starting from the right-clicked one. The
+        /// dialog is modeless and closes itself when the line input mode leaves the vibrato preview.
+        /// </summary>
+        void editVibratoCmd_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            VibratoParamController.Instance.InitForEditingVibrato(new List<INote>(EditWinController.Instance.GetAllSelectedNotes()), _rightClickedNote);
+            AppController.Instance.SetLineParamInputMode(LineParamInputMode.VibratoEditPreview);
+            new ParamBoard.Pitch.Vibrato.VibratoEditDlg(VibratoParamController.Instance.EditingVibrato) { Owner = Window.GetWindow(this) }.Show();
+            e.Handled = true;
+        }
+
         void cutNoteCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = EditWinController.Instance.HasSelectedNote();
@@ -290,8 +302,8 @@ namespace SingingTool.Module.EditWin.NoteBoard
 
             ContextMenu contextMenu = new ContextMenu();
 
-            contextMenu.Items.Add(new MenuItem { Header = "画笔工具", Command = pencilToolCmd, IsChecked = AppController.Instance.AppStatus.ToolType == ToolType.Draw });
-            contextMenu.Items.Add(new MenuItem { Header = "选择工具", Command = selectingToolCmd, IsChecked = AppController.Instance.AppStatus.ToolType == ToolType.Select });
+            contextMenu.Items.Add(new MenuItem { Header = "画笔工具", Command = pencilToolCmd, IsChecked = AppController.Instance.AppStatus.ToolType == ToolType.Pencil });
+            contextMenu.Items.Add(new MenuItem { Header = "选择工具", Command = selectingToolCmd, IsChecked = AppController.Instance.AppStatus.ToolType == ToolType.Arrow });
 
             contextMenu.Items.Add(new Separator { Style = Application.Current.FindResource("ToolMenuSeparatorStyle") as Style });
             
@@ -314,7 +326,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
 
         void selectingToolCmd_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            AppController.Instance.SetToolType(ToolType.Select);
+            AppController.Instance.SetToolType(ToolType.Arrow);
         }
 
         void pencilToolCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -324,7 +336,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
 
         void pencilToolCmd_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            AppController.Instance.SetToolType(ToolType.Draw);
+            AppController.Instance.SetToolType(ToolType.Pencil);
         }
         
         void ImportMidiTrackCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -409,7 +421,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
             IAppStatus status = AppController.Instance.AppStatus;
             if (sender == this)//防止点下的音符会和画布都会响应该事件的问题
             {
-                if (status.ToolType == ToolType.Draw)
+                if (status.ToolType == ToolType.Pencil)
                 {
                     _startPoint = e.GetPosition(this);
                     // Read before UnselectAll runs below. Mouse-up and the indicator need to know
@@ -417,7 +429,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
                     _hasSelectedNoteBeforeMouseDown = EditWinController.Instance.HasSelectedNote();
                     e.Handled = true;
                 }
-                else if (status.ToolType == ToolType.Select || status.ToolType == ToolType.Delete)
+                else if (status.ToolType == ToolType.Arrow || status.ToolType == ToolType.Eraser)
                 {
                     _selectingArea.StartPoint = e.GetPosition(this);
                     _selectingArea.EndPoint = _selectingArea.StartPoint;
@@ -446,7 +458,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
             IAppStatus status = AppController.Instance.AppStatus;
             if (sender == this && _isLeftMouseDownInBoard)
             {
-                if (status.ToolType == ToolType.Draw)
+                if (status.ToolType == ToolType.Pencil)
                 {
                     var thisPoint = e.GetPosition(this);
                     SetInputingNoteIndicator(ref _startPoint, ref thisPoint);
@@ -455,7 +467,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
                     noteCanvas.Children.Remove(_inputingNoteIndicator);
                     AddViewOnTopOfCanvas(_inputingNoteIndicator);
                 }
-                else if (status.ToolType == ToolType.Select || status.ToolType == ToolType.Delete)
+                else if (status.ToolType == ToolType.Arrow || status.ToolType == ToolType.Eraser)
                 {
                     _selectingArea.EndPoint = e.GetPosition(this);
                     Point topLeftPoint, bottomRightPoint;
@@ -486,7 +498,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
                 {
                     _isLeftMouseDownInBoard = false;
 
-                    if (status.ToolType == ToolType.Draw)
+                    if (status.ToolType == ToolType.Pencil)
                     {
                         double noteHeight = EditWinController.Instance.GetPianoRollerKeyHeightInPix();
                         double pixPerPos = EditWinController.Instance.GetPianoRollerPixPerPos();
@@ -534,7 +546,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
                         }
                         noteCanvas.Children.Remove(_inputingNoteIndicator);
                     }
-                    else if (status.ToolType == ToolType.Select || status.ToolType == ToolType.Delete)
+                    else if (status.ToolType == ToolType.Arrow || status.ToolType == ToolType.Eraser)
                     {
                         _selectingArea.EndPoint = e.GetPosition(this);
                         Point topLeftPoint, bottomRightPoint;
@@ -547,7 +559,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
                             out topLeftPoint, out bottomRightPoint);
                         IList<INote> notesInArea = GetNotesInArea(topLeftPoint, bottomRightPoint);
                         
-                        if (status.ToolType == ToolType.Select)
+                        if (status.ToolType == ToolType.Arrow)
                         {
                             DoSelectNotesInArea(notesInArea);
                         }
@@ -581,7 +593,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
             {
                 // With the delete tool, pressing any part of a note deletes only that note and
                 // returns before selecting or dragging.
-                if (EditWinController.Instance.AppStatus.ToolType == ToolType.Delete)
+                if (EditWinController.Instance.AppStatus.ToolType == ToolType.Eraser)
                 {
                     if (signalName == NoteView.LeftMouseDown_center || signalName == NoteView.LeftMouseDown_left || signalName == NoteView.LeftMouseDown_right)
                     {
@@ -665,13 +677,13 @@ namespace SingingTool.Module.EditWin.NoteBoard
                 INote selectedNote = selectedNotes[0];
                 contextMenu.Items.Add(new MenuItem { Header = "修改发音", Command = _editPronouncingCmd });
                 contextMenu.Items.Add(new Separator { Style = Application.Current.FindResource("ToolMenuSeparatorStyle") as Style });
-                MenuItem insertBreathingNoteCmd = new MenuItem { Header = "插入换气", Command = _setSpHeadTagCmd, IsChecked = selectedNote.HeadTag == NoteHeadTag.Sp };
+                MenuItem insertBreathingNoteCmd = new MenuItem { Header = "插入换气", Command = _setSpHeadTagCmd, IsChecked = selectedNote.HeadTag == NoteHeadTag.SpTag };
                 contextMenu.Items.Add(insertBreathingNoteCmd);
 
-                MenuItem insertSilentNoteCmd = new MenuItem { Header = "插入停顿", Command = _setSilHeadTagCmd, IsChecked = selectedNote.HeadTag == NoteHeadTag.Sil };
+                MenuItem insertSilentNoteCmd = new MenuItem { Header = "插入停顿", Command = _setSilHeadTagCmd, IsChecked = selectedNote.HeadTag == NoteHeadTag.SilTag };
                 contextMenu.Items.Add(insertSilentNoteCmd);
 
-                MenuItem noHeadTagCmd = new MenuItem { Header = "无", Command = _setNoHeadTagCmd, IsChecked = selectedNote.HeadTag == NoteHeadTag.None };
+                MenuItem noHeadTagCmd = new MenuItem { Header = "无", Command = _setNoHeadTagCmd, IsChecked = selectedNote.HeadTag == NoteHeadTag.NoTag };
                 contextMenu.Items.Add(noHeadTagCmd);
 
                 contextMenu.Items.Add(new Separator { Style = Application.Current.FindResource("ToolMenuSeparatorStyle") as Style });
@@ -684,6 +696,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
 
             contextMenu.Items.Add(new MenuItem { Header = "剪切", Command = cutNoteCmd });
             contextMenu.Items.Add(new MenuItem { Header = "复制", Command = copyNoteCmd });
+            contextMenu.Items.Add(new MenuItem { Header = "编辑颤音", Command = _editVibratoCmd });
             MenuItem deleteNotesMenu = new MenuItem { Header = "删除", Command = _deleteNotesCmd};
             contextMenu.Items.Add(deleteNotesMenu);
            
@@ -697,6 +710,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
             contextMenu.CommandBindings.Add(new CommandBinding(editAllLyricCmd, editAllLyricCmd_Executed, editAllLyricCmd_CanExecute));
             contextMenu.CommandBindings.Add(new CommandBinding(cutNoteCmd, cutNoteCmd_Executed, cutNoteCmd_CanExecute));
             contextMenu.CommandBindings.Add(new CommandBinding(copyNoteCmd, copyNoteCmd_Executed, copyNoteCmd_CanExecute));
+            contextMenu.CommandBindings.Add(new CommandBinding(_editVibratoCmd, editVibratoCmd_Executed, copyNoteCmd_CanExecute));
 
             this.boardGrid.ContextMenu = contextMenu;
         }

@@ -1,4 +1,3 @@
-using SingingTool.Common;
 using SingingTool.Model;
 using System;
 using System.Windows.Controls;

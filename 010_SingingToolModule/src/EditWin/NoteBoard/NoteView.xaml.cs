@@ -104,7 +104,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
 
         private void LeftAndRightDragArea_PreviewMouseMove(object sender, MouseEventArgs e)
         {
-            if(EditWinController.Instance.AppStatus.ToolType == ToolType.DrawNote)
+            if(EditWinController.Instance.AppStatus.ToolType == ToolType.Pencil)
             {
                 // A null cursor lets the draw-note tool's cursor from the parent show through.
                 this.Cursor = null;
@@ -116,7 +116,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
 
         private void NoteView_PreviewMouseMove(object sender, MouseEventArgs e)
         {
-            if (EditWinController.Instance.AppStatus.ToolType == ToolType.DrawNote)
+            if (EditWinController.Instance.AppStatus.ToolType == ToolType.Pencil)
             {
                 this.Cursor = null;
             }else
@@ -284,10 +284,9 @@ namespace SingingTool.Module.EditWin.NoteBoard
                 // Validation runs before the overlap and length flags are read, so the warning
                 // stripes use the current result.
                 ValidationController.Instance.ValidateNoteLength(_note);
-                if (_note.Overlaped || _note.LengthValidateTag != NoteLengthValidateTag.Validate)
+                if (_note.Overlaped || _note.LengthValidateTag != NoteLengthValidateTag.None)
                 {
-                    // The stripes take this view's own visibility instead of a fixed Visible.
-                    slashBg.Visibility = Visibility;
+                    slashBg.Visibility = Visibility.Visible;
                 }else
                 {
                     slashBg.Visibility = Visibility.Hidden;
@@ -309,14 +308,14 @@ namespace SingingTool.Module.EditWin.NoteBoard
 
                 // Reset first so a note whose tag was cleared no longer shows the old tag.
                 headTagGrid.Visibility = Visibility.Hidden;
-                if (_note.HeadTag != NoteHeadTag.None)
+                if (_note.HeadTag != NoteHeadTag.NoTag)
                 {
                     headTagGrid.Visibility = Visibility.Visible;
-                    if (_note.HeadTag == NoteHeadTag.Head)
+                    if (_note.HeadTag == NoteHeadTag.SilTag)
                     {
                         headTagTxt.Text = "0";
                     }
-                    else if(_note.HeadTag == NoteHeadTag.Vibrate)
+                    else if(_note.HeadTag == NoteHeadTag.SpTag)
                     {
                         headTagTxt.Text = "V";
                     }

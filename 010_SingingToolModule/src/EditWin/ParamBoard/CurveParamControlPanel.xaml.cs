@@ -42,14 +42,14 @@ namespace SingingTool.Module.EditWin.ParamBoard
             {
                 this.Visibility = Visibility.Collapsed;
 
-                if (appStatus.EditMode == EditMode.Param)
+                if (appStatus.EditMode == EditMode.EditParam)
                 {
                     switch (appStatus.LineParamInputMode)
                     {
-                        case LineParamInputMode.None:
+                        case LineParamInputMode.Default:
                             this.Visibility = Visibility.Collapsed;
                             break;
-                        case LineParamInputMode.Curve:
+                        case LineParamInputMode.ControlPoint:
                             this.Visibility = Visibility.Visible;
                             break;
                     }
@@ -62,7 +62,7 @@ namespace SingingTool.Module.EditWin.ParamBoard
         {
             // Leaves curve input mode without submitting. The resulting mode change event hides
             // this panel.
-            AppController.Instance.SetLineParamInputMode(LineParamInputMode.None);
+            AppController.Instance.SetLineParamInputMode(LineParamInputMode.Default);
         }
         private void OkBtn_Click(object sender, RoutedEventArgs e)
         {
@@ -72,7 +72,7 @@ namespace SingingTool.Module.EditWin.ParamBoard
             SmoothPitchCurveController.Instance.SubmitEditCurve(smoothLength);
             // Runs after the submit, so the curve is handed over before the mode change hides the
             // panel.
-            AppController.Instance.SetLineParamInputMode(LineParamInputMode.None);
+            AppController.Instance.SetLineParamInputMode(LineParamInputMode.Default);
         }
 
        

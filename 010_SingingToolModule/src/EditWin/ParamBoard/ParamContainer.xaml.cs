@@ -116,9 +116,9 @@ namespace SingingTool.Module.EditWin.ParamBoard
         private void UpdatePreviewView()
         {
             IAppStatus appStatus = EditWinController.Instance.AppStatus;
-            if (appStatus.EditMode != EditMode.SING_MODE
+            if (appStatus.EditMode != EditMode.EditParam
                 || appStatus.PreviewParamType == appStatus.EditParamType
-                || appStatus.PreviewParamType == ParamType.TENSION)
+                || appStatus.PreviewParamType == ParamType.Power)
             {
                 // 当为歌词模式或编辑类型为预览类型时，不显示预览。
                 return;
@@ -135,7 +135,7 @@ namespace SingingTool.Module.EditWin.ParamBoard
         {
             IAppStatus appStatus = AppController.Instance.AppStatus;
             if (AppController.Instance.IsPlaying() 
-                || appStatus.EditParamType != ParamType.PITCH
+                || appStatus.EditParamType != ParamType.Pitch
                 || IsPreviewMode)
             {
                 // Clearing the menu here matters: a menu left from an earlier click would
@@ -145,11 +145,11 @@ namespace SingingTool.Module.EditWin.ParamBoard
             }
 
             ContextMenu cm = new ContextMenu();
-            cm.Items.Add(new MenuItem { Header = "自由手绘", Command = _freeDrawCmd, IsChecked = appStatus.LineParamInputMode == LineParamInputMode.FREE_HAND_DRAW});
-            cm.Items.Add(new MenuItem { Header = "锚点模式", Command = _controlPointCmd, IsChecked = appStatus.LineParamInputMode == LineParamInputMode.CONTROL_POINT});
-            // The vibrato item is shown checked for both the erase-draw mode and the vibrato mode,
-            // though choosing it always sets VIBRATO.
-            cm.Items.Add(new MenuItem { Header = "颤音编辑", Command = _vibratoSelectCmd, IsChecked = appStatus.LineParamInputMode == LineParamInputMode.FREE_HAND_DRAW_ERASE || appStatus.LineParamInputMode == LineParamInputMode.VIBRATO});
+            cm.Items.Add(new MenuItem { Header = "自由手绘", Command = _freeDrawCmd, IsChecked = appStatus.LineParamInputMode == LineParamInputMode.Default});
+            cm.Items.Add(new MenuItem { Header = "锚点模式", Command = _controlPointCmd, IsChecked = appStatus.LineParamInputMode == LineParamInputMode.ControlPoint});
+            // The vibrato item is shown checked for both vibrato modes (select and preview), though
+            // choosing it always sets VibratoEditSelect.
+            cm.Items.Add(new MenuItem { Header = "颤音编辑", Command = _vibratoSelectCmd, IsChecked = appStatus.LineParamInputMode == LineParamInputMode.VibratoEditPreview || appStatus.LineParamInputMode == LineParamInputMode.VibratoEditSelect});
             cm.CommandBindings.Add(
                 new CommandBinding(_freeDrawCmd,
                     new ExecutedRoutedEventHandler(FreeDrawCmd_Executed),
@@ -183,17 +183,17 @@ namespace SingingTool.Module.EditWin.ParamBoard
                 return;
             }
 
-            if (appStatus.EditMode == EditMode.SING_MODE)
+            if (appStatus.EditMode == EditMode.EditParam)
             {
                 // Lower layer holds phone, tension and vibrato-box editing, shown beneath the
                 // parameter board.
                 Visibility = Visibility.Visible;
                 // 横向直线参数
                 // 歌词、气泡和颤音框选共用一个面板。
-                if (appStatus.EditParamType == ParamType.PHONE
-                    || (appStatus.EditParamType == ParamType.PITCH &&
-                          appStatus.LineParamInputMode == LineParamInputMode.VIBRATO)
-                    || appStatus.EditParamType == ParamType.TENSION
+                if (appStatus.EditParamType == ParamType.Phone
+                    || (appStatus.EditParamType == ParamType.Pitch &&
+                          appStatus.LineParamInputMode == LineParamInputMode.VibratoEditSelect)
+                    || appStatus.EditParamType == ParamType.Power
     )
                 {
                     scrollViewBelowLineParams.Visibility = Visibility.Visible;
@@ -201,11 +201,11 @@ namespace SingingTool.Module.EditWin.ParamBoard
 
                 // 纵向参数直线参数
                 // 锚点模式和直接手绘+擦除模式可见。
-                if (appStatus.EditParamType == ParamType.PITCH)
+                if (appStatus.EditParamType == ParamType.Pitch)
                 {
-                    if (appStatus.LineParamInputMode == LineParamInputMode.CONTROL_POINT
-                        || appStatus.LineParamInputMode == LineParamInputMode.FREE_HAND_DRAW_ERASE
-                        || appStatus.ToolType == ToolType.PITCH_LINE_ERASE
+                    if (appStatus.LineParamInputMode == LineParamInputMode.ControlPoint
+                        || appStatus.LineParamInputMode == LineParamInputMode.VibratoEditPreview
+                        || appStatus.ToolType == ToolType.Eraser
 )
                     {
                         scrollViewAboveLineParams.Visibility = Visibility.Visible;
@@ -261,32 +261,32 @@ namespace SingingTool.Module.EditWin.ParamBoard
 
         private void FreeDrawCmd_CanExecute(Object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = AppController.Instance.AppStatus.PlaybackStatus != PlaybackStatus.SING;
+            e.CanExecute = AppController.Instance.AppStatus.PlaybackStatus != PlaybackStatus.Playing;
         }
 
         private void FreeDrawCmd_Executed(Object sender, ExecutedRoutedEventArgs e)
         {
-            AppController.Instance.SetLineParamInputMode(LineParamInputMode.FREE_HAND_DRAW);
+            AppController.Instance.SetLineParamInputMode(LineParamInputMode.Default);
         }
 
         private void ControlPointCmd_CanExecute(Object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = AppController.Instance.AppStatus.PlaybackStatus != PlaybackStatus.SING;
+            e.CanExecute = AppController.Instance.AppStatus.PlaybackStatus != PlaybackStatus.Playing;
         }
 
         private void ControlPointCmd_Executed(Object sender, ExecutedRoutedEventArgs e)
         {
-            AppController.Instance.SetLineParamInputMode(LineParamInputMode.CONTROL_POINT);
+            AppController.Instance.SetLineParamInputMode(LineParamInputMode.ControlPoint);
         }
 
         private void VibratoSelectCmd_CanExecute(Object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = AppController.Instance.AppStatus.PlaybackStatus != PlaybackStatus.SING;
+            e.CanExecute = AppController.Instance.AppStatus.PlaybackStatus != PlaybackStatus.Playing;
         }
 
         private void VibratoSelectCmd_Executed(Object sender, ExecutedRoutedEventArgs e)
         {
-            AppController.Instance.SetLineParamInputMode(LineParamInputMode.VIBRATO);
+            AppController.Instance.SetLineParamInputMode(LineParamInputMode.VibratoEditSelect);
         }
     }
 }

@@ -55,7 +55,7 @@ namespace SingingTool.Module.EditWin.ParamBoard
         {
             // Only sing mode shows the panel; the combo indices rely on the ParamType enum values
             // matching combo box item order.
-            if (AppController.Instance.AppStatus.EditMode == EditMode.SING_MODE)
+            if (AppController.Instance.AppStatus.EditMode == EditMode.EditParam)
             {
                 Visibility = Visibility.Visible;
                 lineEditModePanel.Visibility = Visibility.Hidden;
@@ -63,7 +63,7 @@ namespace SingingTool.Module.EditWin.ParamBoard
                 paramTypeComboBox.SelectedIndex = (Int32)appStatus.EditParamType;
                 linePreviewModeComboBox.SelectedIndex = (Int32)appStatus.PreviewParamType;
                 // 设置自由画线、锚点或颤音模式。
-                if (appStatus.EditParamType == ParamType.PITCH && !AppController.Instance.IsPlaying())
+                if (appStatus.EditParamType == ParamType.Pitch && !AppController.Instance.IsPlaying())
                 {
                     lineEditModePanel.Visibility = Visibility.Visible;
                     vibratoSelectBtn.Visibility = Visibility.Visible;
@@ -74,12 +74,12 @@ namespace SingingTool.Module.EditWin.ParamBoard
                 {
                     lineEditModePanel.Visibility = Visibility.Visible;
                     vibratoSelectBtn.Visibility = Visibility.Collapsed;
-                    if (appStatus.LineParamInputMode != LineParamInputMode.FREE_HAND_DRAW
-                        && appStatus.LineParamInputMode != LineParamInputMode.CONTROL_POINT)
+                    if (appStatus.LineParamInputMode != LineParamInputMode.Default
+                        && appStatus.LineParamInputMode != LineParamInputMode.ControlPoint)
                     {
                         // Changing the mode raises ChangeLineParamInputMode, which re-syncs the
                         // radio buttons.
-                        AppController.Instance.SetLineParamInputMode(LineParamInputMode.FREE_HAND_DRAW);
+                        AppController.Instance.SetLineParamInputMode(LineParamInputMode.Default);
                     }
                 }
             }
@@ -110,16 +110,16 @@ namespace SingingTool.Module.EditWin.ParamBoard
             {
                 return;
             }
-            LineParamInputMode lineParamInputMode = LineParamInputMode.FREE_HAND_DRAW;
+            LineParamInputMode lineParamInputMode = LineParamInputMode.Default;
             switch (radioBut.Name)
             {
                 case "freeDrawBtn":
                     break;
                 case "controlPointBtn":
-                    lineParamInputMode = LineParamInputMode.CONTROL_POINT;
+                    lineParamInputMode = LineParamInputMode.ControlPoint;
                     break;
                 case "vibratoSelectBtn":
-                    lineParamInputMode = LineParamInputMode.VIBRATO;
+                    lineParamInputMode = LineParamInputMode.VibratoEditSelect;
                     break;
         }
             // Also fires when AppController_ChangeCurveParamInputMode checks a button, which sets
@@ -138,18 +138,18 @@ namespace SingingTool.Module.EditWin.ParamBoard
         /// </summary>
         private void AppController_ChangeCurveParamInputMode(Object sender, ToolEventArgs e)
         {
-            // Erase-draw and other modes check no button, so the previously checked button stays
+            // The vibrato preview mode checks no button, so the previously checked button stays
             // checked.
             IAppStatus appStatus = AppController.Instance.AppStatus;
-            if (appStatus.LineParamInputMode == LineParamInputMode.FREE_HAND_DRAW)
+            if (appStatus.LineParamInputMode == LineParamInputMode.Default)
             {
                 freeDrawBtn.IsChecked = true;
             }
-            else if (appStatus.LineParamInputMode == LineParamInputMode.CONTROL_POINT)
+            else if (appStatus.LineParamInputMode == LineParamInputMode.ControlPoint)
             {
                 controlPointBtn.IsChecked = true;
             }
-            else if (appStatus.LineParamInputMode == LineParamInputMode.VIBRATO)
+            else if (appStatus.LineParamInputMode == LineParamInputMode.VibratoEditSelect)
             {
                 vibratoSelectBtn.IsChecked = true;
             }
@@ -157,7 +157,7 @@ namespace SingingTool.Module.EditWin.ParamBoard
 
         private void SwapParamModeBtn_Click(Object sender, RoutedEventArgs e)
         {
-            if (AppController.Instance.AppStatus.EditMode == EditMode.SING_MODE)
+            if (AppController.Instance.AppStatus.EditMode == EditMode.EditParam)
             {
                 AppController.Instance.SwapParamType();
             }

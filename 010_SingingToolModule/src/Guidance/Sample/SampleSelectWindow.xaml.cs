@@ -1,6 +1,4 @@
 using SingingTool.Library.UI;
-using SingingTool.Model.Adx;
-using SingingTool.Model.Vsq;
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -123,14 +123,16 @@ namespace SingingTool.Controller
         }
 
         /// <summary>
-        /// Order matters: the demo model must be installed before NewUserGuidanceList is first
-        /// built, because the note and lyric actions bind to track 0 of the current model.
+        /// Order matters: the demo model must be installed before NewUserGuidanceList is built,
+        /// because the note actions bind to track 0 of the current model; the list is built again
+        /// for each guidance, as each has its own model.
         /// </summary>
         public void StartNewUserGuiding()
         {
             this.Mode = GuidanceMode.NewUserGuidance;
             InitModelForGuidence();
 
+            _newUserGuidanceList = null;
             _guidanceList = NewUserGuidanceList;
             _stepIndex = 0;
             RaiseAppModelChanged();
@@ -170,16 +172,17 @@ namespace SingingTool.Controller
         }
 
         /// <summary>
-        /// Built once and cached, so each step's CorrectAction stays bound to the track that was
-        /// current on the first build.
+        /// Cached until the next StartNewUserGuiding, so each step's CorrectAction stays bound to
+        /// the track of that guidance's model. The lyric step's action is built when the step is
+        /// reached (ChangeStep), once the user's notes exist.
         /// </summary>
         private IList<GuidanceStepInfo> NewUserGuidanceList
         {
             get
             {
                 // Steps 0 to 2 introduce panels with mouse input blocked; steps 3 to 9 each expect
-                // one note added; step 10 expects lyrics on all notes; step 11 plays. Positions go
-                // up by 240 per note, except the last note, which is 480 wide.
+                // one note added; step 10 expects lyrics on the user's notes; step 11 plays.
+                // Positions go up by 240 per note, except the last note, which is 480 wide.
                 if(_newUserGuidanceList == null)
                 {
                     _newUserGuidanceList = new List<GuidanceStepInfo>() {  
@@ -272,8 +275,7 @@ namespace SingingTool.Controller
                             },
                             InfoPanelWidth = 364, InfoPanelHeight = 432,
                             IsHighlightRectAnchorPointAtTopLeftOrBottomLeft = true, InfoPanelXoffsetFromHighlightRectAnchorPoint=-12, InfoPanelYoffsetFromHighlightRectAnchorPoint=-440,
-                            IsBlockMouseEventInHighlightRect = false, GuidanceInfoPanelView = new GuidancePanel_lyric(),
-                            CorrectAction = BuildNoteInputLyricAction("满天都是小星星")
+                            IsBlockMouseEventInHighlightRect = false, GuidanceInfoPanelView = new GuidancePanel_lyric()
                         },
                         new GuidanceStepInfo() {
                             HighlightElementInfo = new HighlightElementInfo() { Type = HighLightElementType.PlayBtn, ExpandValueInPix=5},
@@ -303,11 +305,11 @@ namespace SingingTool.Controller
         }
 
         /// <summary>
-        /// Pairs lyrics with notes in list order from the first note; the demo's 7 notes plus the 7
-        /// entered give 14. Extra lyrics are ignored, and notes beyond the lyric count are left out
-        /// of the map.
+        /// Pairs lyrics with notes in list order from the first note starting at fromPos, the
+        /// first note the user entered (after the demo's 7). Extra lyrics are ignored, and notes
+        /// beyond the lyric count are left out of the map.
         /// </summary>
-        private ToolAction BuildNoteInputLyricAction(string lyrics)
+        private ToolAction BuildNoteInputLyricAction(string lyrics, int fromPos)
         {
             NoteAction action = new NoteAction();
             SingingTrack track = AppModel.ReadOnlyTrackList[0] as SingingTrack;
@@ -316,6 +318,10 @@ namespace SingingTool.Controller
             var noteList = track.NoteList;
             int testCount = lyricList.Count;
             int fromIndex = 0;
+            while (fromIndex < noteList.Count && noteList[fromIndex].ActualStartPos < fromPos)
+            {
+                fromIndex++;
+            }
             
             Dictionary<Note, string> noteLyricMap = new Dictionary<Note, string>();                
             for (int i = fromIndex, j = Math.Min(noteList.Count, fromIndex + testCount); i < j; i++)
@@ -336,7 +342,10 @@ namespace SingingTool.Controller
             model.BeatList[0].BeatSize = new BeatSize(4, 4);
 
             SingingTrack track = model.TrackList[0] as SingingTrack;
-            track.AISingerId = AppConfig.DefaultAISingerId;
+            // A first-run user has no default singer yet; the catalogue's first singer sings then.
+            track.AISingerId = string.IsNullOrEmpty(AppConfig.DefaultAISingerId)
+                ? AISingerController.Instance.AllSingers.Keys.First()
+                : AppConfig.DefaultAISingerId;
 
             IList<Note> noteList = new List<Note>()
             {
@@ -379,6 +388,13 @@ namespace SingingTool.Controller
                     EditWinController.Instance.ScrollToKeepCenterPoint(centerGridPos, keyIndex - 0.5);
                 }
 
+                // The lyric step expects the lyrics on the notes the user drew, from the one its
+                // highlight shows, so its action is built now that those notes exist.
+                if (stepInfo.GuidanceInfoPanelView is GuidancePanel_lyric)
+                {
+                    stepInfo.CorrectAction = BuildNoteInputLyricAction("满天都是小星星", stepInfo.HighlightElementInfo.VisibleNoteInfo.Pos);
+                }
+
                 // A negative HorizontalZoomLevel keeps the current zoom.
                 if(stepInfo.HorizontalZoomLevel >= 0)
                 {
@@ -390,7 +406,8 @@ namespace SingingTool.Controller
                     var noteList = (this.AppModel.ReadOnlyTrackList[0] as SingingTrack).NoteList;
                     // Index 7 is the eighth note, the first one the user entered at 3840 after the
                     // seven preset notes. This assumes those notes exist and are in that order.
-                    noteList[7].HeadTag = NoteHeadTag.E;
+                    // A breath is taken before this second phrase of the song.
+                    noteList[7].HeadTag = NoteHeadTag.SpTag;
                 }
             }
 

@@ -1,4 +1,3 @@
-using SingingTool.Controller.Guidance;
 using SingingTool.Model;
 using SingingTool.Model.SingingGeneralConcept;
 using SingingTool.Module.TempoAndBeat;
@@ -50,8 +49,10 @@ namespace SingingTool.Controller
             popUpMenu.CommandBindings.Add(new CommandBinding(
                 _setPlayEndFlagCmd, SetPlayEndFlagCmd_Executed, SetPlayEndFlagCmd_CanExecute));
 
-            if (AppController.Instance.AppStatus.EditMode == EditMode.EditMultipleTracks)
-                showBeatAndTempo = false;// 多轨道编辑模式下，不支持插入曲速和拍号
+            // The tempo and time-signature lanes take input only in note mode, so parameter mode
+            // offers no insert either.
+            if (AppController.Instance.AppStatus.EditMode == EditMode.EditParam)
+                showBeatAndTempo = false;
 
             if (showBeatAndTempo)
             {

@@ -79,7 +79,7 @@ namespace SingingTool.Module.TrackWin.Track
         /// </summary>
         private void DeleteTrackCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = !AppController.Instance.IsPlaying() && AppController.Instance.AppStatus.EditMode == EditMode.Normal;
+            e.CanExecute = !AppController.Instance.IsPlaying() && AppController.Instance.AppStatus.EditMode == EditMode.EditNote;
         }
 
         private void DeleteTrackCmd_Executed(object sender, ExecutedRoutedEventArgs e)

@@ -121,7 +121,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
         {
             Visibility = Visibility.Hidden;
             IAppStatus appStatus = AppController.Instance.AppStatus;
-            if (appStatus.EditMode != EditMode.ParamEdit)
+            if (appStatus.EditMode != EditMode.EditParam)
             {
                 return;
             }
@@ -172,7 +172,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
         private bool IsValidMode()
         {
             IAppStatus appStatus = AppController.Instance.AppStatus;
-            if (appStatus.EditMode != EditMode.ParamEdit)
+            if (appStatus.EditMode != EditMode.EditParam)
             {
                 return false;
             }
@@ -299,10 +299,9 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
                 using (var pathGeometrySink = preRenderGeometry.Open())
                 {
                     RawVector2 topLeft = FillGeometrySink(pathGeometrySink, scaledPointList,FigureBegin.Filled);
-                    // The fill is closed from the last point down to y = ActualWidth; a width is
-                    // used as the bottom edge.
-                    pathGeometrySink.AddLine(new RawVector2(topLeft.X, (float)ActualWidth));
-                    pathGeometrySink.AddLine(new RawVector2(0, (float)ActualWidth));
+                    // The fill is closed from the last point down to the bottom edge.
+                    pathGeometrySink.AddLine(new RawVector2(topLeft.X, (float)ActualHeight));
+                    pathGeometrySink.AddLine(new RawVector2(0, (float)ActualHeight));
 
                     pathGeometrySink.EndFigure(FigureEnd.Closed);
                     pathGeometrySink.Close();

@@ -60,7 +60,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
         {
             this.Visibility = System.Windows.Visibility.Hidden;
             IAppStatus appStatus = AppController.Instance.AppStatus;
-            if (appStatus.EditMode != EditMode.ParamEdit)
+            if (appStatus.EditMode != EditMode.EditParam)
             {
                 return;
             }

@@ -39,7 +39,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
         {
             this.Visibility = Visibility.Hidden;
             IAppStatus appStatus = AppController.Instance.AppStatus;
-            if (appStatus.EditMode != EditMode.ParamEdit)
+            if (appStatus.EditMode != EditMode.EditParam)
             {
                 return;
             }
@@ -100,7 +100,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
         private static bool IsValidMode()
         {
             IAppStatus appStatus = AppController.Instance.AppStatus;
-            return appStatus.EditMode == EditMode.ParamEdit
+            return appStatus.EditMode == EditMode.EditParam
                 && ParamTypeHelper.IsLineKind(appStatus.EditParamType);
         }
     }

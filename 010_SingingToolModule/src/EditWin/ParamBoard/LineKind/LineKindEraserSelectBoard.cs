@@ -162,7 +162,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
             IAppStatus appStatus = AppController.Instance.AppStatus;
             // The eraser range is shown only in parameter mode, for a line-kind parameter, with
             // the eraser tool, and never in preview.
-            return appStatus.EditMode == EditMode.TransferParam
+            return appStatus.EditMode == EditMode.EditParam
                    && ParamTypeHelper.IsLineKind(appStatus.EditParamType)
                    && appStatus.ToolType == ToolType.Eraser
                    && !IsPreviewMode;

@@ -145,7 +145,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
             IAppStatus appStatus = AppController.Instance.AppStatus;
             // No tool check here, so this view stays shown for any tool while a line-kind
             // parameter is edited outside preview.
-            return appStatus.EditMode == EditMode.TransferParam
+            return appStatus.EditMode == EditMode.EditParam
                 && ParamTypeHelper.IsLineKind(appStatus.EditParamType)
                 && !IsPreviewMode;
         }

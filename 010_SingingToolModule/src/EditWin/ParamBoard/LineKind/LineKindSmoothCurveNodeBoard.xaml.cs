@@ -109,9 +109,9 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
         private bool IsValidMode()
         {
             IAppStatus appStatus = AppController.Instance.AppStatus;
-            return appStatus.EditMode == EditMode.TransferParam
+            return appStatus.EditMode == EditMode.EditParam
                    && ParamTypeHelper.IsLineKind(appStatus.EditParamType)
-                   && appStatus.LineParamInputMode == LineParamInputMode.Smooth
+                   && appStatus.LineParamInputMode == LineParamInputMode.ControlPoint
                    && !IsPreviewMode;
         }
         

@@ -87,9 +87,9 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
         private bool IsValidMode()//折れ線モードで、折れ線入力モードが曲線モードの場合はtrue
         {
             IAppStatus appStatus = AppController.Instance.AppStatus;
-            return appStatus.EditMode == EditMode.ParamEdit &&
+            return appStatus.EditMode == EditMode.EditParam &&
                 ParamTypeHelper.IsLineKind(appStatus.EditParamType) &&
-                appStatus.LineParamInputMode == LineParamInputMode.Curve &&
+                appStatus.LineParamInputMode == LineParamInputMode.ControlPoint &&
                 !IsPreviewMode;
         }
 

@@ -115,18 +115,18 @@ namespace SingingTool.Module.EditWin.ParamBoard.Phone
                 
                 switch (_phone.Type)
                 {
-                    case PhoneType.All:
+                    case PhoneType.Sil:
                         this.Visibility = Visibility.Hidden;
                         break;
-                    case PhoneType.Contact:
+                    case PhoneType.Head:
                         this.Visibility = Visibility.Visible;
                         this.headGrid.Visibility = Visibility.Visible;
                         break;
-                    case PhoneType.Middle:
+                    case PhoneType.Mid:
                         this.Visibility = Visibility.Visible;
                         this.midGrid.Visibility = Visibility.Visible;
                         break;
-                    case PhoneType.Rear:
+                    case PhoneType.Tail:
                         this.Visibility = Visibility.Visible;
                         this.tailGrid.Visibility = Visibility.Visible;
                         break;

@@ -192,9 +192,9 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
         private Boolean IsValidMode()
         {
             IAppStatus appStatus = AppController.Instance.AppStatus;
-            return appStatus.EditMode == EditMode.SING_MODE
-                   && appStatus.EditParamType == ParamType.PITCH
-                   && appStatus.ToolType == ToolType.PITCH_LINE_ERASE
+            return appStatus.EditMode == EditMode.EditParam
+                   && appStatus.EditParamType == ParamType.Pitch
+                   && appStatus.ToolType == ToolType.Eraser
                    && !IsPreviewMode;
         }
     }

@@ -97,16 +97,15 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
                 Point point = e.GetPosition(this);
                 switch (PitchParamController.Instance.AppStatus.ToolType)
                 {
-                    case ToolType.Brush:
-                    case ToolType.Line:
+                    case ToolType.Pencil:
                         LineParamNode node = GetNodeByPoint(point);
                         _lineEditMgr.AddNewPoint(node);
                         break;
-                    case ToolType.Move:
+                    case ToolType.Line:
                         LineParamNode node2 = GetNodeByPoint(point);
                         _lineEditMgr.UpdateNewPoint(node2);
                         break;
-                    case ToolType.Erase:
+                    case ToolType.Eraser:
                         LineParamNode node3 = GetEraseNodeByPoint(point);
                         _lineEditMgr.UpdateNewPoint(node3);
                         break;
@@ -126,7 +125,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
                 _lineEditMgr.SetOriLineParam(PitchParamController.Instance.GetEditedPitchLineInActiveSingingTrack());
                 Point point = e.GetPosition(this);
                 LineParamNode node;
-                if (PitchParamController.Instance.AppStatus.ToolType != ToolType.Erase)
+                if (PitchParamController.Instance.AppStatus.ToolType != ToolType.Eraser)
                     node = GetNodeByPoint(point);
                 else
                     node = GetEraseNodeByPoint(point);
@@ -216,8 +215,8 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
             if (IsValidMode())
             {
                 this.IsHitTestVisible = true;
-                if (appStatus.LineParamInputMode == LineParamInputMode.Absolute ||
-                    appStatus.LineParamInputMode == LineParamInputMode.Relative)
+                if (appStatus.LineParamInputMode == LineParamInputMode.VibratoEditSelect ||
+                    appStatus.LineParamInputMode == LineParamInputMode.VibratoEditPreview)
                 {
                     this.IsHitTestVisible = false;
                 }
@@ -229,7 +228,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
         private bool IsValidMode()
         {
             IAppStatus appStatus = AppController.Instance.AppStatus;
-            return appStatus.EditMode == EditMode.Edit
+            return appStatus.EditMode == EditMode.EditParam
                    && appStatus.EditParamType == ParamType.Pitch && !IsPreviewMode;
         }
 
@@ -336,7 +335,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
                 //若无编辑则不显示音高线。3表示两头存在不可编辑的abnormal线
                 return;
             }
-            if (PitchParamController.Instance.AppStatus.ToolType != ToolType.Erase)
+            if (PitchParamController.Instance.AppStatus.ToolType != ToolType.Eraser)
             {
                 DrawLine(renderTarget, newLineParam, true);
             }

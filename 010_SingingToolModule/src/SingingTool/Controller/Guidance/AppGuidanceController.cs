@@ -1,9 +1,6 @@
-using SingingTool.Common;
 using SingingTool.Library.RedoUndo;
 using SingingTool.Model;
-using SingingTool.Util;
 using System.Windows;
-using TrackWinViewLayout = SingingTool.Module.TrackWin.ViewModel.TrackWinViewLayout;
 
 namespace SingingTool.Controller.Guidance
 {

@@ -1,4 +1,3 @@
-using SingingTool.Kits;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -82,7 +81,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.NoteVibratoButton
                 List<INote> notes = new List<INote>() { note };
                 VibratoParamController.Instance.InitForEditingVibrato(notes, note);
 
-                AppController.Instance.SetLineParamInputMode(LineParamInputMode.FunctionFitting);
+                AppController.Instance.SetLineParamInputMode(LineParamInputMode.VibratoEditPreview);
             }
 
             return true;
@@ -154,9 +153,9 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.NoteVibratoButton
         private bool IsValidMode()
         {
             IAppStatus appStatus = AppController.Instance.AppStatus;
-            return appStatus.EditMode == EditMode.Singing &&
+            return appStatus.EditMode == EditMode.EditParam &&
                 appStatus.EditParamType == ParamType.Pitch &&
-                appStatus.LineParamInputMode == LineParamInputMode.Vibrato &&
+                appStatus.LineParamInputMode == LineParamInputMode.VibratoEditSelect &&
                 !IsPreviewMode;
         }
 

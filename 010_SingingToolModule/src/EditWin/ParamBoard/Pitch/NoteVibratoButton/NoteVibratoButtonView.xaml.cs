@@ -1,4 +1,3 @@
-using SingingTool.Kits;
 using System;
 using System.Linq;
 using System.Windows;

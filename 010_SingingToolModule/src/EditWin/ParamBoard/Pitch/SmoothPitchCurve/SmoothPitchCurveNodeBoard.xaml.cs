@@ -112,8 +112,8 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.SmoothPitchCurve
             Visibility = Visibility.Hidden;
 
             //根据状态和模式刷新视图
-            if (appStatus.EditMode == EditMode.SCORE && appStatus.EditParamType == ParamType.PITCH
-                && appStatus.LineParamInputMode == LineParamInputMode.SMOOTH_CURVE)
+            if (appStatus.EditMode == EditMode.EditParam && appStatus.EditParamType == ParamType.Pitch
+                && appStatus.LineParamInputMode == LineParamInputMode.ControlPoint)
             {
                 Visibility = Visibility.Visible;
                 // Anchor views are only rebuilt while the board is shown in smooth-curve mode.

@@ -1,4 +1,3 @@
-using SingingTool.Kits;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -99,9 +98,9 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.SmoothPitchCurve
         private bool IsValidMode()
         {
             IAppStatus appStatus = AppController.Instance.AppStatus;
-            return appStatus.EditMode == EditMode.Singing &&
+            return appStatus.EditMode == EditMode.EditParam &&
                 appStatus.EditParamType == ParamType.Pitch &&
-                appStatus.LineParamInputMode == LineParamInputMode.CurvePen &&
+                appStatus.LineParamInputMode == LineParamInputMode.ControlPoint &&
                 !IsPreviewMode;
         }
 

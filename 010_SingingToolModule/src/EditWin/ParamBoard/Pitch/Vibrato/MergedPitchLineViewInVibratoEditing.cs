@@ -83,7 +83,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.Vibrato
             IAppStatus appStatus = AppController.Instance.AppStatus;
             // It is shown only in edit mode, only when Pitch is the preview parameter and not the
             // parameter being edited, and only for an instance marked as preview.
-            return appStatus.EditMode == EditMode.Edit
+            return appStatus.EditMode == EditMode.EditParam
                 && appStatus.EditParamType != appStatus.PreviewParamType 
                 && appStatus.PreviewParamType == ParamType.Pitch && IsPreviewMode;
         }

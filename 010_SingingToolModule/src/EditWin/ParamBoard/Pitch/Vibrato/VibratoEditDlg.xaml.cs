@@ -67,7 +67,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.Vibrato {
 
         private void AppController_ChangeEditMode(object sender, ToolEventArgs e) {
             IAppStatus appStatus = AppController.Instance.AppStatus;
-            if (IsLoaded && appStatus.EditMode == EditMode.Part) {
+            if (IsLoaded && appStatus.EditMode == EditMode.EditNote) {
                 //当前是音符编辑时，关闭对话框
                 //注意该方法也会在对话框初始化设置时调用，所以需要IsLoaded判断
                 Close();
@@ -85,7 +85,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.Vibrato {
 
         private void AppController_ChangeLineParamInputMode(object sender, ToolEventArgs e) {
             IAppStatus appStatus = AppController.Instance.AppStatus;
-            if (IsLoaded && appStatus.LineParamInputMode != LineParamInputMode.PenTool) {
+            if (IsLoaded && appStatus.LineParamInputMode != LineParamInputMode.VibratoEditPreview) {
                 //当前是非铅笔工具时，关闭对话框
                 //注意该方法也会在对话框初始化设置时调用，所以需要IsLoaded判断
                 Close();
@@ -177,15 +177,15 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.Vibrato {
         /// </summary>
         private void VibratoEditDlg_Closed(object sender, EventArgs e) {
             IAppStatus appStatus = AppController.Instance.AppStatus;
-            if (appStatus.EditMode == EditMode.Part) {
+            if (appStatus.EditMode == EditMode.EditNote) {
                 //退出到选区编辑模式
-                AppController.Instance.SetLineParamInputMode(LineParamInputMode.Selector);
+                AppController.Instance.SetLineParamInputMode(LineParamInputMode.VibratoEditSelect);
             } else {
                 //退出到音高编辑模式
-                AppController.Instance.SetEditMode(EditMode.Pitch);
+                AppController.Instance.SetEditMode(EditMode.EditParam);
                 //如果仍处于编辑线段状态，取消
-                if (appStatus.LineParamInputMode == LineParamInputMode.PenTool) {
-                    AppController.Instance.SetLineParamInputMode(LineParamInputMode.Selector);
+                if (appStatus.LineParamInputMode == LineParamInputMode.VibratoEditPreview) {
+                    AppController.Instance.SetLineParamInputMode(LineParamInputMode.VibratoEditSelect);
                 }
                 //并将鼠标焦点设置给主窗口
                 Application.Current.MainWindow.Focus();

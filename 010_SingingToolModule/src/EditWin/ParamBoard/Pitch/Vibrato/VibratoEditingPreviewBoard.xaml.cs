@@ -217,8 +217,8 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.Vibrato {
         /// overlay.
         /// </summary>
         private static void SetMode() {
-            AppController.Instance.SetEditMode(EditMode.Pitch);
-            AppController.Instance.SetLineParamInputMode(LineParamInputMode.Selector);
+            AppController.Instance.SetEditMode(EditMode.EditParam);
+            AppController.Instance.SetLineParamInputMode(LineParamInputMode.VibratoEditSelect);
         }
         #endregion
 
@@ -274,9 +274,9 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.Vibrato {
 
         private bool IsValidMode() {
             IAppStatus appStatus = AppController.Instance.AppStatus;
-            return appStatus.EditMode == EditMode.Pitch &&
+            return appStatus.EditMode == EditMode.EditParam &&
                 appStatus.EditParamType == ParamType.Pitch &&
-                appStatus.LineParamInputMode == LineParamInputMode.PenTool &&
+                appStatus.LineParamInputMode == LineParamInputMode.VibratoEditPreview &&
                 !IsPreviewMode;
         }
 

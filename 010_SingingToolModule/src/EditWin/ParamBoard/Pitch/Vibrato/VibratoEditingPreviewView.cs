@@ -6,7 +6,6 @@ using SingingTool.Library;
 using SingingTool.Library.UI;
 using SingingTool.Model;
 using SingingTool.Model.Line;
-using SingingTool.Model.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -87,9 +86,9 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.Vibrato
             IAppStatus appStatus = AppController.Instance.AppStatus;
             // All four conditions must hold; DoRender checks this again, so a mode change between
             // UpdateView and the render still draws nothing.
-            return appStatus.EditMode == EditMode.SCORE 
-                && appStatus.EditParamType == ParamType.PITCH 
-                && appStatus.LineParamInputMode == LineParamInputMode.MANUAL
+            return appStatus.EditMode == EditMode.EditParam 
+                && appStatus.EditParamType == ParamType.Pitch 
+                && appStatus.LineParamInputMode == LineParamInputMode.VibratoEditPreview
                 && !IsPreviewMode;
         }
 
@@ -99,7 +98,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.Vibrato
             // visible span, so partly scrolled-off notes are still drawn.
             if (note.StartPos + note.WidthPos < _scrollZoomInfoProvider.CurrentHorizontalOffsetUnit)
                 return false;
-            if (note.StartPos > _scrollZoomInfoProvider.CurrentHorizontalOffsetUnit + _scrollZoomInfoProvider.ContentUnitSizeInTotal.Width)
+            if (note.StartPos > _scrollZoomInfoProvider.CurrentHorizontalOffsetUnit + ActualWidth / _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit())
                 return false;
             return true;
         }

@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using SingingTool.Controller;
+using SingingTool.Model;
+using Xunit;
+
+namespace SingingTool.Tests.Controller.Params
+{
+    public class ParamModeTests
+    {
+        [Fact]
+        public void EditedAndPreviewParamAreChosenAndSwapped()
+        {
+            ParamKit.NewTrack();
+            var app = AppController.Instance;
+            app.SetEditParamType(ParamType.Pitch);
+            app.SetPreviewParamType(ParamType.None);
+            var raised = new List<object>();
+            AppController.ChangeEditParamType += (s, e) => raised.Add(e.Param);
+            AppController.ChangePreviewParamType += (s, e) => raised.Add(e.Param);
+
+            app.SetEditParamType(ParamType.Volume);
+            app.SetPreviewParamType(ParamType.Pitch);
+            app.SetPreviewParamType(ParamType.Pitch);
+            app.SwapParamType();
+
+            Assert.Equal(ParamType.Pitch, app.AppStatus.EditParamType);
+            Assert.Equal(ParamType.Volume, app.AppStatus.PreviewParamType);
+            Assert.Equal(new object[] { ParamType.Volume, ParamType.Pitch, ParamType.Pitch, ParamType.Volume }, raised);
+            // The preview board shows the line of the previewed parameter.
+            Assert.Same(((SingingTrack)app.GetActiveSingingTrack()).EditedVolumeLine, LineKindMgr.Instance.GetEditedLineKindInActiveSingTrk(true));
+            Assert.Null(LineKindMgr.Instance.GetEditedLineKindInActiveSingTrk(false));
+        }
+
+        [Fact]
+        public void LineInputModeIsChosenOnce()
+        {
+            ParamKit.NewTrack();
+            var app = AppController.Instance;
+            app.SetLineParamInputMode(LineParamInputMode.Default);
+            int raised = 0;
+            AppController.ChangeLineParamInputMode += (s, e) => raised++;
+
+            app.SetLineParamInputMode(LineParamInputMode.ControlPoint);
+            // The radio button's Checked handler sets the same mode again.
+            app.SetLineParamInputMode(LineParamInputMode.ControlPoint);
+            app.SetLineParamInputMode(LineParamInputMode.VibratoEditSelect);
+
+            Assert.Equal(LineParamInputMode.VibratoEditSelect, app.AppStatus.LineParamInputMode);
+            Assert.Equal(2, raised);
+        }
+    }
+}

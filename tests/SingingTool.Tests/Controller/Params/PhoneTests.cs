@@ -1,0 +1,48 @@
+using System.Linq;
+using SingingTool.Const;
+using SingingTool.Controller;
+using SingingTool.Model;
+using Xunit;
+
+namespace SingingTool.Tests.Controller.Params
+{
+    public class PhoneTests
+    {
+        [Fact]
+        public void PhoneBoundaryIsDraggedKeepingTheShortestPhoneWithUndo()
+        {
+            // 90 BPM: 720 pos a second, after a 1920-pos head bar.
+            var first = new Note(0, 960, 60, "山") { NotePhoneInfo = new NotePhoneInfo { HeadPhoneTimeInSec = 0.1f, MidPartOverTailPartRatio = 3 } };
+            var second = new Note(960, 960, 62, "好") { Pronouncing = "hao", NotePhoneInfo = new NotePhoneInfo { HeadPhoneTimeInSec = 0.2f, MidPartOverTailPartRatio = 1 } };
+            ParamKit.NewTrack(first, second);
+            var phones = PhoneParamController.Instance;
+            int raised = 0;
+            PhoneParamController.ChangePhoneEvent += (s, e) => raised++;
+
+            var lists = phones.GetAllPhoneListsInActiveSingingTrack();
+            Assert.Equal(new[] { "sh", "an", "n" }, lists[0].Select(p => p.PhoneName));
+            Assert.Equal(new[] { PhoneType.Head, PhoneType.Mid, PhoneType.Tail, PhoneType.Sil }, lists[1].Select(p => p.Type));
+            var tail = lists[0][2];
+            Assert.Equal(8f / 3 + 1, tail.StartTimeInSec, 4);
+            Assert.Same(lists[1][0], tail.ReadOnlyNextItem);
+            Assert.InRange(TimeController.Instance.GetPos(tail.StartTimeInSec), 1920 + 719, 1920 + 720);
+
+            // The tail dragged far right stops MinPhoneTimeLenInSec before the next note's head.
+            phones.EditPhoneStartTime(tail, 5);
+            float headOfSecond = 4 - 0.2f;
+            float tailStart = phones.GetAllPhoneListsInActiveSingingTrack()[0][2].StartTimeInSec;
+            Assert.Equal(headOfSecond - ToolConstValues.MinPhoneTimeLenInSec, tailStart, 4);
+            // The second note's head dragged right stops before its middle phone.
+            phones.EditPhoneStartTime(phones.GetAllPhoneListsInActiveSingingTrack()[1][0], 1);
+            Assert.Equal(ToolConstValues.MinPhoneTimeLenInSec, second.NotePhoneInfo.HeadPhoneTimeInSec, 4);
+
+            AppController.Instance.Undo();
+            Assert.Equal(0.2f, second.NotePhoneInfo.HeadPhoneTimeInSec);
+            AppController.Instance.Undo();
+            Assert.Equal(3f, first.NotePhoneInfo.MidPartOverTailPartRatio);
+            AppController.Instance.Redo();
+            Assert.Equal(tailStart, phones.GetAllPhoneListsInActiveSingingTrack()[0][2].StartTimeInSec, 4);
+            Assert.Equal(5, raised);
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using SingingTool.Controller;
+using SingingTool.Model;
+using Xunit;
+
+namespace SingingTool.Tests.Controller.Tracks
+{
+    public class ToolPanelTests
+    {
+        private static AppController App => AppController.Instance;
+
+        public ToolPanelTests()
+        {
+            App.NewAppModel("");
+        }
+
+        [Fact]
+        public void QuantizeAndTripletFromTheMenu()
+        {
+            int changes = 0;
+            BaseController.QuantizeChangeEvent += (s, e) => changes++;
+
+            App.SetQuantize(16);
+            App.SetQuantize(16);
+            Assert.Equal((16, 120), (App.GetQuantize(), App.QuantizeLengthInPos));
+            App.ExchangeIsTriplet();
+            Assert.True(App.IsTriplet());
+            Assert.Equal(80, App.QuantizeLengthInPos);
+            Assert.Equal(2, changes);
+        }
+
+        [Fact]
+        public void ToolEditModeAndPlayModeRaiseOnlyOnARealChange()
+        {
+            App.ReturnToDefaultAppState();
+            App.SetPlayMode(PlayMode.Singing);
+            int tools = 0, modes = 0, plays = 0;
+            AppController.ChangeToolTypeEvent += (s, e) => tools++;
+            AppController.ChangeEditModeEvent += (s, e) => modes++;
+            AppController.ChangePlayModeEvent += (s, e) => plays++;
+
+            App.SetToolType(ToolType.Arrow);
+            App.SetToolType(ToolType.Arrow);
+            App.SetEditMode(EditMode.EditParam);
+            App.SetEditMode(EditMode.EditParam);
+            App.SetPlayMode(PlayMode.Piano);
+            App.SetPlayMode(PlayMode.Piano);
+
+            var status = App.AppStatus;
+            Assert.Equal((ToolType.Arrow, EditMode.EditParam, PlayMode.Piano), (status.ToolType, status.EditMode, status.PlayMode));
+            Assert.Equal((1, 1, 1), (tools, modes, plays));
+        }
+
+        [Fact]
+        public void ScrollAndZoomTheEditWindow()
+        {
+            var edit = EditWinController.Instance;
+            edit.ReturnToDefaultEditWinState();
+            int areas = 0, zooms = 0;
+            BaseController.ChangeEditAreaEvent += (s, e) => areas++;
+            BaseController.ChangeEditWinZoomEvent += (s, e) => zooms++;
+
+            edit.SetVisibleAreaOffset(960, 10);
+            edit.SetVisibleAreaOffset(960, 10);
+            edit.SetHorizontalZoomLevel(6);
+            edit.SetVerticalZoomLevel(99);
+
+            var status = App.AppStatus;
+            Assert.Equal((960.0, 10.0), (status.EditAreaPosOffset, status.EditAreaKeyOffset));
+            Assert.Equal((6, 6), (status.EditWinHorizontalZoomLevel, status.EditWinVerticalZoomLevel));
+            Assert.Equal((1, 2), (areas, zooms));
+        }
+    }
+}
