@@ -38,9 +38,7 @@ namespace SingingTool.Model
 
         public bool IsReturnPlayheadToStartPosOnStop
         {
-            // The getter always returns true and never reads the stored key; the setter still
-            // saves the value.
-            get { return true; }
+            get { return System.Convert.ToBoolean(Get("IsReturnPlayheadToStartPosOnStop", "true")); }
             set { Set("IsReturnPlayheadToStartPosOnStop", value.ToString()); Save(); }
         }
 

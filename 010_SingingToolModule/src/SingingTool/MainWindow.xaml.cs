@@ -14,7 +14,6 @@ using SingingTool.Controller.ViewModel;
 using SingingTool.Helper;
 using SingingTool.Library;
 using SingingTool.Library.Audio;
-using SingingTool.Library.Helper;
 using SingingTool.Library.RedoUndo;
 using SingingTool.Module.Loading;
 using SingingTool.Module.InitWin;
@@ -120,6 +119,11 @@ namespace SingingTool
             _trackWin.DataContext = TrackWinController.Instance.TrackWinViewModelData;
             AIInteractiveSetting.IsChecked = AppController.Instance.AppConfig.AIInteractiveSetting;
 
+            // KeyGesture refuses Shift with a letter, so these two keys of the hotkey list are bound
+            // here; the others are in MainWindow.xaml.
+            InputBindings.Add(new InputBinding(SetPlayModeCommand, new ShiftLetterGesture(Key.W)));
+            InputBindings.Add(new InputBinding(ChangeEditModeCmd, new ShiftLetterGesture(Key.S)));
+
             PreviewKeyDown += MainWindow_PreviewKeyDown;
             PreviewMouseWheel += MainWindow_PreviewMouseWheel;
 
@@ -224,8 +228,8 @@ namespace SingingTool
             {
                 //计算 note 的位置
                 var appStatus = AppController.Instance.AppStatus;
-                var pixPerPos = EditWinController.Instance.GetPixPerPos();
-                var pixPerKey = EditWinController.Instance.GetPixPerKeyHeight();
+                var pixPerPos = EditWinController.Instance.GetPianoRollerPixPerPos();
+                var pixPerKey = EditWinController.Instance.GetPianoRollerKeyHeightInPix();
                 // Maps the note into the piano-roll view. X counts positions from the left edge of
                 // the visible area, so the head-bar length is added and the scroll offset is
                 // subtracted. For example, Pos 1920 with head 0, offset 960 and 0.1 px per pos
@@ -244,8 +248,8 @@ namespace SingingTool
             else if (highlightInfo.Type == HighLightElementType.PianoRoller)
             {
                 var appStatus = AppController.Instance.AppStatus;
-                var pixPerPos = EditWinController.Instance.GetPixPerPos();
-                var pixPerKey = EditWinController.Instance.GetPixPerKeyHeight();
+                var pixPerPos = EditWinController.Instance.GetPianoRollerPixPerPos();
+                var pixPerKey = EditWinController.Instance.GetPianoRollerKeyHeightInPix();
                 // Only X and Width are narrowed for a range, so the highlight keeps the roller's
                 // full height. For example, FromPos 480, ToPos 1440, offset 0 and 0.1 px per pos
                 // give X +48 and Width 96.
@@ -541,7 +545,7 @@ namespace SingingTool
                     MessageBox.Show("运行失败，请先安装软件包中的VC_redist.x64.exe，以获得最新的运行库",
                         ToolConstValues.AppName, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
-                throw exception;
+                throw;
             }
         }
 
@@ -626,7 +630,8 @@ namespace SingingTool
 
             // The guidance prompt is queued through another thread and waits 600 ms, so it appears
             // after the Loaded handler has finished. The new-user flag is cleared whether or not
-            // guidance is accepted.
+            // guidance is accepted. The update check of a new user waits for the answer, so
+            // accepting guidance skips it.
             if (AppController.Instance.AppConfig.IsNewUser)
             {
                 new Thread(() =>
@@ -643,11 +648,14 @@ namespace SingingTool
                         }
 
                         AppController.Instance.UnsetNewUser();
+                        if (needCheckUpdate)
+                        {
+                            DetectUpdateAsync();
+                        }
                     }));
                 }).Start();
             }
-
-            if (needCheckUpdate)
+            else
             {
                 DetectUpdateAsync();
             }
@@ -829,15 +837,15 @@ namespace SingingTool
             var status = AppController.Instance.AppStatus;
             switch (status.EditMode)
             {
-                case EditMode.EnterNotesMode:
+                case EditMode.EditNote:
                     if (ValidationController.Instance.ValidateOverlapedNotes(true))
                     {
                         return;
                     }
-                    AppController.Instance.SetEditMode(EditMode.ChangeParamMode);
+                    AppController.Instance.SetEditMode(EditMode.EditParam);
                     break;
-                case EditMode.ChangeParamMode:
-                    AppController.Instance.SetEditMode(EditMode.EnterNotesMode);
+                case EditMode.EditParam:
+                    AppController.Instance.SetEditMode(EditMode.EditNote);
                     break;
             }
         }
@@ -925,7 +933,7 @@ namespace SingingTool
         private bool IsNotPlayingAndInNoteEditMode()
         {
             var appStatus = AppController.Instance.AppStatus;
-            return appStatus.PlaybackStatus != PlaybackStatus.Playing && appStatus.EditMode == EditMode.EnterNotesMode;
+            return appStatus.PlaybackStatus != PlaybackStatus.Playing && appStatus.EditMode == EditMode.EditNote;
 
         }
 
@@ -1029,7 +1037,7 @@ namespace SingingTool
         private void UndoCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             // Undo is enabled only when not playing and the undo list is not empty.
-            e.CanExecute = !IsPlaying() && !HistoryMgr.Instance.IsUndoListEmpty();
+            e.CanExecute = !IsPlaying() && !AppController.Instance.IsUndoListEmpty();
         }
 
         private void UndoCmd_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -1039,7 +1047,7 @@ namespace SingingTool
 
         private void RedoCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = !IsPlaying() && !HistoryMgr.Instance.IsRedoListEmpty();
+            e.CanExecute = !IsPlaying() && !AppController.Instance.IsRedoListEmpty();
         }
 
         private void RedoCmd_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -1088,7 +1096,7 @@ namespace SingingTool
         /// </summary>
         private void SelectAllCmd_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (AppController.Instance.AppStatus.EditMode == EditMode.EnterNotesMode)
+            if (AppController.Instance.AppStatus.EditMode == EditMode.EditNote)
             {
                 SelectingController.Instance.SelectAllNote();
             }
@@ -1130,7 +1138,7 @@ namespace SingingTool
 
         private void ArrowToolCmd_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            AppController.Instance.SetToolType(ToolType.SelectingTool);
+            AppController.Instance.SetToolType(ToolType.Arrow);
         }
 
         private void PencilToolCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -1140,7 +1148,7 @@ namespace SingingTool
 
         private void PencilToolCmd_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            AppController.Instance.SetToolType(ToolType.PencilTool);
+            AppController.Instance.SetToolType(ToolType.Pencil);
         }
 
         private void LineToolCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -1150,7 +1158,7 @@ namespace SingingTool
 
         private void LineToolCmd_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            AppController.Instance.SetToolType(ToolType.LineTool);
+            AppController.Instance.SetToolType(ToolType.Line);
         }
 
         private void EraserToolCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -1160,7 +1168,7 @@ namespace SingingTool
 
         private void EraserToolCmd_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            AppController.Instance.SetToolType(ToolType.EraseTool);
+            AppController.Instance.SetToolType(ToolType.Eraser);
         }
 
         private void SettingAutoSaveCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -1193,9 +1201,9 @@ namespace SingingTool
                     AISingerSelectDialog dialog = new AISingerSelectDialog(null);
                     dialog.Owner = this;
                     dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                    dialog.ShowDialog();
                     var context = dialog.DataContext as AISingerSelectViewModel;
                     context.IsShowDetail = false;
+                    dialog.ShowDialog();
                     if (context.SelectedSinger != null)
                     {
                         InitializeNewProject(context.SelectedSinger.Id);
@@ -1356,12 +1364,13 @@ namespace SingingTool
                 }
             }
 
-            // This teardown runs only once closing is confirmed. The backup is deleted, logs are
-            // flushed and CEF is shut down before Environment.Exit, because the exit ends the
-            // process immediately and nothing after it runs.
+            // This teardown runs only once closing is confirmed. The backup is deleted, the close
+            // is logged, logs are flushed and CEF is shut down before Environment.Exit, because the
+            // exit ends the process immediately and nothing after it (App_Exit included) runs.
             if (!e.Cancel)
             {
                 BackupController.Instance.DeleteBackupFile();
+                LogController.Instance.LogAppClose();
                 LogController.Instance.FlushAndTearDown();
                 Cef.Shutdown();
                 Environment.Exit(0);
@@ -1472,12 +1481,14 @@ namespace SingingTool
             }
             else
             {
-                // Once Shift is down with notes selected, the key is consumed even while playing
-                // or in param mode, so Shift+arrow never reaches the note move below.
-                if (KeyboardHelper.IsShiftDown && EditWinController.Instance.HasSelectedNote())
+                // Once Shift is down with notes selected, an arrow key is consumed even while
+                // playing or in param mode, so Shift+arrow never reaches the note move below. Other
+                // keys go on to the key bindings (Shift+W, Shift+S, Ctrl+Shift+S, Ctrl+Shift+L).
+                if (KeyboardHelper.IsShiftDown && EditWinController.Instance.HasSelectedNote()
+                    && (e.Key == Key.Left || e.Key == Key.Right || e.Key == Key.Up || e.Key == Key.Down))
                 {
                     // 扩展音符选取
-                    if (!IsPlaying() && AppController.Instance.AppStatus.EditMode == EditMode.EnterNotesMode)
+                    if (!IsPlaying() && AppController.Instance.AppStatus.EditMode == EditMode.EditNote)
                     {
                         switch(e.Key) {
                             case Key.Right:
@@ -1535,13 +1546,13 @@ namespace SingingTool
         }
 
         /// <summary>
-        /// While playing, handwritten parameter input stops playback instead of pausing it.
+        /// While playing with the vibrato editor's pen input, playback stops instead of pausing.
         /// </summary>
         private void PlayOrPause()
         {
             if (IsPlaying())
             {
-                if (AppController.Instance.AppStatus.LineParamInputMode == LineParamInputMode.UserInputByHandwriting)
+                if (AppController.Instance.AppStatus.LineParamInputMode == LineParamInputMode.VibratoEditPreview)
                 {
                     PlayControllerMgr.StopPlay();
                 }
@@ -1561,7 +1572,7 @@ namespace SingingTool
             e.CanExecute =
                 !IsPlaying() &&
                 AppController.Instance.GetActiveSingingTrack() != null &&
-                AppController.Instance.AppStatus.LineParamInputMode != LineParamInputMode.UserInputByHandwriting;
+                AppController.Instance.AppStatus.LineParamInputMode != LineParamInputMode.VibratoEditPreview;
 
             // The check marks are refreshed here because CanExecute is re-queried before the menu
             // is shown.
@@ -1627,7 +1638,7 @@ namespace SingingTool
         {
             bool isCanExecute = EditWinController.Instance.HasSelectedNote() && 
                                 !IsPlaying() && 
-                                AppController.Instance.AppStatus.EditMode == EditMode.EnterNotesMode;
+                                AppController.Instance.AppStatus.EditMode == EditMode.EditNote;
             e.CanExecute = isCanExecute;
         }
 
@@ -1642,7 +1653,7 @@ namespace SingingTool
 
         private void SetNoteHeadTagSilCmd_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            EditWinController.Instance.SetHeadTagForSelectedNotes(NoteHeadTag.SIL);
+            EditWinController.Instance.SetHeadTagForSelectedNotes(NoteHeadTag.SilTag);
         }
 
         private void SetNoteHeadTagSpCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -1652,7 +1663,7 @@ namespace SingingTool
 
         private void SetNoteHeadTagSpCmd_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            EditWinController.Instance.SetHeadTagForSelectedNotes(NoteHeadTag.Sp);
+            EditWinController.Instance.SetHeadTagForSelectedNotes(NoteHeadTag.SpTag);
         }
 
         private void QuitMenu_Click(object sender, RoutedEventArgs e)
@@ -1847,7 +1858,7 @@ namespace SingingTool
 
         private void SelectSelectingToolCmd_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            AppController.Instance.SetToolType(ToolType.SelectingTool);
+            AppController.Instance.SetToolType(ToolType.Arrow);
         }
 
         private void SelectPencilToolCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -1857,7 +1868,7 @@ namespace SingingTool
 
         private void SelectPencilToolCmd_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            AppController.Instance.SetToolType(ToolType.PencilTool);
+            AppController.Instance.SetToolType(ToolType.Pencil);
         }
 
         private void PreferenceSettingCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -2059,16 +2070,16 @@ namespace SingingTool
         void Swap_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             // The parameter swap applies only in parameter mode.
-            e.CanExecute = AppController.Instance.AppStatus.EditMode == EditMode.ChangeParamMode;
+            e.CanExecute = AppController.Instance.AppStatus.EditMode == EditMode.EditParam;
         }
 
         /// <summary>
-        /// Toggles between the Repeat and Normal play modes.
+        /// Toggles between playing the voice and the piano (Shift+W).
         /// </summary>
         void SetPlayModeCommandExecuted(object sender, ExecutedRoutedEventArgs e)
         {
             var targetMode =
-                AppController.Instance.AppStatus.PlayMode == PlayMode.Repeat ? PlayMode.Normal : PlayMode.Repeat;
+                AppController.Instance.AppStatus.PlayMode == PlayMode.Singing ? PlayMode.Piano : PlayMode.Singing;
             AppController.Instance.SetPlayMode(targetMode);
         }
         void SetPlayModeCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -2079,7 +2090,7 @@ namespace SingingTool
         private void SetEditModeCommandExecuted(object sender, ExecutedRoutedEventArgs e)
         {
             // Toggles directly, without the overlap check that MainMenu_Edit_ChangeMode performs.
-            var targetMode = AppController.Instance.AppStatus.EditMode == EditMode.EnterNotesMode ? EditMode.ChangeParamMode : EditMode.EnterNotesMode;
+            var targetMode = AppController.Instance.AppStatus.EditMode == EditMode.EditNote ? EditMode.EditParam : EditMode.EditNote;
             AppController.Instance.SetEditMode(targetMode);
         }
         void SetEditModeCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -2089,12 +2100,37 @@ namespace SingingTool
 
         private void DeleteHeadTagCommandExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            EditWinController.Instance.SetHeadTagForSelectedNotes(NoteHeadTag.None);
+            EditWinController.Instance.SetHeadTagForSelectedNotes(NoteHeadTag.NoTag);
         }
 
         void DeleteHeadTagCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = EditWinController.Instance.HasSelectedNote();
+        }
+
+        private void Logout_Click(object sender, RoutedEventArgs e)
+        {
+            UserController.Instance.DoLogout();
+        }
+
+        /// <summary>
+        /// Shift with a letter key, matched only while no TextBox has the focus, where the key
+        /// types a capital.
+        /// </summary>
+        private class ShiftLetterGesture : InputGesture
+        {
+            private readonly Key _key;
+
+            public ShiftLetterGesture(Key key)
+            {
+                _key = key;
+            }
+
+            public override bool Matches(object targetElement, InputEventArgs inputEventArgs)
+            {
+                return inputEventArgs is KeyEventArgs keyEventArgs && keyEventArgs.Key == _key
+                    && Keyboard.Modifiers == ModifierKeys.Shift && !(Keyboard.FocusedElement is TextBox);
+            }
         }
     }
 }

@@ -245,7 +245,6 @@ namespace SingingTool.Module.EditWin.NoteBoard
         {
             VibratoParamController.Instance.InitForEditingVibrato(new List<INote>(EditWinController.Instance.GetAllSelectedNotes()), _rightClickedNote);
             AppController.Instance.SetLineParamInputMode(LineParamInputMode.VibratoEditPreview);
-            new ParamBoard.Pitch.Vibrato.VibratoEditDlg(VibratoParamController.Instance.EditingVibrato) { Owner = Window.GetWindow(this) }.Show();
             e.Handled = true;
         }
 

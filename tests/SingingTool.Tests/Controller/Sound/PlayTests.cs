@@ -47,6 +47,13 @@ namespace SingingTool.Tests.Controller.Sound
             WaitUntil(() => App.AppStatus.PlayCursorPos > paused);
             PlayControllerMgr.StopPlay();
             Assert.Equal(paused, App.AppStatus.PlayCursorPos);
+            // Unless the settings keep the cursor where the sound stopped.
+            AppConfig.Default.IsReturnPlayheadToStartPosOnStop = false;
+            await PlayControllerMgr.StartPlayAsync(new CancellationTokenSource());
+            WaitUntil(() => App.AppStatus.PlayCursorPos > paused);
+            PlayControllerMgr.StopPlay();
+            AppConfig.Default.IsReturnPlayheadToStartPosOnStop = true;
+            Assert.True(App.AppStatus.PlayCursorPos > paused);
             Assert.Equal(new[] { true, false }, loading.Values);
         }
 

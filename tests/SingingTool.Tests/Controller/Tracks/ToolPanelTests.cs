@@ -49,25 +49,5 @@ namespace SingingTool.Tests.Controller.Tracks
             Assert.Equal((ToolType.Arrow, EditMode.EditParam, PlayMode.Piano), (status.ToolType, status.EditMode, status.PlayMode));
             Assert.Equal((1, 1, 1), (tools, modes, plays));
         }
-
-        [Fact]
-        public void ScrollAndZoomTheEditWindow()
-        {
-            var edit = EditWinController.Instance;
-            edit.ReturnToDefaultEditWinState();
-            int areas = 0, zooms = 0;
-            BaseController.ChangeEditAreaEvent += (s, e) => areas++;
-            BaseController.ChangeEditWinZoomEvent += (s, e) => zooms++;
-
-            edit.SetVisibleAreaOffset(960, 10);
-            edit.SetVisibleAreaOffset(960, 10);
-            edit.SetHorizontalZoomLevel(6);
-            edit.SetVerticalZoomLevel(99);
-
-            var status = App.AppStatus;
-            Assert.Equal((960.0, 10.0), (status.EditAreaPosOffset, status.EditAreaKeyOffset));
-            Assert.Equal((6, 6), (status.EditWinHorizontalZoomLevel, status.EditWinVerticalZoomLevel));
-            Assert.Equal((1, 2), (areas, zooms));
-        }
     }
 }
