@@ -37,6 +37,7 @@ namespace SingingTool.Tests.Controller.Notes
             Assert.False(newer);
             App.NewAppModel("");
             Assert.Empty(App.GetActiveSingingTrack().ReadOnlyNoteList);
+            Assert.Equal(App.AppConfig.DefaultAISingerId, App.GetActiveSingingTrack().AISingerId);
             Assert.True(App.OpenAppProjectFile(path, out newer));
             Assert.Equal("singer-x", App.GetActiveSingingTrack().AISingerId);
             Assert.Single(App.GetActiveSingingTrack().ReadOnlyNoteList);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using AzureToolKit.Core;
@@ -12,10 +13,12 @@ using SingingTool.Const;
 using SingingTool.Controller;
 using SingingTool.Controller.Interface;
 using SingingTool.Controller.NoteAct;
+using SingingTool.Controller.Util;
 using SingingTool.Library;
 using SingingTool.Library.RedoUndo;
 using SingingTool.Model;
 using SingingTool.Model.AITrigger;
+using SingingTool.Model.Sample;
 using Xunit;
 using ITimer = SingingTool.Library.ITimer;
 
@@ -300,5 +303,33 @@ namespace SingingTool.Tests.Controller.Shell
                 Assert.Single(((SingingTrack)model.TrackList[0]).NoteList);
             }
         }
-    }
+
+        private static string ThisFile([CallerFilePath] string path = null) => path;
+
+        /// <summary>
+        /// The shipped sample opens as GuidanceController opens it, and each skill's highlight
+        /// ("bar:beat:pos", beat one-based as GuidanceStepInfo reads it) holds notes near its centre key.
+        /// </summary>
+        [Fact]
+        public void TheSampleOpensAndEachSkillHighlightsItsNotes()
+        {
+            string src = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(ThisFile()), "../../../../010_SingingToolModule/src"));
+            var samples = JsonConvert.DeserializeObject<List<SampleInfo>>(File.ReadAllText(Path.Combine(src, "SingingTool/Controller/Guidance/SampleDes.json")));
+            SampleInfo sample = Assert.Single(samples);
+            Assert.True(App.OpenAppProjectFile(Path.Combine(src, "Resource/Samples", sample.ProjectFileName + ".svip"), out _));
+            var notes = App.GetActiveSingingTrack().ReadOnlyNoteList;
+            int Pos(string text)
+            {
+                int[] p = text.Split(':').Select(int.Parse).ToArray();
+                return App.GetPosWithBarBeatPos(p[0], p[1] - 1, p[2]);
+            }
+            foreach (SampleSkill skill in sample.Skills)
+            {
+                var shown = notes.Where(n => n.StartPos >= Pos(skill.HighlightStart) && n.StartPos < Pos(skill.HighlightEnd)).ToList();
+                Assert.NotEmpty(shown);
+                Assert.All(shown, n => Assert.InRange(n.KeyIndex - KeySymbolToIndexUtil.GetKeyIndex(skill.CenterKeySymbol), -12, 12));
+            }
+            App.NewAppModel("");
+        }
+}
 }
