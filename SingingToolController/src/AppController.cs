@@ -37,11 +37,6 @@ namespace SingingTool.Controller
 
         public int QuantizeLengthInPos => AppModel.QuantizeLengthInPos;
 
-        public static void RaiseRefresh()
-        {
-            RefreshEvent?.Invoke(Instance, new ToolEventArgs("refresh"));
-        }
-
         #region - project -
 
         /// <summary>

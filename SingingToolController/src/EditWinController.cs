@@ -51,16 +51,6 @@ namespace SingingTool.Controller
             return ToolConstValues.EditWinKeyHeightVec[CurrentAppStatus.EditWinVerticalZoomLevel];
         }
 
-        public double GetPixPerPos()
-        {
-            return GetPianoRollerPixPerPos();
-        }
-
-        public double GetPixPerKeyHeight()
-        {
-            return GetPianoRollerKeyHeightInPix();
-        }
-
         /// <summary>
         /// MaxTrackBarsLeft whole notes past the end of the active track's last note (or of the
         /// head bars), and never less than the visible width.
