@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using SingingTool.Const;
 using SingingTool.Library;
+using SingingTool.Controller.TrackAct;
 using SingingTool.Library.RedoUndo;
 using SingingTool.Model;
 using SingingTool.Model.SingingGeneralConcept;
@@ -87,6 +89,10 @@ namespace SingingTool.Controller
             if (model == null)
             {
                 return false;
+            }
+            foreach (InstrumentTrack track in model.TrackList.OfType<InstrumentTrack>())
+            {
+                InstrumentController.ReloadSound(track, path);
             }
             ReplaceAppModel(model);
             return true;
@@ -248,6 +254,14 @@ namespace SingingTool.Controller
         public void SetKeyNameSetting(bool isNumerialKeyName, int firstNumerialKeyNameAtIndex)
         {
             AppModel model = CurrentAppModel;
+            bool oldIsNumerial = model.IsNumerialKeyName;
+            int oldFirstIndex = model.FirstNumerialKeyNameAtIndex;
+            ChangeAction.Push(() => ApplyKeyNameSetting(model, isNumerialKeyName, firstNumerialKeyNameAtIndex),
+                () => ApplyKeyNameSetting(model, oldIsNumerial, oldFirstIndex));
+        }
+
+        private void ApplyKeyNameSetting(AppModel model, bool isNumerialKeyName, int firstNumerialKeyNameAtIndex)
+        {
             model.IsNumerialKeyName = isNumerialKeyName;
             model.FirstNumerialKeyNameAtIndex = firstNumerialKeyNameAtIndex;
             ChangePitchNameEvent?.Invoke(this, new ToolEventArgs(isNumerialKeyName));
@@ -261,12 +275,14 @@ namespace SingingTool.Controller
 
         public void SetQuantize(int quantize)
         {
-            if (CurrentAppModel.QuantizeValue == quantize)
+            AppModel model = CurrentAppModel;
+            int old = model.QuantizeValue;
+            if (old == quantize)
             {
                 return;
             }
-            CurrentAppModel.QuantizeValue = quantize;
-            RaiseQuantizeChanged();
+            ChangeAction.Push(() => { model.QuantizeValue = quantize; RaiseQuantizeChanged(); },
+                () => { model.QuantizeValue = old; RaiseQuantizeChanged(); });
         }
 
         public bool IsTriplet()
@@ -276,8 +292,9 @@ namespace SingingTool.Controller
 
         public void ExchangeIsTriplet()
         {
-            CurrentAppModel.IsTriplet = !CurrentAppModel.IsTriplet;
-            RaiseQuantizeChanged();
+            AppModel model = CurrentAppModel;
+            Action exchange = () => { model.IsTriplet = !model.IsTriplet; RaiseQuantizeChanged(); };
+            ChangeAction.Push(exchange, exchange);
         }
 
         public int GetInvalidHeadBarsLenInPos()

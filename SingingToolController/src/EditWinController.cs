@@ -366,17 +366,16 @@ namespace SingingTool.Controller
             {
                 return;
             }
-            var converter = new PosTimeConverter();
-            converter.Reset(AppModel.ReadOnlyTempoList);
+            PosTimeConverter converter = TimeController.Instance.Converter;
             var notes = new List<Note>();
-            int restStart = 0;
+            int restStart = HeadBarsLen;
             foreach (Note note in track.NoteList)
             {
-                if (note.HeadTag == NoteHeadTag.NoTag && converter.GetTime(note.ActualStartPos) - converter.GetTime(restStart) >= ToolConstValues.MinInsertSpTimeInSecond)
+                if (note.HeadTag == NoteHeadTag.NoTag && converter.GetTime(note.StartPos) - converter.GetTime(restStart) >= ToolConstValues.MinInsertSpTimeInSecond)
                 {
                     notes.Add(note);
                 }
-                restStart = Math.Max(restStart, note.ActualStartPos + note.WidthPos);
+                restStart = Math.Max(restStart, note.StartPos + note.WidthPos);
             }
             SetHeadTag(notes, NoteHeadTag.SpTag);
         }

@@ -61,15 +61,21 @@ namespace SingingTool.Controller
             waveOut.Init(_player.ToWaveProvider());
             _waveOut = waveOut;
             SetPlaybackStatus(PlaybackStatus.Playing);
-            waveOut.Play();
+            // The timer is there before the sound starts, so that an end at once can stop it.
             _cursorTimer = new Timer(_ => Post(() =>
             {
+                // A tick posted before a stop runs after it: the output is gone by then.
+                if (_waveOut != waveOut)
+                {
+                    return;
+                }
                 int pos = GetHeardPos(waveOut);
-                if (_waveOut == waveOut && pos != (int)AppStatus.PlayCursorPos)
+                if (pos != (int)AppStatus.PlayCursorPos)
                 {
                     AppController.Instance.SetPlayPos(pos);
                 }
             }), null, 30, 30);
+            waveOut.Play();
         }
 
         /// <summary>

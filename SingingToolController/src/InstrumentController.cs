@@ -34,13 +34,37 @@ namespace SingingTool.Controller
         /// </summary>
         public void ReadInstrumentFile(string filePath)
         {
-            InstrumentTrack track = Path.GetExtension(filePath).Equals(".mp3", StringComparison.OrdinalIgnoreCase)
-                ? ReadMp3File(filePath)
-                : InstrumentTrackExtensions.BuildInstrumentTrack(filePath);
+            InstrumentTrack track = ReadTrack(filePath);
             if (track != null)
             {
                 TrackWinController.Instance.AddTrack(track);
             }
+        }
+
+        /// <summary>
+        /// The project file keeps no sound of its accompaniment: an opened track reads it again from
+        /// its file, or from a file of that name beside the project.
+        /// </summary>
+        public static void ReloadSound(InstrumentTrack track, string projectFilePath)
+        {
+            string path = track.InstrumentFilePath ?? string.Empty;
+            if (!File.Exists(path))
+            {
+                path = Path.Combine(Path.GetDirectoryName(projectFilePath), Path.GetFileName(path));
+            }
+            InstrumentTrack read = File.Exists(path) ? ReadTrack(path) : null;
+            if (read != null)
+            {
+                track.WaveByteBuf = read.WaveByteBuf;
+                track.OffsetWaveChannel32 = read.OffsetWaveChannel32;
+            }
+        }
+
+        private static InstrumentTrack ReadTrack(string filePath)
+        {
+            return Path.GetExtension(filePath).Equals(".mp3", StringComparison.OrdinalIgnoreCase)
+                ? ReadMp3File(filePath)
+                : InstrumentTrackExtensions.BuildInstrumentTrack(filePath);
         }
 
         /// <summary>

@@ -20,6 +20,12 @@ namespace SingingTool.Controller
     {
         private const int TicksPerQuarter = 480;
 
+        /// <summary>
+        /// The keyboard names key 0 C-2 (ToolConstValues.PianoGroupStartIndex), so MIDI note 60,
+        /// C4, is key 72.
+        /// </summary>
+        private const int MidiNoteToKeyOffset = 12;
+
         public static MidiController Instance { get; } = new MidiController();
 
         public static IMidiSelectWinMgr MidiSelectWinMgr { private get; set; }
@@ -54,7 +60,7 @@ namespace SingingTool.Controller
             }
             double posPerTick = (double)TicksPerQuarter / midi.DeltaTicksPerQuarterNote;
             var notes = noteTracks[picked].Notes
-                .Select(e => new Note((int)(e.AbsoluteTime * posPerTick), (int)(e.NoteLength * posPerTick), e.NoteNumber)).ToList();
+                .Select(e => new Note((int)(e.AbsoluteTime * posPerTick), (int)(e.NoteLength * posPerTick), e.NoteNumber + MidiNoteToKeyOffset)).ToList();
             var action = new NoteAction();
             action.AddNotes(notes, track);
             HistoryMgr.Instance.DoAction(action);
@@ -87,7 +93,7 @@ namespace SingingTool.Controller
             notes.Add(new TextEvent(track.Name, MetaEventType.SequenceTrackName, 0));
             foreach (var note in track.ReadOnlyNoteList)
             {
-                var noteOn = new NoteOnEvent(note.StartPos - head, 1, note.KeyIndex, 100, note.WidthPos);
+                var noteOn = new NoteOnEvent(note.StartPos - head, 1, note.KeyIndex - MidiNoteToKeyOffset, 100, note.WidthPos);
                 notes.Add(noteOn);
                 notes.Add(noteOn.OffEvent);
             }

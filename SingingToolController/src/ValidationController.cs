@@ -29,9 +29,8 @@ namespace SingingTool.Controller
         public void ValidateNoteLength(INote note)
         {
             var theNote = (Note)note;
-            var converter = new PosTimeConverter();
-            converter.Reset(AppModel.ReadOnlyTempoList);
-            float seconds = converter.GetTime(theNote.ActualStartPos + theNote.WidthPos) - converter.GetTime(theNote.ActualStartPos);
+            PosTimeConverter converter = TimeController.Instance.Converter;
+            float seconds = converter.GetTime(theNote.StartPos + theNote.WidthPos) - converter.GetTime(theNote.StartPos);
             theNote.LengthValidateTag = seconds < ToolConstValues.MinQuantifiedNoteDurationInSec ? NoteLengthValidateTag.TooShort : NoteLengthValidateTag.None;
         }
 

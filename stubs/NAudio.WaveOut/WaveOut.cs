@@ -1,7 +1,7 @@
 // Stand-in for NAudio's WaveOut class (package NAudio.WinForms, not served): the members that the
 // project calls. On Windows it hands on to NAudio.WinMM's WaveOutEvent; where no audio device
 // exists it plays into nothing, pulling the samples at their real rate, and raises PlaybackStopped
-// at their end or on Stop.
+// at their end or on Dispose.
 using System;
 using System.Threading;
 
@@ -57,7 +57,7 @@ namespace NAudio.Wave
             new Thread(PlayIntoNothing) { IsBackground = true }.Start();
         }
 
-        public void Stop()
+        private void Stop()
         {
             _stopping = true;
             _device?.Stop();

@@ -79,7 +79,7 @@ static float[] Render(SynthRequest request)
             double gain = Math.Max(0, 1 + ValueAt(request.VolumeLine, pos, int.MinValue) / 1000);
             // 5 ms fades at both ends keep the tone from clicking.
             double fade = Math.Min(1, Math.Min(s - from, to - s) / (0.005 * SampleRate));
-            phase += 2 * Math.PI * 440 * Math.Pow(2, (key - 69) / 12) / SampleRate;
+            phase += 2 * Math.PI * 440 * Math.Pow(2, (key - 81) / 12) / SampleRate;
             samples[s] += (float)(0.3 * gain * fade * Math.Sin(phase));
         }
     }

@@ -114,13 +114,13 @@ namespace SingingTool.Module.Play
         }
         private void AppController_ChangePlayPosEvent(object sender, ToolEventArgs e)
         {
-            LayoutPlayTagView();
+            // The event comes before the status changes, so the new position is taken from it.
+            LayoutPlayTagView((double)e.Param);
         }
 
-        private void LayoutPlayTagView()
+        private void LayoutPlayTagView(double playCursorPos)
         {
             double unitPixel = _owner.CurrentHorizontalPixPerUnit();
-            double playCursorPos = AppController.Instance.AppStatus.PlayCursorPos;
             double hZoomStart = _owner.CurrentHorizontalOffsetUnit;
 
             double leftPixVal = (playCursorPos - hZoomStart) * unitPixel;
@@ -132,7 +132,7 @@ namespace SingingTool.Module.Play
         }
         public void UpdateView()
         {
-            LayoutPlayTagView();
+            LayoutPlayTagView(AppController.Instance.AppStatus.PlayCursorPos);
         }
     }
 }

@@ -150,7 +150,8 @@ namespace SingingTool.Module.ToolPanel
         // 再生位置が変更された
         private void AppController_ChangePlayPosEvent(object sender, Library.ToolEventArgs e)
         {
-            UpdatePosTempoBeatInfo();
+            // The event comes before the status changes, so the readout follows once it has.
+            Dispatcher.BeginInvoke(new Action(UpdatePosTempoBeatInfo));
         }
 
         private void UpdateButtonStates()

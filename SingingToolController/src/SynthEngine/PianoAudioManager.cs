@@ -9,7 +9,7 @@ namespace SingingTool.Controller.SynthEngine
     /// <summary>
     /// One short piano sound per key, indexed as the key's sample file would be (key index plus
     /// UIKeyOffsetToPianoKeyWavIndex). No samples are shipped, so each is a decaying tone at the
-    /// key's pitch (key 69 is A at 440 Hz).
+    /// key's pitch (key 81, A4 as the keyboard names keys from C-2 at key 0, is 440 Hz).
     /// </summary>
     public static class PianoAudioManager
     {
@@ -23,7 +23,7 @@ namespace SingingTool.Controller.SynthEngine
             var buffers = new float[ToolConstValues.PianoKeysInTotal + ToolConstValues.UIKeyOffsetToPianoKeyWavIndex][];
             for (int i = 0; i < buffers.Length; i++)
             {
-                double frequency = 440 * Math.Pow(2, (i - ToolConstValues.UIKeyOffsetToPianoKeyWavIndex - 69) / 12.0);
+                double frequency = 440 * Math.Pow(2, (i - ToolConstValues.UIKeyOffsetToPianoKeyWavIndex - 81) / 12.0);
                 buffers[i] = new float[(int)(ToneSeconds * rate)];
                 for (int s = 0; s < buffers[i].Length; s++)
                 {

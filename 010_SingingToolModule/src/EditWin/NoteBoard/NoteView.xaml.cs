@@ -286,7 +286,8 @@ namespace SingingTool.Module.EditWin.NoteBoard
                 ValidationController.Instance.ValidateNoteLength(_note);
                 if (_note.Overlaped || _note.LengthValidateTag != NoteLengthValidateTag.None)
                 {
-                    slashBg.Visibility = Visibility.Visible;
+                    // The stripes take this view's own visibility instead of a fixed Visible.
+                    slashBg.Visibility = Visibility;
                 }else
                 {
                     slashBg.Visibility = Visibility.Hidden;

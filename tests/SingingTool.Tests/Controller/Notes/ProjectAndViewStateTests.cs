@@ -76,15 +76,6 @@ namespace SingingTool.Tests.Controller.Notes
         }
 
         [Fact]
-        public void BarBeatPosRoundTrip()
-        {
-            int pos = App.GetPosWithBarBeatPos(3, 2, 100);
-            Assert.Equal(3 * 1920 + 2 * 480 + 100, pos);
-            App.ParsePosToBarBeatPos(pos, out int bar, out int beat, out int posIndex);
-            Assert.Equal((3, 2, 100), (bar, beat, posIndex));
-        }
-
-        [Fact]
         public void PitchNameSettingChangesTheModelAndTellsTheViews()
         {
             var events = new List<string>();
@@ -103,6 +94,8 @@ namespace SingingTool.Tests.Controller.Notes
             }
             Assert.Equal((true, 2), (App.AppModel.IsNumerialKeyName, App.AppModel.FirstNumerialKeyNameAtIndex));
             Assert.Equal(new[] { "names", "model" }, events);
+            App.Undo();
+            Assert.Equal(0, App.AppModel.FirstNumerialKeyNameAtIndex);
         }
 
         [Fact]

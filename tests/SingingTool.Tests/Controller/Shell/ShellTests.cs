@@ -156,14 +156,16 @@ namespace SingingTool.Tests.Controller.Shell
             recent.UpdateRecentProject();
             Assert.Empty(recent.RecentProjectList);
 
-            foreach (string name in new[] { "a.svip", "b.svip" })
+            Assert.True(App.SaveAppProjectFile(folder.PathOf("a.svip")));
+            Assert.True(App.SaveAppProjectFile(folder.PathOf("b.svip")));
+            Assert.Equal(new[] { folder.PathOf("b.svip"), folder.PathOf("a.svip") }, recent.RecentProjectList.Select(p => p.FilePath));
+            // As MainWindow.OpenProjectFile does after each open; a opened again moves to the top.
+            foreach (string name in new[] { "a.svip", "b.svip", "a.svip" })
             {
-                Assert.True(App.SaveAppProjectFile(folder.PathOf(name)));
+                App.NewAppModel("");
+                Assert.True(App.OpenAppProjectFile(folder.PathOf(name), out _));
                 recent.UpdateRecentProject();
             }
-            App.NewAppModel("");
-            Assert.True(App.OpenAppProjectFile(folder.PathOf("a.svip"), out _));
-            recent.UpdateRecentProject();
 
             Assert.Equal(new[] { folder.PathOf("a.svip"), folder.PathOf("b.svip") }, recent.RecentProjectList.Select(p => p.FilePath));
             App.NewAppModel("");

@@ -20,7 +20,7 @@ namespace SingingTool.Tests.Controller.Sound
         [Fact]
         public async Task PlayFromTheCursorSingsTheNoteThenPauseAndStop()
         {
-            NewSong((0, 960, 69));
+            NewSong((0, 960, 81));
             App.SetPlayPos(1920);
             using var speaker = new Speaker();
             using var loading = new Heard<bool>(h => FastPlayController.LoadingStatusChangedEvent += h, h => FastPlayController.LoadingStatusChangedEvent -= h);
@@ -60,7 +60,7 @@ namespace SingingTool.Tests.Controller.Sound
         [Fact]
         public async Task ARangePlaysToItsEndAndRepeatsFromItsStart()
         {
-            NewSong((0, 1920, 69));
+            NewSong((0, 1920, 81));
             PlayRangeController.Instance.SetPlayStartPos(2400);
             PlayRangeController.Instance.SetPlayEndPos(2880);
             App.SetPlayPos(2400);
@@ -82,9 +82,9 @@ namespace SingingTool.Tests.Controller.Sound
         [Fact]
         public async Task MuteAndSoloChangeWhatIsHeard()
         {
-            var model = NewSong((0, 480, 69));
+            var model = NewSong((0, 480, 81));
             var second = new SingingTrack { AISingerId = "singer-2" };
-            AddNotes(second, (0, 480, 81));
+            AddNotes(second, (0, 480, 93));
             model.TrackList.Add(second);
             var first = (SingingTrack)model.TrackList[0];
 
@@ -108,7 +108,7 @@ namespace SingingTool.Tests.Controller.Sound
         [Fact]
         public async Task PianoModePlaysTheNotesOnThePianoWithoutTheService()
         {
-            NewSong((0, 480, 60));
+            NewSong((0, 480, 72));
             App.SetPlayMode(PlayMode.Piano);
             App.SetPlayPos(1920);
             using var speaker = new Speaker();
@@ -149,7 +149,7 @@ namespace SingingTool.Tests.Controller.Sound
         [Fact]
         public void ThePlayRaisesItsEventsOnTheThreadThatStartedIt()
         {
-            NewSong((0, 480, 60));
+            NewSong((0, 480, 72));
             App.SetPlayMode(PlayMode.Piano);
             App.SetPlayPos(1920);
             using var ui = new UiThread();
@@ -182,7 +182,7 @@ namespace SingingTool.Tests.Controller.Sound
             using var speaker = new Speaker(channels: 1);
             PianoAudioManager.PlayKey(-1);
             PianoAudioManager.PlayKey(200);
-            PianoAudioManager.PlayKey(57);
+            PianoAudioManager.PlayKey(69);
             WaitUntil(() => speaker.Left.Length >= Rate * 6 / 10);
             Assert.Equal(Rate * 6 / 10, speaker.Left.Length);
             Assert.Equal(220, Frequency(speaker.Left.Take(Rate * 3 / 10).ToArray(), Rate), 3.0);

@@ -38,7 +38,7 @@ namespace SingingTool.Tests.Controller.Sound
 
             App.NewAppModel(singers["singer-2"].Id);
             var singer = AISingerController.Instance.TryGetAISingerById(App.GetActiveSingingTrack().AISingerId);
-            Assert.Equal(("Haoran", Gender.Male, "#3C8DDE", 69, 43), (singer.Name, singer.Gender, singer.ThemeColorCode, singer.HighPitchKeyIndex, singer.LowPitchKeyIndex));
+            Assert.Equal(("Haoran", Gender.Male, "#3C8DDE", 81, 55), (singer.Name, singer.Gender, singer.ThemeColorCode, singer.HighPitchKeyIndex, singer.LowPitchKeyIndex));
             Assert.Null(AISingerController.Instance.TryGetAISingerById("nobody"));
         }
 
@@ -77,7 +77,8 @@ namespace SingingTool.Tests.Controller.Sound
             MidiController.Instance.DoImportMidiTrack();
             Assert.Equal(new[] { (1, "drums", 1), (2, "melody", 3) }, picker.Shown);
             var track = (SingingTrack)App.GetActiveSingingTrack();
-            var imported = new[] { (0, 480, 60), (480, 480, 62), (960, 960, 64) };
+            // MIDI note 60 (C4) is key 72, as the keyboard names keys.
+            var imported = new[] { (0, 480, 72), (480, 480, 74), (960, 960, 76) };
             Assert.Equal(imported, track.NoteList.Select(n => (n.ActualStartPos, n.WidthPos, n.KeyIndex)));
             App.Undo();
             Assert.Empty(track.NoteList);
@@ -89,7 +90,7 @@ namespace SingingTool.Tests.Controller.Sound
             Assert.Equal(480, written.DeltaTicksPerQuarterNote);
             Assert.Equal(500000, written.Events[0].OfType<TempoEvent>().Single().MicrosecondsPerQuarterNote);
             Assert.Equal("4/4", written.Events[0].OfType<TimeSignatureEvent>().Single().TimeSignature);
-            Assert.Equal(imported, written.Events[1].OfType<NoteOnEvent>().Select(n => ((int)n.AbsoluteTime, n.NoteLength, n.NoteNumber)));
+            Assert.Equal(imported, written.Events[1].OfType<NoteOnEvent>().Select(n => ((int)n.AbsoluteTime, n.NoteLength, n.NoteNumber + 12)));
         }
     }
 }

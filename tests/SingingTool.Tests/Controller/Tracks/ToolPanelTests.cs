@@ -16,7 +16,7 @@ namespace SingingTool.Tests.Controller.Tracks
         [Fact]
         public void QuantizeAndTripletFromTheMenu()
         {
-            int changes = 0;
+            int changes = 0, first = App.GetQuantize();
             BaseController.QuantizeChangeEvent += (s, e) => changes++;
 
             App.SetQuantize(16);
@@ -26,6 +26,9 @@ namespace SingingTool.Tests.Controller.Tracks
             Assert.True(App.IsTriplet());
             Assert.Equal(80, App.QuantizeLengthInPos);
             Assert.Equal(2, changes);
+            App.Undo();
+            App.Undo();
+            Assert.Equal((first, false), (App.GetQuantize(), App.IsTriplet()));
         }
 
         [Fact]

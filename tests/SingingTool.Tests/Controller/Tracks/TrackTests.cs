@@ -28,6 +28,8 @@ namespace SingingTool.Tests.Controller.Tracks
 
         private static TrackWinController Tracks => TrackWinController.Instance;
 
+        private static AppController App => AppController.Instance;
+
         private static IAppModel Model => AppController.Instance.AppModel;
 
         public TrackTests()
@@ -81,6 +83,15 @@ namespace SingingTool.Tests.Controller.Tracks
             // Half a second of tone, with the encoder's padding.
             Assert.InRange(mp3.SampleCount, 11025, 13000);
             Assert.Equal(PosPerSecond, InstrumentController.Instance.CalcWidthInPix(wav, 1.0), 1.0);
+
+            // The project file keeps no sound: opening the project reads it again from the files.
+            string project = Path.Combine(Path.GetTempPath(), "tracks-accompaniment.svip");
+            Assert.True(App.SaveAppProjectFile(project));
+            App.NewAppModel("");
+            Assert.True(App.OpenAppProjectFile(project, out _));
+            Assert.Equal(wav.WaveByteBuf, ((InstrumentTrack)Model.ReadOnlyTrackList[1]).WaveByteBuf);
+            Assert.Equal(mp3.WaveByteBuf, ((InstrumentTrack)Model.ReadOnlyTrackList[2]).WaveByteBuf);
+            App.NewAppModel("");
         }
 
         [Fact]

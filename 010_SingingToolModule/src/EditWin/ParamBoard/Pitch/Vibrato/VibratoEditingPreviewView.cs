@@ -98,7 +98,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.Vibrato
             // visible span, so partly scrolled-off notes are still drawn.
             if (note.StartPos + note.WidthPos < _scrollZoomInfoProvider.CurrentHorizontalOffsetUnit)
                 return false;
-            if (note.StartPos > _scrollZoomInfoProvider.CurrentHorizontalOffsetUnit + ActualWidth / _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit())
+            if (note.StartPos > _scrollZoomInfoProvider.CurrentHorizontalOffsetUnit + _scrollZoomInfoProvider.ContentUnitSizeInTotal.Width)
                 return false;
             return true;
         }
