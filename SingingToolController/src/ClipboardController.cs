@@ -6,6 +6,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using SingingTool.Controller.NoteAct;
 using SingingTool.Library.RedoUndo;
 using SingingTool.Model;
+using SingingTool.Model.Extensions;
 using SingingTool.Model.Line;
 
 namespace SingingTool.Controller
@@ -112,8 +113,7 @@ namespace SingingTool.Controller
                 return;
             }
             segment.OffsetNodesPosValue(offset, 0, 0);
-            var content = new LineParam();
-            content.Clone(line);
+            LineParam content = line.Copy();
             content.ReplaceParamNodesInPosRange(segment.Begin.Value.Pos, segment.Back.Pos, segment);
             action.SetLineContent(line, content, changed);
         }

@@ -16,6 +16,16 @@ namespace SingingTool.Model.Extensions {
             return line;
         }
 
+        /// <summary>
+        /// A line of its own with the same nodes; replacing moves nodes out of the line it is
+        /// given, so an edit that is done more than once works on copies.
+        /// </summary>
+        public static LineParam Copy(this LineParam line) {
+            var copy = new LineParam();
+            copy.Clone(line);
+            return copy;
+        }
+
         public static bool IsAbnormalPitchValueAndCanNotBeFixed(
             this LinkedListNode<LineParamNode> node, LineParam ownerLineParam) {
             //node is not abnormal pitch value.

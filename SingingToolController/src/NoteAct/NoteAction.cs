@@ -4,6 +4,7 @@ using System.Linq;
 using SingingTool.Const;
 using SingingTool.Library.RedoUndo;
 using SingingTool.Model;
+using SingingTool.Model.Extensions;
 using SingingTool.Model.Line;
 using SingingTool.Model.Notes;
 
@@ -93,7 +94,7 @@ namespace SingingTool.Controller.NoteAct
         public void MoveNotes(IList<Note> notes, int posOffset, int keyOffset, SingingTrack track)
         {
             Edit(NoteActionType.Move, track, notes, (note, s) => s with { Start = s.Start + posOffset, Key = s.Key + keyOffset });
-            LineParam pitch = Copy(track.EditedPitchLine);
+            LineParam pitch = track.EditedPitchLine.Copy();
             List<LineParam> segments = notes.Select(n => pitch.ReplaceParamNodesInPosRange(n.StartPos, n.StartPos + n.WidthPos, new LineParam())).ToList();
             foreach (LineParam segment in segments.Where(s => s.Length() > 0))
             {
@@ -109,7 +110,7 @@ namespace SingingTool.Controller.NoteAct
         /// </summary>
         public void SetLineContent(LineParam line, LineParam content, Action changed)
         {
-            _lines.Add((line, Copy(line), Copy(content), changed));
+            _lines.Add((line, line.Copy(), content.Copy(), changed));
         }
 
         public override void Do()
@@ -168,13 +169,6 @@ namespace SingingTool.Controller.NoteAct
                 line.Changed();
             }
             EditWinController.RaiseNoteChanged(_type);
-        }
-
-        private static LineParam Copy(LineParam line)
-        {
-            var copy = new LineParam();
-            copy.Clone(line);
-            return copy;
         }
     }
 }

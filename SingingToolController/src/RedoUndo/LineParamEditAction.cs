@@ -1,5 +1,6 @@
 using System;
 using SingingTool.Library.RedoUndo;
+using SingingTool.Model.Extensions;
 using SingingTool.Model.Line;
 
 namespace SingingTool.Controller.RedoUndo
@@ -28,24 +29,14 @@ namespace SingingTool.Controller.RedoUndo
 
         public override void Do()
         {
-            _removedNodes = _line.ReplaceParamNodesInPosRange(_startPos, _endPos, Copy(_newNodes));
+            _removedNodes = _line.ReplaceParamNodesInPosRange(_startPos, _endPos, _newNodes.Copy());
             _changed();
         }
 
         public override void Undo()
         {
-            _line.ReplaceParamNodesInPosRange(_startPos, _endPos, Copy(_removedNodes));
+            _line.ReplaceParamNodesInPosRange(_startPos, _endPos, _removedNodes.Copy());
             _changed();
-        }
-
-        /// <summary>
-        /// Replacing moves the nodes out of the list it is given, so each pass gets a copy.
-        /// </summary>
-        private static LineParam Copy(LineParam src)
-        {
-            var copy = new LineParam();
-            copy.Clone(src);
-            return copy;
         }
     }
 }
