@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using SingingTool.Const;
 using SingingTool.Library;
 using SingingTool.Controller.TrackAct;
@@ -89,10 +88,6 @@ namespace SingingTool.Controller
             if (model == null)
             {
                 return false;
-            }
-            foreach (InstrumentTrack track in model.TrackList.OfType<InstrumentTrack>())
-            {
-                InstrumentController.ReloadSound(track, path);
             }
             ReplaceAppModel(model);
             return true;

@@ -79,10 +79,15 @@ namespace SingingTool.Controller
         }
 
         /// <summary>
-        /// Replaces the current project: the first singing track becomes active.
+        /// Replaces the current project: the first singing track becomes active, and accompaniment
+        /// read from a file (opened or recovered) gets its sound again.
         /// </summary>
         protected void SetAppModel(AppModel model)
         {
+            foreach (InstrumentTrack track in model.TrackList.OfType<InstrumentTrack>().Where(t => t.WaveByteBuf == null))
+            {
+                InstrumentController.ReloadSound(track, model.ProjectFilePath);
+            }
             _appModel = model;
             Model.AppModel.SetCurrentAppModel(model);
             _activeSingingTrack = model.TrackList.OfType<ISingingTrack>().FirstOrDefault();

@@ -48,7 +48,7 @@ namespace SingingTool.Controller
         public static void ReloadSound(InstrumentTrack track, string projectFilePath)
         {
             string path = track.InstrumentFilePath ?? string.Empty;
-            if (!File.Exists(path))
+            if (!File.Exists(path) && projectFilePath != null)
             {
                 path = Path.Combine(Path.GetDirectoryName(projectFilePath), Path.GetFileName(path));
             }
