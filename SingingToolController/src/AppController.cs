@@ -66,7 +66,7 @@ namespace SingingTool.Controller
             {
                 (model.TrackList[0] as SingingTrack).AISingerId = singerId;
             }
-            ReplaceAppModel(model);
+            SetAppModel(model);
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace SingingTool.Controller
             {
                 return false;
             }
-            ReplaceAppModel(model);
+            SetAppModel(model);
             return true;
         }
 
@@ -107,19 +107,6 @@ namespace SingingTool.Controller
             HistoryMgr.Instance.SetSavePoint();
             RecentProjectController.Instance.UpdateRecentProject();
             return true;
-        }
-
-        private void ReplaceAppModel(AppModel model)
-        {
-            AppModel old = CurrentAppModel;
-            if (!ReferenceEquals(old, model))
-            {
-                old.ProjectFileStream?.Dispose();
-                old.ProjectFileStream = null;
-            }
-            HistoryMgr.Instance.Clear();
-            HistoryMgr.Instance.SetSavePoint();
-            SetAppModel(model);
         }
 
         public void Undo()

@@ -77,7 +77,6 @@ namespace SingingTool.Controller
             model.ProjectFilePath = current.ProjectFilePath;
             model.ProjectFileStream = current.ProjectFileStream;
             current.ProjectFileStream = null;
-            HistoryMgr.Instance.Clear();
             SetAppModel(model);
             HistoryMgr.Instance.ClearSavePoint();
         }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using SingingTool.Const;
 using SingingTool.Library;
+using SingingTool.Library.RedoUndo;
 using SingingTool.Model;
 
 namespace SingingTool.Controller
@@ -79,11 +80,20 @@ namespace SingingTool.Controller
         }
 
         /// <summary>
-        /// Replaces the current project: the first singing track becomes active, and accompaniment
-        /// read from a file (opened or recovered) gets its sound again.
+        /// Replaces the current project as New does: the previous project's file is released, the
+        /// history emptied and on its save point; the first singing track becomes active, and
+        /// accompaniment read from a file (opened or recovered) gets its sound again.
         /// </summary>
         protected void SetAppModel(AppModel model)
         {
+            AppModel old = CurrentAppModel;
+            if (!ReferenceEquals(old, model))
+            {
+                old.ProjectFileStream?.Dispose();
+                old.ProjectFileStream = null;
+            }
+            HistoryMgr.Instance.Clear();
+            HistoryMgr.Instance.SetSavePoint();
             foreach (InstrumentTrack track in model.TrackList.OfType<InstrumentTrack>().Where(t => t.WaveByteBuf == null))
             {
                 InstrumentController.ReloadSound(track, model.ProjectFilePath);

@@ -36,7 +36,7 @@ namespace SingingTool.Controller
 
         /// <summary>
         /// Asks for a file and one of its tracks that has notes, then adds those notes to the active
-        /// singing track as one undoable step.
+        /// singing track as one undoable step; a file that is not MIDI is refused with a warning.
         /// </summary>
         public void DoImportMidiTrack()
         {
@@ -49,7 +49,16 @@ namespace SingingTool.Controller
             {
                 return;
             }
-            var midi = new MidiFile(path, false);
+            MidiFile midi;
+            try
+            {
+                midi = new MidiFile(path, false);
+            }
+            catch (Exception e) when (e is FormatException || e is EndOfStreamException)
+            {
+                ValidationController.WarningMessageMgr?.ShowWarning("所选文件不是MIDI文件，请重新选择");
+                return;
+            }
             var noteTracks = Enumerable.Range(0, midi.Tracks)
                 .Select(i => (Index: i, Notes: midi.Events[i].OfType<NoteOnEvent>().Where(e => e.OffEvent != null && e.Velocity > 0).ToList()))
                 .Where(t => t.Notes.Count > 0).ToList();

@@ -14,13 +14,16 @@ namespace SingingTool.Controller
     /// The phones of the active singing track, made from each note's phone timing: the head phone
     /// starts HeadPhoneTimeInSec before the note, the middle phone at the note's start, and the
     /// tail phone where the note's length splits MidPartOverTailPartRatio : 1. Where silence
-    /// follows a note, a hidden Sil phone marks the note's end.
+    /// follows a note, a hidden Sil phone marks the note's end. A note without its own timing
+    /// has the default one until a boundary of it is moved.
     /// </summary>
     public class PhoneParamController : BaseController
     {
         public static PhoneParamController Instance { get; } = new PhoneParamController();
 
         public static event EventHandler<ToolEventArgs> ChangePhoneEvent;
+
+        private static readonly NotePhoneInfo DefaultPhoneInfo = new NotePhoneInfo { HeadPhoneTimeInSec = 0.05f, MidPartOverTailPartRatio = 4 };
 
         private static readonly string[] Initials = { "zh", "ch", "sh", "b", "p", "m", "f", "d", "t", "n", "l", "g", "k", "h", "j", "q", "x", "r", "z", "c", "s", "y", "w" };
 
@@ -34,7 +37,7 @@ namespace SingingTool.Controller
         }
 
         /// <summary>
-        /// One list per note that has phone timing, the phones linked in order across notes.
+        /// One list per note with a lyric, the phones linked in order across notes.
         /// </summary>
         public IReadOnlyList<IReadOnlyList<IPhoneItem>> GetAllPhoneListsInActiveSingingTrack()
         {
@@ -49,7 +52,7 @@ namespace SingingTool.Controller
             for (int i = 0; i < track.NoteList.Count; i++)
             {
                 Note note = track.NoteList[i];
-                if (note.NotePhoneInfo == null)
+                if (string.IsNullOrEmpty(note.Lyric))
                 {
                     continue;
                 }
@@ -67,12 +70,13 @@ namespace SingingTool.Controller
                     prev = phone;
                     list.Add(phone);
                 }
-                float ratio = note.NotePhoneInfo.MidPartOverTailPartRatio;
-                Add(PhoneType.Head, start - note.NotePhoneInfo.HeadPhoneTimeInSec, initial);
+                NotePhoneInfo info = PhoneInfo(note);
+                float ratio = info.MidPartOverTailPartRatio;
+                Add(PhoneType.Head, start - info.HeadPhoneTimeInSec, initial);
                 Add(PhoneType.Mid, start, final);
                 Add(PhoneType.Tail, start + (end - start) * ratio / (1 + ratio), tail);
-                Note next = track.NoteList.Skip(i + 1).FirstOrDefault(n => n.NotePhoneInfo != null);
-                if (next == null || converter.GetTime(next.StartPos) - next.NotePhoneInfo.HeadPhoneTimeInSec > end)
+                Note next = track.NoteList.Skip(i + 1).FirstOrDefault(n => !string.IsNullOrEmpty(n.Lyric));
+                if (next == null || converter.GetTime(next.StartPos) - PhoneInfo(next).HeadPhoneTimeInSec > end)
                 {
                     Add(PhoneType.Sil, end, "sil");
                 }
@@ -106,8 +110,8 @@ namespace SingingTool.Controller
             }
             var info = new NotePhoneInfo
             {
-                HeadPhoneTimeInSec = note.NotePhoneInfo.HeadPhoneTimeInSec,
-                MidPartOverTailPartRatio = note.NotePhoneInfo.MidPartOverTailPartRatio,
+                HeadPhoneTimeInSec = PhoneInfo(note).HeadPhoneTimeInSec,
+                MidPartOverTailPartRatio = PhoneInfo(note).MidPartOverTailPartRatio,
             };
             if (phone.Type == PhoneType.Head)
             {
@@ -119,6 +123,11 @@ namespace SingingTool.Controller
                 info.MidPartOverTailPartRatio = (time - start) / (end - time);
             }
             HistoryMgr.Instance.DoAction(new NotePhoneInfoAction(note, info, () => ChangePhoneEvent?.Invoke(this, new ToolEventArgs(null))));
+        }
+
+        private static NotePhoneInfo PhoneInfo(Note note)
+        {
+            return note.NotePhoneInfo ?? DefaultPhoneInfo;
         }
 
         private static void GetNoteTimes(Note note, PosTimeConverter converter, out float start, out float end)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net.Http;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -22,13 +23,23 @@ namespace SingingTool.Controller
         /// </summary>
         public static WaveOutDeviceInfo WaveOutDeviceInfo { get; } = new WaveOutDeviceInfo();
 
+        private const string NetworkMessage = "抱歉，网络未连接，无法合成歌声。请检查网络设置，并稍后重试。";
+
         /// <summary>
         /// Has the tracks sung where needed, then starts playing from the cursor; it returns once
-        /// the sound has started. Cancelling throws OperationCanceledException.
+        /// the sound has started. Cancelling throws OperationCanceledException; a singing service
+        /// that cannot be reached is told through the warning manager, and play stays stopped.
         /// </summary>
-        public static Task StartPlayAsync(CancellationTokenSource cts)
+        public static async Task StartPlayAsync(CancellationTokenSource cts)
         {
-            return FastPlayController.Instance.StartAsync(cts.Token);
+            try
+            {
+                await FastPlayController.Instance.StartAsync(cts.Token);
+            }
+            catch (HttpRequestException)
+            {
+                ValidationController.WarningMessageMgr?.ShowWarning(NetworkMessage);
+            }
         }
 
         /// <summary>
@@ -59,21 +70,22 @@ namespace SingingTool.Controller
         /// The song from the end of the head bar, 16-bit stereo at 44.1 or 48 kHz. A cancelled
         /// export removes what it wrote.
         /// </summary>
-        public static async Task<bool> ExportAllTracksInOneWaveFile(string path, bool is48k, CancellationTokenSource cts)
+        public static Task<bool> ExportAllTracksInOneWaveFile(string path, bool is48k, CancellationTokenSource cts)
         {
-            ISampleProvider song = await PrepareSongAsync(is48k, cts.Token);
-            await Task.Run(() => WriteWaveFile(path, song, cts.Token));
-            return true;
+            return ExportAsync(is48k, cts.Token, song =>
+            {
+                WriteWaveFile(path, song, cts.Token);
+                return true;
+            });
         }
 
         /// <summary>
         /// As the wave export, encoded by Windows Media Foundation; false where it has no MP3
         /// encoder.
         /// </summary>
-        public static async Task<bool> ExportAllTracksInOneMp3File(string path, bool is48k, CancellationTokenSource cts)
+        public static Task<bool> ExportAllTracksInOneMp3File(string path, bool is48k, CancellationTokenSource cts)
         {
-            ISampleProvider song = await PrepareSongAsync(is48k, cts.Token);
-            return await Task.Run(() =>
+            return ExportAsync(is48k, cts.Token, song =>
             {
                 string wavePath = Path.GetTempFileName();
                 try
@@ -97,11 +109,22 @@ namespace SingingTool.Controller
             });
         }
 
-        private static async Task<ISampleProvider> PrepareSongAsync(bool is48k, CancellationToken token)
+        /// <summary>
+        /// False, with no file, when the singing service cannot be reached or the file cannot be
+        /// written.
+        /// </summary>
+        private static async Task<bool> ExportAsync(bool is48k, CancellationToken token, Func<ISampleProvider, bool> write)
         {
-            SongMix mix = await SongMix.PrepareAsync(AppController.Instance.AppModel, PlayMode.Singing, token);
-            ISampleProvider song = mix.From(mix.Converter.GetTime(AppModel.GetInvalidHeadBarsLenInPos()));
-            return is48k ? song : new WdlResamplingSampleProvider(song, 44100);
+            try
+            {
+                SongMix mix = await SongMix.PrepareAsync(AppController.Instance.AppModel, PlayMode.Singing, token);
+                ISampleProvider song = mix.From(mix.Converter.GetTime(AppModel.GetInvalidHeadBarsLenInPos()));
+                return await Task.Run(() => write(is48k ? song : new WdlResamplingSampleProvider(song, 44100)));
+            }
+            catch (Exception e) when (e is HttpRequestException || e is IOException || e is UnauthorizedAccessException)
+            {
+                return false;
+            }
         }
 
         private static void WriteWaveFile(string path, ISampleProvider song, CancellationToken token)

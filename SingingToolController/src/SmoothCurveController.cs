@@ -42,13 +42,14 @@ namespace SingingTool.Controller
             }
         }
 
+        /// <summary>
+        /// Raises the change even when there were no anchors: the boards show or hide themselves
+        /// on it when the edited type or the input mode changes.
+        /// </summary>
         public void DeleteAllNodes()
         {
-            if (_nodes.Count > 0)
-            {
-                _nodes.Clear();
-                RaiseNodesChanged();
-            }
+            _nodes.Clear();
+            RaiseNodesChanged();
         }
 
         /// <summary>

@@ -62,10 +62,29 @@ namespace SingingTool.Controller
             }
         }
 
+        /// <summary>
+        /// A singing track added where there was none becomes the active one, and the views hear
+        /// of it.
+        /// </summary>
         internal void AddTrack(ITrack track)
         {
             var list = CurrentAppModel.TrackList;
-            ChangeTrack(() => list.Add(track), () => list.Remove(track));
+            bool noActive = GetActiveSingingTrack() == null;
+            ChangeTrack(() =>
+            {
+                list.Add(track);
+                if (noActive)
+                {
+                    SetActiveSingingTrack(track as ISingingTrack);
+                }
+            }, () =>
+            {
+                list.Remove(track);
+                if (noActive)
+                {
+                    SetActiveSingingTrack(null);
+                }
+            });
         }
 
         public void Deletetrack(ITrack track)
@@ -224,12 +243,14 @@ namespace SingingTool.Controller
         }
 
         /// <summary>
-        /// The visible size in pos and tracks, written back by the view.
+        /// The visible size in pos and tracks, written back by the view (also after each zoom);
+        /// the offsets are kept inside the content again.
         /// </summary>
         public void SetVisibleAreaSize(double widthInPos, double heightInChannel)
         {
             CurrentAppStatus.TrackAreaWidthInPos = widthInPos;
             CurrentAppStatus.TrackAreaHeightInChannel = heightInChannel;
+            SetVisibleAreaOffset(CurrentAppStatus.TrackAreaPosOffset, CurrentAppStatus.TrackAreaChannelOffset);
         }
 
         public void SetHorizontalZoomLevel(int zoomLevel)

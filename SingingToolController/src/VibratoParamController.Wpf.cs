@@ -51,7 +51,7 @@ namespace SingingTool.Controller
             }
             double pixPerPos = info.CurrentHorizontalPixPerUnit();
             double pixPerKey = info.CurrentVerticalPixPerUnit();
-            GetRangePos(_anchorNote, out int startPos, out int endPos);
+            GetRangePos(_anchorNote, _range, out int startPos, out int endPos);
             int maxAmp = 0;
             for (var node = EditingVibrato.AmpLine.Begin; node != EditingVibrato.AmpLine.End; node = node.Next)
             {

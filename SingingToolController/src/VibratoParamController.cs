@@ -62,17 +62,22 @@ namespace SingingTool.Controller
             return _notes;
         }
 
-        /// <summary>
-        /// The note's pitch with the editing vibrato over its range: the key's pitch plus a sine
-        /// whose amplitude and frequency follow the curves (inverted for anti-phase).
-        /// </summary>
         public IReadOnlyList<LineParamNode> GetEditingVibratoNodeListForNote(INote note)
         {
+            return GetVibratoNodeList(note, EditingVibrato, _range);
+        }
+
+        /// <summary>
+        /// The note's pitch with the vibrato over its range: the key's pitch plus a sine whose
+        /// amplitude and frequency follow the curves (inverted for anti-phase).
+        /// </summary>
+        public static IReadOnlyList<LineParamNode> GetVibratoNodeList(INote note, VibratoStyle vibrato, VibratoPercentInfo range)
+        {
             int pitch = note.KeyIndex * ToolConstValues.PitchSizePerKey;
-            GetRangePos(note, out int startPos, out int endPos);
+            GetRangePos(note, range, out int startPos, out int endPos);
             PosTimeConverter converter = TimeController.Instance.Converter;
-            EditingVibrato.AmpLine.InitLinearInterp();
-            EditingVibrato.FreqLine.InitLinearInterp();
+            vibrato.AmpLine.InitLinearInterp();
+            vibrato.FreqLine.InitLinearInterp();
             var nodes = new List<LineParamNode> { new LineParamNode(note.StartPos, pitch) };
             double phase = 0;
             float time = converter.GetTime(startPos);
@@ -80,10 +85,10 @@ namespace SingingTool.Controller
             {
                 int x = VibratoStyle.MinPos + (int)((long)(pos - startPos) * (VibratoStyle.MaxPos - VibratoStyle.MinPos) / Math.Max(1, endPos - startPos));
                 float nextTime = converter.GetTime(pos);
-                phase += 2 * Math.PI * EditingVibrato.FreqLine.InterpValueAtPos(x) * MaxFrequencyInHz / VibratoStyle.MaxValue * (nextTime - time);
+                phase += 2 * Math.PI * vibrato.FreqLine.InterpValueAtPos(x) * MaxFrequencyInHz / VibratoStyle.MaxValue * (nextTime - time);
                 time = nextTime;
-                double swing = Math.Sin(phase) * EditingVibrato.AmpLine.InterpValueAtPos(x) * MaxAmplitude / VibratoStyle.MaxValue;
-                nodes.Add(new LineParamNode(pos, pitch + (int)(EditingVibrato.IsAntiPhase ? -swing : swing)));
+                double swing = Math.Sin(phase) * vibrato.AmpLine.InterpValueAtPos(x) * MaxAmplitude / VibratoStyle.MaxValue;
+                nodes.Add(new LineParamNode(pos, pitch + (int)(vibrato.IsAntiPhase ? -swing : swing)));
             }
             nodes.Add(new LineParamNode(note.StartPos + note.WidthPos, pitch));
             return nodes;
@@ -168,10 +173,10 @@ namespace SingingTool.Controller
             }));
         }
 
-        private void GetRangePos(INote note, out int startPos, out int endPos)
+        private static void GetRangePos(INote note, VibratoPercentInfo range, out int startPos, out int endPos)
         {
-            startPos = note.StartPos + (int)(note.WidthPos * _range.StartPercent);
-            endPos = note.StartPos + (int)(note.WidthPos * _range.EndPercent);
+            startPos = note.StartPos + (int)(note.WidthPos * range.StartPercent);
+            endPos = note.StartPos + (int)(note.WidthPos * range.EndPercent);
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 // Stand-in for the CNDictionary.Core library (hanzi to pinyin, not served): the members that
-// VeltaFen.Core calls. The table pinyin.txt beside it holds the 3755 level-1 characters of GB 2312,
-// one line per toneless syllable; their readings (the first one the package gives for each
-// character) come from the data of the npm package "pinyin" 4.0.0, MIT licence.
+// VeltaFen.Core calls. The table pinyin.txt beside it holds all 6763 characters of GB 2312
+// (levels 1 and 2), one line per toneless syllable; their readings (the first one the package
+// gives for each character) come from the data of the npm package "pinyin" 4.0.0, MIT licence.
 using System;
 using System.Collections.Generic;
 using System.IO;

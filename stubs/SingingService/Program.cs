@@ -1,6 +1,6 @@
 // Stand-in for the cloud singing service: GET /singers answers the singer catalogue from singers.json
 // beside it, POST /synthesize sings one singing track as 48 kHz audio (a tone per note at its pitch
-// line and volume), POST /feedback stores each posted JSON in a folder.
+// line and volume, with the note's vibrato over its range), POST /feedback stores each posted JSON in a folder.
 // Usage: SingingService <port> [feedback folder]; it listens on 127.0.0.1 only.
 using System;
 using System.Collections.Generic;
@@ -75,7 +75,10 @@ static float[] Render(SynthRequest request)
         {
             double pos = note.Start + (double)(s - from) / (to - from) * note.Width;
             double pitch = ValueAt(request.PitchLine, pos, UnsetPitch);
-            double key = (pitch == UnsetPitch ? note.Key * 100 : pitch) / 100;
+            // A note's vibrato is its key's pitch with the swing (pitch units, 100 a key) over its
+            // range; the swing rides on the sung pitch.
+            double swing = note.Vibrato == null ? 0 : ValueAt(note.Vibrato, pos, int.MinValue) - note.Key * 100;
+            double key = ((pitch == UnsetPitch ? note.Key * 100 : pitch) + swing) / 100;
             double gain = Math.Max(0, 1 + ValueAt(request.VolumeLine, pos, int.MinValue) / 1000);
             // 5 ms fades at both ends keep the tone from clicking.
             double fade = Math.Min(1, Math.Min(s - from, to - s) / (0.005 * SampleRate));
@@ -104,5 +107,5 @@ static double ValueAt(List<LineNode> line, double pos, int unset)
 
 record LineNode(int Pos, int Value);
 record TempoItem(int Pos, int Tempo);
-record NoteItem(int Start, int Width, int Key, string Lyric, string Pronouncing);
+record NoteItem(int Start, int Width, int Key, string Lyric, string Pronouncing, List<LineNode> Vibrato);
 record SynthRequest(string SingerId, List<TempoItem> Tempos, List<NoteItem> Notes, List<LineNode> PitchLine, List<LineNode> VolumeLine);

@@ -5,6 +5,7 @@ using System.Windows;
 using WPF = System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Interop;
 using System.Windows.Media;
 using Microsoft.Win32;
 using SingingTool.Const;
@@ -15,6 +16,7 @@ using SingingTool.Helper;
 using SingingTool.Library;
 using SingingTool.Library.Audio;
 using SingingTool.Library.RedoUndo;
+using SingingTool.Library.UI;
 using SingingTool.Module.Loading;
 using SingingTool.Module.InitWin;
 using SingingTool.Module.Dialogs;
@@ -395,6 +397,35 @@ namespace SingingTool
                 e.Handled = true;
                 return;
             }
+        }
+
+        /// <summary>
+        /// WPF has no event for the horizontal wheel (WM_MOUSEHWHEEL, the touch pad's sideways
+        /// scroll): the window's messages are hooked, and its delta goes to the board under the
+        /// mouse that takes it. Blocked during guidance, as the vertical wheel is.
+        /// </summary>
+        protected override void OnSourceInitialized(EventArgs e)
+        {
+            base.OnSourceInitialized(e);
+            HwndSource.FromHwnd(new WindowInteropHelper(this).Handle)?.AddHook(WndProc);
+        }
+
+        private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
+        {
+            const int WM_MOUSEHWHEEL = 0x020E;
+            if (msg == WM_MOUSEHWHEEL && !_isGuidanceMode)
+            {
+                for (DependencyObject element = Mouse.DirectlyOver as Visual; element != null; element = VisualTreeHelper.GetParent(element))
+                {
+                    if (element is ITouchPadInputHandler handler)
+                    {
+                        handler.HorizontalScrollByTouchPad((short)((wParam.ToInt64() >> 16) & 0xFFFF));
+                        handled = true;
+                        break;
+                    }
+                }
+            }
+            return IntPtr.Zero;
         }
 
         private async Task DetectUpdateAsync()

@@ -58,13 +58,19 @@ namespace SingingTool.Controller.SynthEngine
             {
                 FastPlayController.Instance.RaiseLoadingStatusChanged(true);
             }
-            foreach (var track in voices)
+            try
             {
-                mix._voices.Add((track, await client.SynthesizeAsync(track, model.ReadOnlyTempoList, token)));
+                foreach (var track in voices)
+                {
+                    mix._voices.Add((track, await client.SynthesizeAsync(track, model.ReadOnlyTempoList, token)));
+                }
             }
-            if (loading)
+            finally
             {
-                FastPlayController.Instance.RaiseLoadingStatusChanged(false);
+                if (loading)
+                {
+                    FastPlayController.Instance.RaiseLoadingStatusChanged(false);
+                }
             }
             return mix;
         }

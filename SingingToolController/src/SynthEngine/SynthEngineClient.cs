@@ -74,8 +74,9 @@ namespace SingingTool.Controller.SynthEngine
         }
 
         /// <summary>
-        /// The notes at their absolute positions with lyrics, the tempos, and the edited pitch and
-        /// volume lines.
+        /// The notes at their absolute positions with lyrics, head tags, phone timing and vibrato
+        /// (the note's pitch with it, as the vibrato preview draws it), the tempos, and the edited
+        /// pitch, volume, breath and gender lines.
         /// </summary>
         private static byte[] BuildRequest(ISingingTrack track, IReadOnlyList<ISongTempo> tempos)
         {
@@ -84,9 +85,16 @@ namespace SingingTool.Controller.SynthEngine
             {
                 singerId = track.AISingerId,
                 tempos = tempos.Select(t => new { pos = t.Pos, tempo = t.Tempo }),
-                notes = track.ReadOnlyNoteList.Select(n => new { start = n.StartPos, width = n.WidthPos, key = n.KeyIndex, lyric = n.Lyric, pronouncing = n.Pronouncing }),
+                notes = singing.NoteList.Select(n => new
+                {
+                    start = n.StartPos, width = n.WidthPos, key = n.KeyIndex, lyric = n.Lyric, pronouncing = n.Pronouncing, headTag = n.HeadTag.ToString(),
+                    phones = n.NotePhoneInfo == null ? null : new { headTimeInSec = n.NotePhoneInfo.HeadPhoneTimeInSec, midOverTailRatio = n.NotePhoneInfo.MidPartOverTailPartRatio },
+                    vibrato = n.Vibrato == null || n.VibratoPercentInfo == null ? null : Nodes(VibratoParamController.GetVibratoNodeList(n, n.Vibrato, n.VibratoPercentInfo)),
+                }),
                 pitchLine = Nodes(singing.EditedPitchLine),
                 volumeLine = Nodes(singing.EditedVolumeLine),
+                breathLine = Nodes(singing.EditedBreathLine),
+                genderLine = Nodes(singing.EditedGenderLine),
             });
         }
 
@@ -96,6 +104,11 @@ namespace SingingTool.Controller.SynthEngine
             {
                 yield return new { pos = node.Value.Pos, value = node.Value.Value };
             }
+        }
+
+        private static IEnumerable<object> Nodes(IEnumerable<LineParamNode> nodes)
+        {
+            return nodes.Select(node => new { pos = node.Pos, value = node.Value });
         }
     }
 }

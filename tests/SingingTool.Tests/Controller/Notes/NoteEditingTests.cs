@@ -218,6 +218,9 @@ namespace SingingTool.Tests.Controller.Notes
             Assert.True(Edit.EditNoteCharacter(notes[0], "天", false));
             Assert.Equal(("天", null), (notes[0].Lyric, notes[0].Pronouncing));
             Assert.Equal("tian", LyricValidationUtil.GetPronouncing(notes[0].Lyric));
+            // Characters of GB 2312's second level, common in songs.
+            Assert.True(Edit.EditNoteCharacter(notes[2], "嗯", false));
+            Assert.Equal(new[] { "ng", "o", "o", "ei" }, "嗯噢喔诶".Select(c => LyricValidationUtil.GetPronouncing(c.ToString())));
             Assert.False(Edit.EditNoteCharacter(notes[1], "la", false));
             Assert.False(Edit.EditNoteCharacter(notes[1], "星星", false));
             Assert.Equal("啊", notes[1].Lyric);
@@ -230,6 +233,7 @@ namespace SingingTool.Tests.Controller.Notes
         public void PronunciationIsAPinyinSyllableAndEmptyClearsIt()
         {
             var notes = DrawNotes(0);
+            Assert.True(Edit.EditNotePronouncing(notes[0], "nou"));
             Assert.True(Edit.EditNotePronouncing(notes[0], "Hang "));
             Assert.Equal("hang", notes[0].Pronouncing);
             Assert.False(Edit.EditNotePronouncing(notes[0], "xyz"));

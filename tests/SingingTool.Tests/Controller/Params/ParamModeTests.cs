@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using SingingTool.Controller;
+using SingingTool.Library;
 using SingingTool.Model;
 using Xunit;
 
@@ -29,6 +31,42 @@ namespace SingingTool.Tests.Controller.Params
             // The preview board shows the line of the previewed parameter.
             Assert.Same(((SingingTrack)app.GetActiveSingingTrack()).EditedVolumeLine, LineKindMgr.Instance.GetEditedLineKindInActiveSingTrk(true));
             Assert.Null(LineKindMgr.Instance.GetEditedLineKindInActiveSingTrk(false));
+        }
+
+        /// <summary>
+        /// The anchor boards delete the anchors on a change of type or input mode, and show or hide
+        /// themselves when the anchors change.
+        /// </summary>
+        [Fact]
+        public void AnchorBoardIsShownEachTimeAnchorModeIsChosen()
+        {
+            ParamKit.NewTrack();
+            var app = AppController.Instance;
+            app.SetEditMode(EditMode.EditParam);
+            app.SetEditParamType(ParamType.Pitch);
+            app.SetLineParamInputMode(LineParamInputMode.Default);
+            var anchors = SmoothPitchCurveController.Instance;
+            anchors.AddNode(2000, 6000);
+            bool shown = true;
+            EventHandler<ToolEventArgs> onMode = (s, e) => anchors.DeleteAllNodes();
+            EventHandler<ToolEventArgs> onAnchors = (s, e) => shown = app.AppStatus.LineParamInputMode == LineParamInputMode.ControlPoint;
+            AppController.ChangeLineParamInputMode += onMode;
+            SmoothPitchCurveController.ChangePitchControlPointEvent += onAnchors;
+            try
+            {
+                app.SetLineParamInputMode(LineParamInputMode.ControlPoint);
+                Assert.True(shown);
+                anchors.AddNode(2000, 6000);
+                app.SetLineParamInputMode(LineParamInputMode.Default);
+                Assert.False(shown);
+                app.SetLineParamInputMode(LineParamInputMode.ControlPoint);
+                Assert.True(shown);
+            }
+            finally
+            {
+                AppController.ChangeLineParamInputMode -= onMode;
+                SmoothPitchCurveController.ChangePitchControlPointEvent -= onAnchors;
+            }
         }
 
         [Fact]

@@ -9,6 +9,26 @@ namespace SingingTool.Tests.Controller.Params
     public class PhoneTests
     {
         [Fact]
+        public void ADrawnNoteShowsItsPhonesAndAMovedBoundaryIsStored()
+        {
+            ParamKit.NewTrack();
+            int head = AppController.Instance.GetInvalidHeadBarsLenInPos();
+            Assert.True(EditWinController.Instance.DrawNote(head, 960, 60));
+            var note = (Note)AppController.Instance.GetActiveSingingTrack().ReadOnlyNoteList[0];
+            Assert.True(EditWinController.Instance.EditNoteCharacter(note, "春", false));
+            var phones = PhoneParamController.Instance;
+
+            var list = phones.GetAllPhoneListsInActiveSingingTrack().Single();
+            Assert.Equal(new[] { "ch", "un", "n", "sil" }, list.Select(p => p.PhoneName));
+            phones.EditPhoneStartTime(list[0], -0.1f);
+            float headLength = list[1].StartTimeInSec - list[0].StartTimeInSec + 0.1f;
+            Assert.Equal(headLength, note.NotePhoneInfo.HeadPhoneTimeInSec, 4);
+            Assert.Equal(list[0].StartTimeInSec - 0.1f, phones.GetAllPhoneListsInActiveSingingTrack()[0][0].StartTimeInSec, 4);
+            AppController.Instance.Undo();
+            Assert.Null(note.NotePhoneInfo);
+        }
+
+        [Fact]
         public void PhoneBoundaryIsDraggedKeepingTheShortestPhoneWithUndo()
         {
             // 90 BPM: 720 pos a second, after a 1920-pos head bar.

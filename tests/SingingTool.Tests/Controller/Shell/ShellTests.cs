@@ -104,6 +104,46 @@ namespace SingingTool.Tests.Controller.Shell
             Assert.Contains("[AppClose]", text.Substring(at));
         }
 
+        /// <summary>
+        /// The advanced page's boxes take a tempo and beat as the tempo and beat dialogs do, and a
+        /// backup interval that the timer takes.
+        /// </summary>
+        [Fact]
+        public void PreferencePagesTakeOnlyValuesTheProgramCanUse()
+        {
+            var prefs = PreferenceController.Instance;
+            string tempo = nameof(SingingTool.Model.AppConfig.DefaultTempoValue);
+            string beat = nameof(SingingTool.Model.AppConfig.DefaultBeatXValue);
+            string backup = nameof(SingingTool.Model.AppConfig.AutoBackupIntervalInMinute);
+            Assert.Equal(new[] { false, true, true, false }, new[] { "0", "20", "300", "300.5" }.Select(t => prefs.CanTakeSetting(tempo, t)));
+            Assert.Equal(new[] { false, true, true, false }, new[] { "0", "1", "255", "256" }.Select(t => prefs.CanTakeSetting(beat, t)));
+            Assert.Equal(new[] { false, false, true, true, false, false }, new[] { "-3", "0", "1", "71582", "71583", "x" }.Select(t => prefs.CanTakeSetting(backup, t)));
+        }
+
+        /// <summary>
+        /// Guidance installs its demo through SetAppModel, as New does.
+        /// </summary>
+        [Fact]
+        public void ADemoReplacesTheOpenProjectAsNewDoes()
+        {
+            using var folder = new SampleProject();
+            string path = folder.PathOf("song.svip");
+            Assert.True(App.SaveAppProjectFile(path));
+            AddNotes(new Note(0, 480, 60));
+
+            new DemoInstaller().Install();
+
+            Assert.True(HistoryMgr.Instance.IsOnSavePoint());
+            Assert.True(App.IsUndoListEmpty());
+            Assert.True(App.OpenAppProjectFile(path, out _));
+            App.NewAppModel("");
+        }
+
+        private sealed class DemoInstaller : BaseController
+        {
+            public void Install() => SetAppModel((SingingTool.Model.AppModel)AppController.Instance.BuildDefaultAppModel());
+        }
+
         [Fact]
         public void BackupIsWrittenOnTheIntervalRecoveredAtNextOpenAndDeleted()
         {

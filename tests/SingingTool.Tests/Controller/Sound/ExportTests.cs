@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -54,6 +55,38 @@ namespace SingingTool.Tests.Controller.Sound
             int onset = Array.FindIndex(samples, s => Math.Abs(s) > 0.01f) / 2;
             Assert.InRange(onset, rate - rate / 200, rate + rate / 200);
             Assert.InRange(reader.TotalTime.TotalSeconds, 1.49, 1.51);
+        }
+
+        /// <summary>
+        /// A two-second A4 whose vibrato dialog gave it the default vibrato over 30%..100%: the
+        /// tone is steady before the range and swings inside it.
+        /// </summary>
+        [Fact]
+        public async Task ANoteIsSungWithTheVibratoItWasGiven()
+        {
+            using var folder = new SampleProject();
+            var model = NewSong((0, 1920, 81));
+            var note = ((SingingTrack)model.TrackList[0]).NoteList[0];
+            var vibrato = VibratoParamController.Instance;
+            vibrato.InitForEditingVibrato(new List<INote> { note }, note);
+            vibrato.UpdateEditingNotesVibrato(vibrato.EditingVibrato);
+            string path = folder.PathOf("song.wav");
+
+            Assert.True(await PlayControllerMgr.ExportAllTracksInOneWaveFile(path, true, new CancellationTokenSource()));
+
+            using var reader = new WaveFileReader(path);
+            var samples = new float[reader.SampleCount * 2];
+            reader.ToSampleProvider().Read(samples, 0, samples.Length);
+            // Periods in samples between rising zero crossings of the left channel.
+            int Swing(double from, double to)
+            {
+                var rises = Enumerable.Range((int)(from * Rate), (int)((to - from) * Rate))
+                    .Where(i => samples[2 * i - 2] < 0 && samples[2 * i] >= 0).ToList();
+                var periods = rises.Zip(rises.Skip(1), (a, b) => b - a).ToList();
+                return periods.Max() - periods.Min();
+            }
+            Assert.InRange(Swing(0.05, 0.55), 0, 1);
+            Assert.InRange(Swing(1.0, 1.9), 4, 12);
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using SingingTool.Controller;
+using SingingTool.Controller.Interface;
 using SingingTool.Controller.SynthEngine;
 using SingingTool.Library;
 using SingingTool.Model;
@@ -16,6 +17,58 @@ namespace SingingTool.Tests.Controller.Sound
     public class PlayTests
     {
         private static AppController App => AppController.Instance;
+
+        private sealed class Warnings : IWarningMessageMgr, IMidiSelectWinMgr
+        {
+            public readonly List<string> Shown = new List<string>();
+            public string File;
+
+            public void ShowWarning(string message) => Shown.Add(message);
+
+            public string SelectMidiFile() => File;
+
+            public int SelectMidiTrack(IList<(int Id, string TrackName, int NoteCount)> tracks) => 0;
+        }
+
+        /// <summary>
+        /// An unreachable service and files that cannot be written or read reach the user as the
+        /// program's messages and results, not as a crash.
+        /// </summary>
+        [Fact]
+        public async Task FailuresOfTheServiceAndOfFilesAreToldAndChangeNothing()
+        {
+            using var folder = new SampleProject();
+            var model = NewSong((0, 960, 81));
+            var warnings = new Warnings { File = folder.PathOf("song.txt") };
+            ValidationController.WarningMessageMgr = warnings;
+            MidiController.MidiSelectWinMgr = warnings;
+            try
+            {
+                // A folder cannot be written as a file.
+                Assert.False(await PlayControllerMgr.ExportAllTracksInOneWaveFile(folder.Folder, true, new CancellationTokenSource()));
+                System.IO.File.WriteAllText(warnings.File, "no midi");
+                MidiController.Instance.DoImportMidiTrack();
+                Assert.Single(((SingingTrack)model.TrackList[0]).NoteList);
+                Assert.True(App.IsUndoListEmpty());
+
+                AppConfig.Default.SingingServiceUrl = "http://127.0.0.1:1";
+                model.TempoList[0].Tempo = 9000;
+                string path = folder.PathOf("song.wav");
+                Assert.False(await PlayControllerMgr.ExportAllTracksInOneWaveFile(path, true, new CancellationTokenSource()));
+                Assert.False(System.IO.File.Exists(path));
+                using var loading = new Heard<bool>(h => FastPlayController.LoadingStatusChangedEvent += h, h => FastPlayController.LoadingStatusChangedEvent -= h);
+                await PlayControllerMgr.StartPlayAsync(new CancellationTokenSource());
+                Assert.False(App.IsPlaying());
+                Assert.Equal(new[] { true, false }, loading.Values);
+                Assert.Equal(2, warnings.Shown.Count);
+                Assert.Contains("网络", warnings.Shown[1]);
+            }
+            finally
+            {
+                ValidationController.WarningMessageMgr = null;
+                AppConfig.Default.SingingServiceUrl = Environment.GetEnvironmentVariable("SINGING_SERVICE_URL");
+            }
+        }
 
         [Fact]
         public async Task PlayFromTheCursorSingsTheNoteThenPauseAndStop()

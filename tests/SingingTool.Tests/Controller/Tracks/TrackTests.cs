@@ -111,6 +111,13 @@ namespace SingingTool.Tests.Controller.Tracks
             AppController.Instance.Undo();
             Assert.Equal(new[] { first, second }, Model.ReadOnlyTrackList.Cast<ISingingTrack>());
             Assert.True(Tracks.IsActiveSingingTrack(first));
+
+            // With every singing track gone, a new one becomes active and the views hear of it.
+            Tracks.Deletetrack(first);
+            Tracks.Deletetrack(second);
+            Assert.Null(activated);
+            Tracks.AddSingingTrack("singer-c");
+            Assert.Same(Model.ReadOnlyTrackList.Single(), activated);
         }
 
         [Fact]
@@ -243,6 +250,12 @@ namespace SingingTool.Tests.Controller.Tracks
             Assert.Equal(1000.0, Tracks.TrackWinViewModelData.TrackWinAreaPosOffset);
             Tracks.SetVisibleAreaOffset(1e9, 0);
             Assert.Equal(Tracks.MaxTrackLengthInPos - 2000, status.TrackAreaPosOffset);
+            // Zoomed out at the end, the view reports a wider area: the offset comes back inside.
+            Tracks.SetHorizontalZoomLevel(1);
+            Tracks.SetVisibleAreaSize(4000, 1);
+            Assert.Equal(Tracks.MaxTrackLengthInPos - 4000, status.TrackAreaPosOffset);
+            Tracks.SetHorizontalZoomLevel(2);
+            Tracks.SetVisibleAreaSize(2000, 1);
 
             // Zooming in around pos 3000 keeps it at the same place in the window.
             Tracks.SetVisibleAreaOffset(2000, 0);
@@ -256,7 +269,7 @@ namespace SingingTool.Tests.Controller.Tracks
 
             Tracks.ReturnToDefaultTrakWinState();
             Assert.Equal((2, 0, 0.0), (status.TrackWinHorizontalZoomLevel, status.TrackWinVerticalZoomLevel, status.TrackAreaPosOffset));
-            Assert.Equal((3, 5), (zooms, scrolls));
+            Assert.Equal((5, 6), (zooms, scrolls));
         }
     }
 }
