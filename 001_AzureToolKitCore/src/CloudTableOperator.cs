@@ -15,10 +15,10 @@ namespace AzureToolKit.Core
         private readonly string _tableName;
 
         /// <summary>
-        /// Delegates to a constructor taking a table name, naming the table after the row type.
+        /// Delegates to a constructor taking a table name, passing an empty name.
         /// </summary>
         public CloudTableOperator(string connectionStr)
-            : this(connectionStr, typeof(TData).Name)
+            : this(connectionStr, string.Empty)
         { }
 
         /// <summary>

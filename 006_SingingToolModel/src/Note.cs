@@ -201,7 +201,9 @@ namespace SingingTool.Model
             // changes even though the note does not.
             writer.Write(AppModel.GetInvalidHeadBarsLenInPos());
 
-            return new MD5Data(stream.ToArray());
+            // GetBuffer returns the whole internal buffer, which can have unused trailing bytes
+            // beyond the written length.
+            return new MD5Data(stream.GetBuffer());
         }
     }
 }

@@ -67,38 +67,20 @@ namespace WLWV.Core
 
     public void DoSynth(byte[] serializedParamBuf, byte[] waveBuf, int allFrameCount, int startFromFrameIndex)
     {
-      // Pinned so the collector cannot move the arrays while native code uses their addresses.
-      GCHandle paramHandle = GCHandle.Alloc(serializedParamBuf, GCHandleType.Pinned);
-      GCHandle waveHandle = GCHandle.Alloc(waveBuf, GCHandleType.Pinned);
-      try
-      {
-        IntPtr paramBufPtr = Marshal.UnsafeAddrOfPinnedArrayElement(serializedParamBuf, 0);
-        IntPtr waveBufPtr = Marshal.UnsafeAddrOfPinnedArrayElement(waveBuf, 0);
+      // Get ptrs from the addresses of the target objects.
+      IntPtr paramBufPtr = Marshal.UnsafeAddrOfPinnedArrayElement(serializedParamBuf, 0);
+      IntPtr waveBufPtr = Marshal.UnsafeAddrOfPinnedArrayElement(waveBuf, 0);
 
-        // The wave buffer size is given in bytes, so the byte array's length is passed directly.
-        DoSynthProcess(_vocoder, paramBufPtr, serializedParamBuf.Length, waveBufPtr, waveBuf.Length, allFrameCount, startFromFrameIndex);
-      }
-      finally
-      {
-        paramHandle.Free();
-        waveHandle.Free();
-      }
+      // The wave buffer size is given in bytes, so the byte array's length is passed directly.
+      DoSynthProcess(_vocoder, paramBufPtr, serializedParamBuf.Length, waveBufPtr, waveBuf.Length, allFrameCount, startFromFrameIndex);
     }
 
     public void DoSynth(byte[] serializedParamBuf, nint waveBufPtr, int waveBufByteSize, int allFrameCount, int startFromFrameIndex)
     {
-      // Pinned so the collector cannot move the array while native code uses its address.
-      GCHandle paramHandle = GCHandle.Alloc(serializedParamBuf, GCHandleType.Pinned);
-      try
-      {
-        IntPtr paramBufPtr = Marshal.UnsafeAddrOfPinnedArrayElement(serializedParamBuf, 0);
+      // Get a ptr from the address of the target object.
+      IntPtr paramBufPtr = Marshal.UnsafeAddrOfPinnedArrayElement(serializedParamBuf, 0);
 
-        DoSynthProcess(_vocoder, paramBufPtr, serializedParamBuf.Length, waveBufPtr, waveBufByteSize, allFrameCount, startFromFrameIndex);
-      }
-      finally
-      {
-        paramHandle.Free();
-      }
+      DoSynthProcess(_vocoder, paramBufPtr, serializedParamBuf.Length, waveBufPtr, waveBufByteSize, allFrameCount, startFromFrameIndex);
     }
 
     /// <summary>

@@ -14,7 +14,9 @@ namespace SingingTool.Controller
     /// The phones of the active singing track, made from each note's phone timing: the head phone
     /// starts HeadPhoneTimeInSec before the note, the middle phone at the note's start, and the
     /// tail phone where the note's length splits MidPartOverTailPartRatio : 1. Where silence
-    /// follows a note, a hidden Sil phone marks the note's end. A note without its own timing
+    /// follows a note, a hidden Sil phone marks the note's end, and one at the song's start comes
+    /// before the first note, so that every head phone has a phone before it and every tail one
+    /// after it (the phone board finds them by index). A note without its own timing
     /// has the default one until a boundary of it is moved.
     /// </summary>
     public class PhoneParamController : BaseController
@@ -72,6 +74,10 @@ namespace SingingTool.Controller
                 }
                 NotePhoneInfo info = PhoneInfo(note);
                 float ratio = info.MidPartOverTailPartRatio;
+                if (prev == null)
+                {
+                    Add(PhoneType.Sil, 0, "sil");
+                }
                 Add(PhoneType.Head, start - info.HeadPhoneTimeInSec, initial);
                 Add(PhoneType.Mid, start, final);
                 Add(PhoneType.Tail, start + (end - start) * ratio / (1 + ratio), tail);

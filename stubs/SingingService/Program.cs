@@ -107,5 +107,5 @@ static double ValueAt(List<LineNode> line, double pos, int unset)
 
 record LineNode(int Pos, int Value);
 record TempoItem(int Pos, int Tempo);
-record NoteItem(int Start, int Width, int Key, string Lyric, string Pronouncing, List<LineNode> Vibrato);
-record SynthRequest(string SingerId, List<TempoItem> Tempos, List<NoteItem> Notes, List<LineNode> PitchLine, List<LineNode> VolumeLine);
+record NoteItem(int Start, int Width, int Key, List<LineNode> Vibrato);
+record SynthRequest(List<TempoItem> Tempos, List<NoteItem> Notes, List<LineNode> PitchLine, List<LineNode> VolumeLine);

@@ -9,10 +9,7 @@ namespace Speech.Synthesis.Core.Params
     /// </summary>
     public enum Emotion
     {
-        None,
-        Happy,
-        Sad,
-        Angry
+        None
     }
 
     /// <summary>
@@ -20,9 +17,7 @@ namespace Speech.Synthesis.Core.Params
     /// </summary>
     public enum EchoScene
     {
-        None,
-        Room,
-        Hall
+        None
     }
 
     public class SynthesisParams

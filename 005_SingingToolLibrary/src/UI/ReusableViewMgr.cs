@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 
 namespace SingingTool.Library.UI
 {
@@ -20,12 +22,14 @@ namespace SingingTool.Library.UI
 
         /// <summary>
         /// A view keeps its item; it is updated only when the item's hash changed since it was
-        /// bound. Views of items no longer shown are released.
+        /// bound. Views of items no longer shown are released. The views stand in the container
+        /// in the order of their items.
         /// </summary>
         public void ShowViews(IEnumerable<IUniqueHashDataProvider> items)
         {
             Dictionary<IUniqueHashDataProvider, T> previous = _inUseViews;
             _inUseViews = new Dictionary<IUniqueHashDataProvider, T>(ReferenceEqualityComparer.Instance);
+            var ordered = new List<T>();
             foreach (IUniqueHashDataProvider item in items)
             {
                 MD5Data hash = item.BuildUniqueMD5Data();
@@ -46,10 +50,30 @@ namespace SingingTool.Library.UI
                 }
                 _provider.LayoutReusableView(view);
                 _inUseViews[item] = view;
+                ordered.Add(view);
             }
             foreach (T view in previous.Values)
             {
                 Release(view);
+            }
+            KeepItemOrder(ordered);
+        }
+
+        /// <summary>
+        /// A board may find a view's neighbours by their index in the container: the views are put
+        /// in the order of their items, in the places that they already hold there.
+        /// </summary>
+        private void KeepItemOrder(List<T> ordered)
+        {
+            UIElementCollection children = _provider.ViewContainer().Children;
+            List<int> slots = ordered.Select(view => children.IndexOf(view)).OrderBy(index => index).ToList();
+            if (ordered.Where((view, i) => children[slots[i]] != view).Any())
+            {
+                ordered.ForEach(children.Remove);
+                for (int i = 0; i < ordered.Count; i++)
+                {
+                    children.Insert(slots[i], ordered[i]);
+                }
             }
         }
 

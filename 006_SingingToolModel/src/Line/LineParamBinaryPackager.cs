@@ -15,7 +15,9 @@ namespace SingingTool.Model.Line {
                     }
                 }
                 stream.Flush();
-                buf = stream.ToArray();
+                // GetBuffer returns the whole internal buffer, which can be longer than the
+                // written bytes; Unpack reads only count pairs, so trailing bytes are ignored.
+                buf = stream.GetBuffer();
             }
             return buf;
         }

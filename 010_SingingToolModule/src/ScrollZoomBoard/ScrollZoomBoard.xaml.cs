@@ -9,11 +9,6 @@ namespace SingingTool.Module.ScrollZoomBoard
     public partial class ScrollZoomBoard : UserControl
     {
         private IScrollZoomBoardMgr _mgr;
-        /// <summary>
-        /// True while UpdateView copies the levels into the sliders: their ValueChanged must not
-        /// write a half-updated pair (new horizontal, old vertical) back to the manager.
-        /// </summary>
-        private bool _isUpdatingSliders;
 
         public ScrollZoomBoard()
         {
@@ -51,10 +46,6 @@ namespace SingingTool.Module.ScrollZoomBoard
         /// 
         private void NotifyZoomChanged()
         {
-            if (_isUpdatingSliders)
-            {
-                return;
-            }
             // 同时改变横纵轴缩放级别，以保证整个缩放过程只会触发一次刷新函数
             _mgr.OnZoomLevelChanged((int)hSlider.Value, (int)vSlider.Value);
         }
@@ -117,10 +108,8 @@ namespace SingingTool.Module.ScrollZoomBoard
             int vSliderValue = _mgr.CurrentVerticalZoomLevel;
 
             // 更新 Slider 的值
-            _isUpdatingSliders = true;
             hSlider.Value = hSliderValue;
             vSlider.Value = vSliderValue;
-            _isUpdatingSliders = false;
 
             // 计算 Scrollbar 的范围
             // 获得内容在一倍缩放下的尺寸

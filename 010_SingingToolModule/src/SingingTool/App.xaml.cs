@@ -43,9 +43,9 @@ namespace SingingTool
             var pList = e.Args;
             foreach (var p in pList)
             {
-                // The match ignores case, as Windows file names do, and each unrecognised argument
-                // before the first match shows its own message box.
-                if (p.EndsWith(".svip", StringComparison.OrdinalIgnoreCase))
+                // The match is case-sensitive, and each unrecognised argument before the first
+                // match shows its own message box.
+                if (p.EndsWith(".svip"))
                 {
                     FileInfo fi = null;
 
@@ -133,16 +133,17 @@ namespace SingingTool
             }
             else
             {
-                // Runs on whatever thread crashed, so the save and the shutdown go to the UI
-                // thread. A main window that is missing or not a MainWindow gets no save attempt,
-                // and the save's result is not checked before Shutdown.
+                bool rst;
+                // Runs on whatever thread crashed. A main window that is missing or not a
+                // MainWindow gets no save attempt, and the save's result is not checked before
+                // Shutdown.
                 if (MessageBoxResult.Yes == MessageBox.Show(@"应用程序中发生了无法处理的异常，将被强制关闭，关闭之前是否尝试保存当前工程？", ToolConstValues.AppName
                         , MessageBoxButton.YesNo, MessageBoxImage.Error))
                 {
-                    Current.Dispatcher.Invoke(() => (Current.MainWindow as MainWindow)?.MainMenu_File_SaveAs(out _));
+                    (Current.MainWindow as MainWindow)?.MainMenu_File_SaveAs(out rst);
                 }
             }
-            Current.Dispatcher.Invoke(Shutdown);
+            Shutdown();
         }
     }
 }

@@ -576,7 +576,7 @@ namespace SingingTool
                     MessageBox.Show("运行失败，请先安装软件包中的VC_redist.x64.exe，以获得最新的运行库",
                         ToolConstValues.AppName, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
-                throw;
+                throw exception;
             }
         }
 
@@ -661,8 +661,7 @@ namespace SingingTool
 
             // The guidance prompt is queued through another thread and waits 600 ms, so it appears
             // after the Loaded handler has finished. The new-user flag is cleared whether or not
-            // guidance is accepted. The update check of a new user waits for the answer, so
-            // accepting guidance skips it.
+            // guidance is accepted.
             if (AppController.Instance.AppConfig.IsNewUser)
             {
                 new Thread(() =>
@@ -679,14 +678,11 @@ namespace SingingTool
                         }
 
                         AppController.Instance.UnsetNewUser();
-                        if (needCheckUpdate)
-                        {
-                            DetectUpdateAsync();
-                        }
                     }));
                 }).Start();
             }
-            else
+
+            if (needCheckUpdate)
             {
                 DetectUpdateAsync();
             }
@@ -1068,7 +1064,7 @@ namespace SingingTool
         private void UndoCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             // Undo is enabled only when not playing and the undo list is not empty.
-            e.CanExecute = !IsPlaying() && !AppController.Instance.IsUndoListEmpty();
+            e.CanExecute = !IsPlaying() && !HistoryMgr.Instance.IsUndoListEmpty();
         }
 
         private void UndoCmd_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -1078,7 +1074,7 @@ namespace SingingTool
 
         private void RedoCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = !IsPlaying() && !AppController.Instance.IsRedoListEmpty();
+            e.CanExecute = !IsPlaying() && !HistoryMgr.Instance.IsRedoListEmpty();
         }
 
         private void RedoCmd_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -1232,9 +1228,9 @@ namespace SingingTool
                     AISingerSelectDialog dialog = new AISingerSelectDialog(null);
                     dialog.Owner = this;
                     dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                    dialog.ShowDialog();
                     var context = dialog.DataContext as AISingerSelectViewModel;
                     context.IsShowDetail = false;
-                    dialog.ShowDialog();
                     if (context.SelectedSinger != null)
                     {
                         InitializeNewProject(context.SelectedSinger.Id);
@@ -1395,13 +1391,12 @@ namespace SingingTool
                 }
             }
 
-            // This teardown runs only once closing is confirmed. The backup is deleted, the close
-            // is logged, logs are flushed and CEF is shut down before Environment.Exit, because the
-            // exit ends the process immediately and nothing after it (App_Exit included) runs.
+            // This teardown runs only once closing is confirmed. The backup is deleted, logs are
+            // flushed and CEF is shut down before Environment.Exit, because the exit ends the
+            // process immediately and nothing after it runs.
             if (!e.Cancel)
             {
                 BackupController.Instance.DeleteBackupFile();
-                LogController.Instance.LogAppClose();
                 LogController.Instance.FlushAndTearDown();
                 Cef.Shutdown();
                 Environment.Exit(0);

@@ -489,13 +489,6 @@ namespace SingingTool.Module.ToolPanel
 
         private void editModeBtn_Unchecked(object sender, RoutedEventArgs e)
         {
-            // As in editParamBtn_Click, overlapping notes keep note mode (the toggle is checked
-            // again).
-            if (AppController.Instance.AppStatus.EditMode == EditMode.EditNote && ValidationController.Instance.ValidateOverlapedNotes(true))
-            {
-                SetEditModeBtn(EditMode.EditNote);
-                return;
-            }
             SetEditModeBtn(EditMode.EditParam);
         }
     }

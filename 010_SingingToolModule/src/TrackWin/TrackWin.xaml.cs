@@ -248,16 +248,9 @@ namespace SingingTool.Module.TrackWin
                            && AppController.Instance.AppStatus.EditMode == EditMode.EditNote;
         }
 
-        /// <summary>
-        /// The accompaniment comes from a file the user picks, as with the main menu's import.
-        /// </summary>
         private void InsertInstrumentCmd_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            var openFileDialog = new Microsoft.Win32.OpenFileDialog { Filter = "伴奏文件|*.wav;*.mp3;*.aiff", Title = "导入伴奏" };
-            if (openFileDialog.ShowDialog() == true)
-            {
-                InstrumentController.Instance.ReadInstrumentFile(openFileDialog.FileName);
-            }
+            TrackWinController.Instance.AddInstrumentTrack();
             e.Handled = true;
         }
 

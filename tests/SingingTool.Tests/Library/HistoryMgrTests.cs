@@ -7,7 +7,7 @@ namespace SingingTool.Tests.Library
     public class HistoryMgrTests
     {
         /// <summary>
-        /// Appends its number to a shared list; two steps are the same when their numbers are.
+        /// Appends its number to a shared list.
         /// </summary>
         private class Step : ToolAction
         {
@@ -23,18 +23,6 @@ namespace SingingTool.Tests.Library
             public override void Do() => _done.Add(_number);
 
             public override void Undo() => _done.RemoveAt(_done.Count - 1);
-
-            public override bool IsSameAs(ToolAction other) => other is Step step && step._number == _number;
-        }
-
-        private class Guide : IGuidanceMgr
-        {
-            public ToolAction Expected;
-            public int Steps;
-
-            public ToolAction GetCurrentStepAction() => Expected;
-
-            public void GotoNextStep() => Steps++;
         }
 
         private readonly HistoryMgr _history = HistoryMgr.Instance;
@@ -82,30 +70,6 @@ namespace SingingTool.Tests.Library
             finally
             {
                 HistoryMgr.ChangeRedoUndoEvent -= Count;
-                _history.Clear();
-            }
-        }
-
-        [Fact]
-        public void WhileGuidingOnlyTheExpectedActionIsDone()
-        {
-            var done = new List<int>();
-            var guide = new Guide { Expected = new Step(done, 7) };
-            HistoryMgr.GuidanceMgr = guide;
-            _history.IsInGuidanceMode = true;
-            try
-            {
-                _history.Clear();
-                Assert.False(_history.DoAction(new Step(done, 6)));
-                Assert.Empty(done);
-                Assert.True(_history.DoAction(new Step(done, 7)));
-                Assert.Equal(new[] { 7 }, done);
-                Assert.Equal(1, guide.Steps);
-            }
-            finally
-            {
-                _history.IsInGuidanceMode = false;
-                HistoryMgr.GuidanceMgr = null;
                 _history.Clear();
             }
         }

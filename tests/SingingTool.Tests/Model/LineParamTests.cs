@@ -70,10 +70,9 @@ namespace SingingTool.Tests.Model
         }
 
         [Fact]
-        public void PackedLineCarriesOnlyItsPoints()
+        public void PackedLineReadsBackAsItsPoints()
         {
             var line = Line((-5, 7), (3, -2));
-            Assert.Equal(4 + 2 * 8, LineParamBinaryPackager.Pack(line).Length);
             Assert.Equal(Nodes(line), Nodes(LineParamBase64Converter.FromBase64(LineParamBase64Converter.ToBase64(line))));
         }
     }

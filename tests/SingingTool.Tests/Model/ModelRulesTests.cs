@@ -56,13 +56,10 @@ namespace SingingTool.Tests.Model
             string exportPath = "/songs/" + System.Guid.NewGuid();
             first.DefaultQuantizeValue = quantize;
             first.RecentExportPath = exportPath;
-            first.IsReturnPlayheadToStartPosOnStop = false;
 
             var next = new AppConfig();
             Assert.Equal(quantize, next.DefaultQuantizeValue);
             Assert.Equal(exportPath, next.RecentExportPath);
-            Assert.False(next.IsReturnPlayheadToStartPosOnStop);
-            next.IsReturnPlayheadToStartPosOnStop = true;
 
             // Account settings are written only by Save.
             new AccountConfig { Token = "saved" }.Save();

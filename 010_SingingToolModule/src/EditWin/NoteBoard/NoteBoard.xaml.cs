@@ -237,17 +237,6 @@ namespace SingingTool.Module.EditWin.NoteBoard
             ClipboardController.Instance.Copy();
             e.Handled = true;
         }
-        /// <summary>
-        /// Opens the vibrato dialog on the selected notes, starting from the right-clicked one. The
-        /// dialog is modeless and closes itself when the line input mode leaves the vibrato preview.
-        /// </summary>
-        void editVibratoCmd_Executed(object sender, ExecutedRoutedEventArgs e)
-        {
-            VibratoParamController.Instance.InitForEditingVibrato(new List<INote>(EditWinController.Instance.GetAllSelectedNotes()), _rightClickedNote);
-            AppController.Instance.SetLineParamInputMode(LineParamInputMode.VibratoEditPreview);
-            e.Handled = true;
-        }
-
         void cutNoteCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = EditWinController.Instance.HasSelectedNote();
@@ -695,7 +684,6 @@ namespace SingingTool.Module.EditWin.NoteBoard
 
             contextMenu.Items.Add(new MenuItem { Header = "剪切", Command = cutNoteCmd });
             contextMenu.Items.Add(new MenuItem { Header = "复制", Command = copyNoteCmd });
-            contextMenu.Items.Add(new MenuItem { Header = "编辑颤音", Command = _editVibratoCmd });
             MenuItem deleteNotesMenu = new MenuItem { Header = "删除", Command = _deleteNotesCmd};
             contextMenu.Items.Add(deleteNotesMenu);
            
@@ -709,7 +697,6 @@ namespace SingingTool.Module.EditWin.NoteBoard
             contextMenu.CommandBindings.Add(new CommandBinding(editAllLyricCmd, editAllLyricCmd_Executed, editAllLyricCmd_CanExecute));
             contextMenu.CommandBindings.Add(new CommandBinding(cutNoteCmd, cutNoteCmd_Executed, cutNoteCmd_CanExecute));
             contextMenu.CommandBindings.Add(new CommandBinding(copyNoteCmd, copyNoteCmd_Executed, copyNoteCmd_CanExecute));
-            contextMenu.CommandBindings.Add(new CommandBinding(_editVibratoCmd, editVibratoCmd_Executed, copyNoteCmd_CanExecute));
 
             this.boardGrid.ContextMenu = contextMenu;
         }

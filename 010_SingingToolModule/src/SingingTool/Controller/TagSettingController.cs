@@ -1,3 +1,4 @@
+using SingingTool.Controller.Guidance;
 using SingingTool.Model;
 using SingingTool.Model.SingingGeneralConcept;
 using SingingTool.Module.TempoAndBeat;
@@ -49,10 +50,8 @@ namespace SingingTool.Controller
             popUpMenu.CommandBindings.Add(new CommandBinding(
                 _setPlayEndFlagCmd, SetPlayEndFlagCmd_Executed, SetPlayEndFlagCmd_CanExecute));
 
-            // The tempo and time-signature lanes take input only in note mode, so parameter mode
-            // offers no insert either.
             if (AppController.Instance.AppStatus.EditMode == EditMode.EditParam)
-                showBeatAndTempo = false;
+                showBeatAndTempo = false;// 多轨道编辑模式下，不支持插入曲速和拍号
 
             if (showBeatAndTempo)
             {

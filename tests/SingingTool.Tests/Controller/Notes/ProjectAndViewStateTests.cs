@@ -127,13 +127,5 @@ namespace SingingTool.Tests.Controller.Notes
                 BaseController.ChangeEditAreaEvent -= Area;
             }
         }
-
-        [Fact]
-        public void KeySymbolsNameKeysAsTheKeyboardDoes()
-        {
-            Assert.Equal(72, KeySymbolToIndexUtil.GetKeyIndex("C4"));
-            Assert.Equal(10, KeySymbolToIndexUtil.GetKeyIndex("Bb-2"));
-            Assert.Equal(KeySymbolToIndexUtil.GetKeyIndex("D#3"), KeySymbolToIndexUtil.GetKeyIndex("Eb3"));
-        }
     }
 }

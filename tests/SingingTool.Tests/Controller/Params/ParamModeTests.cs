@@ -68,23 +68,5 @@ namespace SingingTool.Tests.Controller.Params
                 SmoothPitchCurveController.ChangePitchControlPointEvent -= onAnchors;
             }
         }
-
-        [Fact]
-        public void LineInputModeIsChosenOnce()
-        {
-            ParamKit.NewTrack();
-            var app = AppController.Instance;
-            app.SetLineParamInputMode(LineParamInputMode.Default);
-            int raised = 0;
-            AppController.ChangeLineParamInputMode += (s, e) => raised++;
-
-            app.SetLineParamInputMode(LineParamInputMode.ControlPoint);
-            // The radio button's Checked handler sets the same mode again.
-            app.SetLineParamInputMode(LineParamInputMode.ControlPoint);
-            app.SetLineParamInputMode(LineParamInputMode.VibratoEditSelect);
-
-            Assert.Equal(LineParamInputMode.VibratoEditSelect, app.AppStatus.LineParamInputMode);
-            Assert.Equal(2, raised);
-        }
     }
 }

@@ -19,11 +19,15 @@ namespace SingingTool.Tests.Controller.Params
             var phones = PhoneParamController.Instance;
 
             var list = phones.GetAllPhoneListsInActiveSingingTrack().Single();
-            Assert.Equal(new[] { "ch", "un", "n", "sil" }, list.Select(p => p.PhoneName));
-            phones.EditPhoneStartTime(list[0], -0.1f);
-            float headLength = list[1].StartTimeInSec - list[0].StartTimeInSec + 0.1f;
+            Assert.Equal(new[] { "sil", "ch", "un", "n", "sil" }, list.Select(p => p.PhoneName));
+            phones.EditPhoneStartTime(list[1], -0.1f);
+            float headLength = list[2].StartTimeInSec - list[1].StartTimeInSec + 0.1f;
             Assert.Equal(headLength, note.NotePhoneInfo.HeadPhoneTimeInSec, 4);
-            Assert.Equal(list[0].StartTimeInSec - 0.1f, phones.GetAllPhoneListsInActiveSingingTrack()[0][0].StartTimeInSec, 4);
+            Assert.Equal(list[1].StartTimeInSec - 0.1f, phones.GetAllPhoneListsInActiveSingingTrack()[0][1].StartTimeInSec, 4);
+            // The head stops short of the song's start.
+            phones.EditPhoneStartTime(list[1], -100);
+            Assert.Equal(ToolConstValues.MinPhoneTimeLenInSec, phones.GetAllPhoneListsInActiveSingingTrack()[0][1].StartTimeInSec, 4);
+            AppController.Instance.Undo();
             AppController.Instance.Undo();
             Assert.Null(note.NotePhoneInfo);
         }
@@ -40,9 +44,9 @@ namespace SingingTool.Tests.Controller.Params
             PhoneParamController.ChangePhoneEvent += (s, e) => raised++;
 
             var lists = phones.GetAllPhoneListsInActiveSingingTrack();
-            Assert.Equal(new[] { "sh", "an", "n" }, lists[0].Select(p => p.PhoneName));
+            Assert.Equal(new[] { "sil", "sh", "an", "n" }, lists[0].Select(p => p.PhoneName));
             Assert.Equal(new[] { PhoneType.Head, PhoneType.Mid, PhoneType.Tail, PhoneType.Sil }, lists[1].Select(p => p.Type));
-            var tail = lists[0][2];
+            var tail = lists[0][3];
             Assert.Equal(8f / 3 + 1, tail.StartTimeInSec, 4);
             Assert.Same(lists[1][0], tail.ReadOnlyNextItem);
             Assert.InRange(TimeController.Instance.GetPos(tail.StartTimeInSec), 1920 + 719, 1920 + 720);
@@ -50,7 +54,7 @@ namespace SingingTool.Tests.Controller.Params
             // The tail dragged far right stops MinPhoneTimeLenInSec before the next note's head.
             phones.EditPhoneStartTime(tail, 5);
             float headOfSecond = 4 - 0.2f;
-            float tailStart = phones.GetAllPhoneListsInActiveSingingTrack()[0][2].StartTimeInSec;
+            float tailStart = phones.GetAllPhoneListsInActiveSingingTrack()[0][3].StartTimeInSec;
             Assert.Equal(headOfSecond - ToolConstValues.MinPhoneTimeLenInSec, tailStart, 4);
             // The second note's head dragged right stops before its middle phone.
             phones.EditPhoneStartTime(phones.GetAllPhoneListsInActiveSingingTrack()[1][0], 1);
@@ -61,7 +65,7 @@ namespace SingingTool.Tests.Controller.Params
             AppController.Instance.Undo();
             Assert.Equal(3f, first.NotePhoneInfo.MidPartOverTailPartRatio);
             AppController.Instance.Redo();
-            Assert.Equal(tailStart, phones.GetAllPhoneListsInActiveSingingTrack()[0][2].StartTimeInSec, 4);
+            Assert.Equal(tailStart, phones.GetAllPhoneListsInActiveSingingTrack()[0][3].StartTimeInSec, 4);
             Assert.Equal(5, raised);
         }
     }

@@ -329,7 +329,6 @@ namespace SingingTool.Tests.Controller.Shell
             AddNotes(new Note(0, 480, 60));
             var windows = new Windows() { UploadProject = uploadProject };
             FeedbackController.FeedbackWinMgr = windows;
-            await FeedbackController.Instance.DoFeedback();
             windows.FeedbackJson = JsonConvert.SerializeObject(new { SuggestionContent = marker, UserMail = "a@example.org", ProjectJsonStr = (string)null, UUID = (string)null });
             await FeedbackController.Instance.DoFeedback();
 

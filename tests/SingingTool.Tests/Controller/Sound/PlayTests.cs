@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using SingingTool.Controller;
 using SingingTool.Controller.Interface;
 using SingingTool.Controller.SynthEngine;
+using SingingTool.Library.Audio;
 using SingingTool.Library;
 using SingingTool.Model;
 using Xunit;
@@ -244,7 +245,20 @@ namespace SingingTool.Tests.Controller.Sound
         [Fact]
         public void TheDeviceCheckPlaysTheTestSound()
         {
-            Assert.True(PlayControllerMgr.CheckWaveOutDeviceWorks());
+            string sound = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(WaveOutDeviceInfo).Assembly.Location), "Audio/TestWaveOut.wav");
+            long length = new NAudio.Wave.WaveFileReader(sound).Length;
+            long played = 0;
+            EventHandler<NAudio.Wave.WaveInEventArgs> count = (s, e) => Interlocked.Add(ref played, e.BytesRecorded);
+            NAudio.Wave.WaveOut.PlayedIntoNothing += count;
+            try
+            {
+                Assert.True(PlayControllerMgr.CheckWaveOutDeviceWorks());
+                WaitUntil(() => Interlocked.Read(ref played) >= length);
+            }
+            finally
+            {
+                NAudio.Wave.WaveOut.PlayedIntoNothing -= count;
+            }
         }
     }
 }

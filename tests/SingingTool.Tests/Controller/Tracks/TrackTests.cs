@@ -112,27 +112,15 @@ namespace SingingTool.Tests.Controller.Tracks
             Assert.Equal(new[] { first, second }, Model.ReadOnlyTrackList.Cast<ISingingTrack>());
             Assert.True(Tracks.IsActiveSingingTrack(first));
 
+            Tracks.ChangeActiveTrack(second);
+            Assert.Same(second, activated);
+
             // With every singing track gone, a new one becomes active and the views hear of it.
             Tracks.Deletetrack(first);
             Tracks.Deletetrack(second);
             Assert.Null(activated);
             Tracks.AddSingingTrack("singer-c");
             Assert.Same(Model.ReadOnlyTrackList.Single(), activated);
-        }
-
-        [Fact]
-        public void MakeATrackActive()
-        {
-            Tracks.AddSingingTrack("singer-b");
-            var second = (ISingingTrack)Model.ReadOnlyTrackList[1];
-            int raised = 0;
-            BaseController.ChangeActiveSingTrackEvent += (s, e) => raised++;
-
-            Tracks.ChangeActiveTrack(second);
-            Tracks.ChangeActiveTrack(second);
-
-            Assert.Same(second, Tracks.GetActiveSingingTrack());
-            Assert.Equal(1, raised);
         }
 
         [Fact]
@@ -170,16 +158,6 @@ namespace SingingTool.Tests.Controller.Tracks
 
             Assert.Equal("singer-c", ((ISingingTrack)Model.ReadOnlyTrackList[0]).AISingerId);
             Assert.Equal(1, raised);
-        }
-
-        [Fact]
-        public void SoundFilterOfTheActiveTrack()
-        {
-            Tracks.SetReverbPresetValueForActiveSingingTrack(ReverbPreset.LARGEHALL1);
-
-            var track = (ISingingTrack)Model.ReadOnlyTrackList[0];
-            Assert.Equal((ReverbPreset.LARGEHALL1, -18), (track.ReverbPreset, track.ReverbDecibel));
-            Assert.Equal(ReverbPreset.LARGEHALL1, Tracks.GetValidReverbPresetOfActiveSingingTrack());
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -166,14 +165,14 @@ namespace SingingTool.Module.EditWin.ParamBoard.Phone
             {
                 // For example, a phoneme at 1.00 s with the previous one at 0.90 s, dragged by
                 // -0.2 s, is limited to -0.074999 s.
-                if (prePhone != null && phone.StartTimeInSec + result - prePhone.StartTimeInSec < 0.025001)
+                if (phone.StartTimeInSec + result - prePhone.StartTimeInSec < 0.025001)
                 {
                     result = prePhone.StartTimeInSec + (float)0.025001 - phone.StartTimeInSec;
                 }
             }
             else
             {
-                if (postPhone != null && postPhone.StartTimeInSec - (phone.StartTimeInSec + result) < 0.025001)
+                if (postPhone.StartTimeInSec - (phone.StartTimeInSec + result) < 0.025001)
                 {
                     result = postPhone.StartTimeInSec - (float)0.025001 - phone.StartTimeInSec;
                 }
@@ -187,21 +186,16 @@ namespace SingingTool.Module.EditWin.ParamBoard.Phone
             double horPixPerUnit = _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit();
 
             float phoneNewStartTime = phone.StartTimeInSec + startTimeOffset;
-            // The neighbouring views are the ones bound to the phone's linked neighbours (reused
-            // views are not kept in phoneme order); the first and the last phone lack one.
-            PhoneView prePhoneView = canvas.Children.OfType<PhoneView>().FirstOrDefault(v => v.Phone == phone.ReadOnlyPrevItem);
-            PhoneView postPhoneView = canvas.Children.OfType<PhoneView>().FirstOrDefault(v => v.Phone == phone.ReadOnlyNextItem);
+            // The neighbouring views are found by their index in the canvas, so this assumes the
+            // children are in phoneme order and that the dragged view is not first or last.
+            int index = canvas.Children.IndexOf(view);
+            PhoneView prePhoneView = canvas.Children[index - 1] as PhoneView;
+            PhoneView postPhoneView = canvas.Children[index + 1] as PhoneView;
             // Only the views are resized while dragging; the model changes once, when the mouse is
             // released.
-            if (prePhoneView != null)
-            {
-                prePhoneView.Width = GetPhoneViewWidth(prePhoneView.Phone.StartTimeInSec, phoneNewStartTime, (float)horPixPerUnit);
-            }
+            prePhoneView.Width = GetPhoneViewWidth(prePhoneView.Phone.StartTimeInSec, phoneNewStartTime, (float)horPixPerUnit);
             view.SetValue(Canvas.LeftProperty, horPixPerUnit * TimeController.Instance.GetPos(phoneNewStartTime));
-            if (postPhoneView != null)
-            {
-                view.Width = GetPhoneViewWidth(phoneNewStartTime, postPhoneView.Phone.StartTimeInSec, (float)horPixPerUnit);
-            }
+            view.Width = GetPhoneViewWidth(phoneNewStartTime, postPhoneView.Phone.StartTimeInSec, (float)horPixPerUnit);
         }
 
         public bool HandleViewSignal(string signalName, object sender, object data)
