@@ -114,10 +114,11 @@ namespace SingingTool.Controller
             {
                 time = Math.Min(time, phone.ReadOnlyNextItem.StartTimeInSec - minLen);
             }
+            NotePhoneInfo old = PhoneInfo(note);
             var info = new NotePhoneInfo
             {
-                HeadPhoneTimeInSec = PhoneInfo(note).HeadPhoneTimeInSec,
-                MidPartOverTailPartRatio = PhoneInfo(note).MidPartOverTailPartRatio,
+                HeadPhoneTimeInSec = old.HeadPhoneTimeInSec,
+                MidPartOverTailPartRatio = old.MidPartOverTailPartRatio,
             };
             if (phone.Type == PhoneType.Head)
             {
