@@ -17,14 +17,16 @@ namespace SingingTool.Tests.Controller.Tracks
         public void QuantizeAndTripletFromTheMenu()
         {
             int changes = 0, first = App.GetQuantize();
+            // A new project takes the default quantize of the settings, which other tests change.
+            int quantize = first == 16 ? 8 : 16;
             BaseController.QuantizeChangeEvent += (s, e) => changes++;
 
-            App.SetQuantize(16);
-            App.SetQuantize(16);
-            Assert.Equal((16, 120), (App.GetQuantize(), App.QuantizeLengthInPos));
+            App.SetQuantize(quantize);
+            App.SetQuantize(quantize);
+            Assert.Equal((quantize, 1920 / quantize), (App.GetQuantize(), App.QuantizeLengthInPos));
             App.ExchangeIsTriplet();
             Assert.True(App.IsTriplet());
-            Assert.Equal(80, App.QuantizeLengthInPos);
+            Assert.Equal(1280 / quantize, App.QuantizeLengthInPos);
             Assert.Equal(2, changes);
             App.Undo();
             App.Undo();
