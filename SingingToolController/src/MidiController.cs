@@ -54,7 +54,7 @@ namespace SingingTool.Controller
             {
                 midi = new MidiFile(path, false);
             }
-            catch (Exception e) when (e is FormatException || e is EndOfStreamException)
+            catch (Exception)
             {
                 ValidationController.WarningMessageMgr?.ShowWarning("所选文件不是MIDI文件，请重新选择");
                 return;

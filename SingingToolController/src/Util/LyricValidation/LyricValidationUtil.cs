@@ -20,10 +20,12 @@ namespace SingingTool.Controller.Util.LyricValidation
         private static readonly CNDictionary.Core.CNDictionary Dictionary = new CNDictionary.Core.CNDictionary();
 
         /// <summary>
-        /// Every reading of the table, gathered from the whole CJK block.
+        /// Every reading of the table, gathered from the whole CJK block, and the syllables that the
+        /// table's source (npm pinyin 4.0.0) gives only as other readings of characters (谁 shei).
         /// </summary>
         private static readonly Lazy<HashSet<string>> Syllables = new Lazy<HashSet<string>>(() =>
-            new HashSet<string>(Dictionary.Translate(new string(Enumerable.Range(0x4E00, 0x9FFF - 0x4E00 + 1).Select(c => (char)c).ToArray())).Select(p => p.PinYin)));
+            new HashSet<string>(Dictionary.Translate(new string(Enumerable.Range(0x4E00, 0x9FFF - 0x4E00 + 1).Select(c => (char)c).ToArray())).Select(p => p.PinYin)
+                .Concat("chua dei den eng fiao hng kei lia lo me n nun shei zhei".Split(' '))));
 
         /// <summary>
         /// The reading of the lyric's first character, or null when it has none.

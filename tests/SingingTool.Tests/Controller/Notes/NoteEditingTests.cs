@@ -234,6 +234,8 @@ namespace SingingTool.Tests.Controller.Notes
         {
             var notes = DrawNotes(0);
             Assert.True(Edit.EditNotePronouncing(notes[0], "nou"));
+            // Other readings of a character: 谁 shei, 俩 lia.
+            Assert.True(Edit.EditNotePronouncing(notes[0], "shei") && Edit.EditNotePronouncing(notes[0], "lia"));
             Assert.True(Edit.EditNotePronouncing(notes[0], "Hang "));
             Assert.Equal("hang", notes[0].Pronouncing);
             Assert.False(Edit.EditNotePronouncing(notes[0], "xyz"));

@@ -51,6 +51,10 @@ namespace SingingTool.Tests.Controller.Sound
                 MidiController.Instance.DoImportMidiTrack();
                 Assert.Single(((SingingTrack)model.TrackList[0]).NoteList);
                 Assert.True(App.IsUndoListEmpty());
+                // A MIDI header with a damaged track.
+                System.IO.File.WriteAllBytes(warnings.File, Convert.FromHexString("4D546864000000060001000100604D54726B7FFFFFFF010203"));
+                MidiController.Instance.DoImportMidiTrack();
+                Assert.Single(((SingingTrack)model.TrackList[0]).NoteList);
 
                 AppConfig.Default.SingingServiceUrl = "http://127.0.0.1:1";
                 model.TempoList[0].Tempo = 9000;
@@ -61,8 +65,8 @@ namespace SingingTool.Tests.Controller.Sound
                 await PlayControllerMgr.StartPlayAsync(new CancellationTokenSource());
                 Assert.False(App.IsPlaying());
                 Assert.Equal(new[] { true, false }, loading.Values);
-                Assert.Equal(2, warnings.Shown.Count);
-                Assert.Contains("网络", warnings.Shown[1]);
+                Assert.Equal(3, warnings.Shown.Count);
+                Assert.Contains("网络", warnings.Shown[2]);
             }
             finally
             {
