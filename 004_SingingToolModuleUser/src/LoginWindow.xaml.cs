@@ -74,9 +74,9 @@ namespace SingingTool.Module.User
                 Uri uri = new Uri(e.Address);
                 if (uri.Query.Contains("authcode"))
                 {
-                    // Takes whatever follows the first '=' up to the next '='. For "?authcode=abc"
-                    // this is "abc", but "?authcode=abc&x=1" gives "abc&x".
-                    string authCode = uri.Query.Split('=')[1]; // authcode is in the 2nd place
+                    // Takes whatever follows the first '=' up to the next '&'. For "?authcode=abc"
+                    // and "?authcode=abc&x=1" this is "abc".
+                    string authCode = uri.Query.Split('=')[1].Split('&')[0]; // authcode is in the 2nd place
 
                     // Get Access key information
                     AccessKeyInfo accessKeyInfo = new AccessKeyInfo { PlatformId = _platformId, PlatformKey = _platformKey, AuthCode = authCode };
@@ -85,9 +85,8 @@ namespace SingingTool.Module.User
                         AccessKeyResponse accessKeyResponse = JsonConvert.DeserializeObject<AccessKeyResponse>(SendPostRequestAsync(_accessKeyServiceHost, JsonConvert.SerializeObject(accessKeyInfo)).Result);
                         if (accessKeyResponse != null && accessKeyResponse.Code == 200)
                         {
-                            // DialogResult is set before the account lookup, so the caller sees
-                            // true even if that lookup fails and no settings are saved.
-                            DialogResult = true;
+                            // DialogResult is set only after the account lookup succeeds and
+                            // settings are saved.
                             AccountUUId = accessKeyResponse.AccountUUId;
                             // Get account information (phone number)
                             AccountInfo accountInfo = new AccountInfo { PlatformId = _platformId, PlatformKey = _platformKey, AccountUUId = AccountUUId, AccessKey = accessKeyResponse.Accesskey };
@@ -104,6 +103,7 @@ namespace SingingTool.Module.User
                                 accounrConfig.AccountUUId = accessKeyResponse.AccountUUId;
                                 accounrConfig.PhoneNumber = response.PhoneNumber;
                                 accounrConfig.Save();
+                                DialogResult = true;
                                 // When the account lookup fails, the window stays open on the
                                 // callback page.
                                 Close();
