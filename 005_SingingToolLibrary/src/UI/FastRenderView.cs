@@ -82,6 +82,7 @@ namespace SingingTool.Library.UI
                 return;
             }
 
+            SystemEvents.SessionSwitch -= SystemEvents_SessionSwitch;
             DisposeDxRenderStuff();
             _disposed = true;
         }
@@ -108,6 +109,7 @@ namespace SingingTool.Library.UI
             Loaded += FastRenderView_Loaded;
             SizeChanged += FastRenderView_SizeChanged;
             SystemEvents.SessionSwitch += SystemEvents_SessionSwitch;
+            Unloaded += (s, e) => SystemEvents.SessionSwitch -= SystemEvents_SessionSwitch;
         }
 
         private void SystemEvents_SessionSwitch(object sender, SessionSwitchEventArgs e)
@@ -141,6 +143,8 @@ namespace SingingTool.Library.UI
 
         private void FastRenderView_Loaded(object sender, RoutedEventArgs e)
         {
+            SystemEvents.SessionSwitch -= SystemEvents_SessionSwitch;
+            SystemEvents.SessionSwitch += SystemEvents_SessionSwitch;
             EnsureDeviceContext();
             InvalidateVisual();
         }
@@ -205,11 +209,8 @@ namespace SingingTool.Library.UI
                     {
                         return;
                     }
-                    if (_isDeviceContextReadyToWork)
-                    {
-                        DisposeDxRenderStuff();
-                        _deviceContext = null;
-                    }
+                    DisposeDxRenderStuff();
+                    _deviceContext = null;
                     // The buffer is one pixel larger than the truncated size, with a floor of 100.
                     // For example, 250.6 becomes 251 and 40 becomes 100. The extra pixel keeps the
                     // >= checks true. Because of those checks, shrinking reuses the existing
