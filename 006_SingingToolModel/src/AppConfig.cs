@@ -73,7 +73,7 @@ namespace SingingTool.Model
         {
             // Convert.ToSingle parses with the current culture, so a value saved as "90,5" under
             // one locale may not read back under another.
-            get { return System.Convert.ToSingle(Get("DefaultTempoValue", "90.0")); }
+            get { return System.Convert.ToSingle(Get("DefaultTempoValue", "90")); }
             set { Set("DefaultTempoValue", value.ToString()); Save(); }
         }
 
