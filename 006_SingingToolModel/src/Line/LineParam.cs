@@ -182,7 +182,11 @@ namespace SingingTool.Model.Line {
         /// </summary>
         public void InsertNodeInOrder(LinkedListNode<LineParamNode> node) {
             var leftNode = GetMostRightNodePosLessThanX(node.Value.Pos);
-            _nodeLinkedList.AddAfter(leftNode, node);
+            if (leftNode == null) {
+                _nodeLinkedList.AddFirst(node);
+            } else {
+                _nodeLinkedList.AddAfter(leftNode, node);
+            }
             _isChanged = true;
         }
 
@@ -355,7 +359,7 @@ namespace SingingTool.Model.Line {
 
                 LinkedListNode<LineParamNode> rangeToNode = _nodeLinkedList.Last;
                 int reverseIndex = 0;
-                while (reverseIndex < _nodeLinkedList.Count - 1 - rangeToIndex) {
+                while (reverseIndex < _nodeLinkedList.Count - 2 - rangeToIndex) {
                     rangeToNode = rangeToNode.Previous;
                     ++reverseIndex;
                 }
@@ -426,7 +430,7 @@ namespace SingingTool.Model.Line {
             } else if (pos >= this.Back.Pos) {
                 return this.Back.Value;
             } else {
-                if (_itRightNode == this.End) {
+                if (_itRightNode == null || _itRightNode == this.End) {
                     //0.第一插值处理，（未初始化，或者插值曲线使用完毕）
                     var itLeftNewNode = GetMostRightNodePosLessThanX(pos);
                     if (itLeftNewNode == null) {
