@@ -80,10 +80,6 @@ namespace Speech.Synthesis.Singing
             List<uint> timestampIds = new List<uint>();
             var phoneSet = this.GetPhoneSetInternal(language);
 
-            // The count written is that of all items, but only phones found in the phone set are
-            // written below, so the two can differ.
-            uint size = (uint)alignmentList.PhoneDurationItemList.Count;
-            templateWriter.Write(size);
             uint timestamp = 0;
             foreach (var item in alignmentList.PhoneDurationItemList)
             {
@@ -104,6 +100,11 @@ namespace Speech.Synthesis.Singing
                     timestampIds.Add(timestamp);
                 }
             }
+
+            // The count written is that of the phones found in the phone set, which are the only
+            // ones written below.
+            uint size = (uint)phonemeIds.Count;
+            templateWriter.Write(size);
 
             // All ids are written first and then all timestamps, not as interleaved pairs.
             foreach (var phoneId in phonemeIds)
