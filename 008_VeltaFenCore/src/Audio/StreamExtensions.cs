@@ -33,7 +33,7 @@ namespace VeltaFen.Core.Audio
             // not positive.
             var endPos = wavReader.Length - length;
 
-            if (endPos > 0)
+            if (endPos > startPos)
             {
                 wavReader.Position = startPos;
                 byte[] buffer = new byte[1024];
