@@ -54,7 +54,7 @@ namespace VeltaFen.Core.Music.Schema
                 String[] s = line.Split("\t".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
 
                 // Fields 1 to 5 are read by position; Convert throws on text that is not a number.
-                if (s[0].Equals("header") && MusicUtility.CheckScore(s, s.Length))
+                if (s.Length > 0 && s[0].Equals("header") && MusicUtility.CheckScore(s, s.Length))
                 {
                     this.Tempo = Convert.ToSingle(s[1]);
                     this.NotesPerBeat = Convert.ToInt32(s[2]);
