@@ -36,6 +36,7 @@ namespace VeltaFen.Core.Music
                     {
                         var finaLlist = SplitNoteFeatureGroup(item);
                         list.AddRange(finaLlist);
+                        clip = new ScoreTemplate();
                     }
                     else
                     {
