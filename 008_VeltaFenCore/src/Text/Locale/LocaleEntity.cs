@@ -6,6 +6,10 @@ namespace VeltaFen.Core.Text.Locale {
         public LocaleEntity(int startLoc, int endLoc) : base(startLoc, endLoc) {
         }
 
+        public LocaleEntity(int startLoc, int endLoc, string localInfo) : base(startLoc, endLoc) {
+            LocalInfo = localInfo;
+        }
+
         public string LocalInfo { get; }
     }
 }
