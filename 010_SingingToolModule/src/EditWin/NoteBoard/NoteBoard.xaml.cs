@@ -625,8 +625,15 @@ namespace SingingTool.Module.EditWin.NoteBoard
                     // committed before the editor moves to the clicked note.
                     if (noteCanvas.Children.Contains(_noteLyricInputView) && _noteLyricInputView.Visibility == Visibility.Visible)
                     {
+                        if (_noteTextInputType == NoteTextInputType.Pronouncing)
+                        {
+                            EditWinController.Instance.EditNotePronouncing(_noteLyricInputView.GetActingNote(), _noteLyricInputView.GetText());
+                        }
+                        else
+                        {
+                            EditWinController.Instance.EditNoteCharacter(_noteLyricInputView.GetActingNote(), _noteLyricInputView.GetText(), false);
+                        }
                         _noteTextInputType = NoteTextInputType.Lyric;
-                        EditWinController.Instance.EditNoteCharacter(_noteLyricInputView.GetActingNote(), _noteLyricInputView.GetText(), false);
                         _noteLyricInputView.LayoutAndShowWithNote(note, EditWinController.Instance.GetPianoRollerKeyHeightInPix(), note.Lyric); //转到下一个音符
                     }
                     else
