@@ -202,24 +202,26 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
 
             LinkedListNode<LineParamNode> endNode = lineParam.End;
             if (isEditingLine) endNode = endNode.Previous;
-            SolidColorBrush bg = new SolidColorBrush(renderTarget, new RawColor4(1f, 1f, 1f, 1f));
-            while (curNode != endNode)
+            using (SolidColorBrush bg = new SolidColorBrush(renderTarget, new RawColor4(1f, 1f, 1f, 1f)))
             {
-                // Stops once the pen passes the right edge, since no later node can be visible.
-                if (p0.X >= renderViewMaxX) break;
-                if (curNode.Value.Pos - frontNode.Pos <= minPosDiff &&
-                    Math.Abs(curNode.Value.Value - frontNode.Value) <= minValueDiff)
+                while (curNode != endNode)
                 {
+                    // Stops once the pen passes the right edge, since no later node can be visible.
+                    if (p0.X >= renderViewMaxX) break;
+                    if (curNode.Value.Pos - frontNode.Pos <= minPosDiff &&
+                        Math.Abs(curNode.Value.Value - frontNode.Value) <= minValueDiff)
+                    {
+                        curNode = curNode.Next;
+                        continue;
+                    }
+
+                    RawVector2 p1 = GetRawVector2ByNode(curNode.Value, pixPerPos, visibleOffsetPos, ActualHeight);
+                    renderTarget.DrawLine(p0, p1, bg, 2.5f);
+
+                    p0 = p1;
+                    frontNode = curNode.Value;
                     curNode = curNode.Next;
-                    continue;
                 }
-
-                RawVector2 p1 = GetRawVector2ByNode(curNode.Value, pixPerPos, visibleOffsetPos, ActualHeight);
-                renderTarget.DrawLine(p0, p1, bg, 2.5f);
-
-                p0 = p1;
-                frontNode = curNode.Value;
-                curNode = curNode.Next;
             }
         }
 
