@@ -293,6 +293,8 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
                 renderTarget.DrawGeometry(pathGeometry, solidColorBrush, 2);
             geometrySink.Dispose();
             pathGeometry.Dispose();
+            strokeStyle.Dispose();
+            solidColorBrush.Dispose();
         }
         #endregion
         #region 渲染
