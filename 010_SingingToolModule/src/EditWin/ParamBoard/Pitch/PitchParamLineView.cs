@@ -265,6 +265,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
                 0.3f));
             RawRectangleF rect = new RawRectangleF(minX,0,maxX,(float)this.ActualHeight);
             renderTarget.FillRectangle(rect,solidColorBrush);
+            solidColorBrush.Dispose();
         }
 
         private void DrawLine(RenderTarget renderTarget, LineParam lineParam, bool isEditingLine)
@@ -323,6 +324,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
                 currentPoint = nextPoint;
                 lastNode = currentNode.Value;
             }
+            solidColorBrush.Dispose();
         }
 
         private void RenderEditingPitchView(RenderTarget renderTarget)
