@@ -176,6 +176,11 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.Vibrato {
         /// pitch mode plus selector, with focus returned to the main window.
         /// </summary>
         private void VibratoEditDlg_Closed(object sender, EventArgs e) {
+            FastPlayController.ChangePlaybackStatusEvent -= PlayController_ChangePlaybackStatusEvent;
+            VibratoParamController.ChangeEditingVibratoStyleEvent -= VibratoParamController_ChangeEditingVibratoStyleEvent;
+            AppController.ChangeEditModeEvent -= AppController_ChangeEditMode;
+            AppController.ChangeEditParamType -= AppControllerChangeEditParamType;
+            AppController.ChangeLineParamInputMode -= AppController_ChangeLineParamInputMode;
             IAppStatus appStatus = AppController.Instance.AppStatus;
             if (appStatus.EditMode == EditMode.EditNote) {
                 //退出到选区编辑模式
