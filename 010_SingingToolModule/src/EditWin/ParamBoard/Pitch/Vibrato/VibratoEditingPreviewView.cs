@@ -218,7 +218,12 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.Vibrato
             // The curve is drawn after both rectangles so it stays on top of their fills.
             renderTarget.DrawGeometry(pathGeometry, brushLine, 2.5f);
 
-            // The brushes made above are not disposed here, only the geometry and its sink.
+            // The brushes made above are disposed here, along with the geometry and its sink.
+            brushRect.Dispose();
+            brushRectOutline.Dispose();
+            brushRect2.Dispose();
+            brushRectOutline2.Dispose();
+            brushLine.Dispose();
             geometrySink.Dispose();
             pathGeometry.Dispose();
         }
