@@ -21,6 +21,7 @@ namespace SingingTool.Module.Loading
 		private int _cycleTimes;
         private readonly DispatcherTimer _timer = new DispatcherTimer();
 		private CancellationTokenSource _cts;
+		private bool _isClosing;
 
 
 		public PlayLoadingDlg()
@@ -72,8 +73,9 @@ namespace SingingTool.Module.Loading
 				_cts = null;
 
                 // The finally block runs whether playback finished, failed or was cancelled. An
-                // already assigned DialogResult is kept; otherwise true closes the dialog.
-                if (!DialogResult.HasValue)
+                // already assigned DialogResult is kept, and a closing dialog is left alone; otherwise
+                // true closes the dialog.
+                if (!_isClosing && !DialogResult.HasValue)
                 {
                     DialogResult = true;
                 }
@@ -82,6 +84,8 @@ namespace SingingTool.Module.Loading
 
 		private void PlayLoadingDlg_Closing(object sender, CancelEventArgs e)
 		{
+            _isClosing = true;
+
             _timer.Stop();
 
             _cts?.Cancel();
