@@ -9,6 +9,7 @@ namespace SingingTool.Module.ScrollZoomBoard
     public partial class ScrollZoomBoard : UserControl
     {
         private IScrollZoomBoardMgr _mgr;
+        private bool _isUpdatingView;
 
         public ScrollZoomBoard()
         {
@@ -46,6 +47,8 @@ namespace SingingTool.Module.ScrollZoomBoard
         /// 
         private void NotifyZoomChanged()
         {
+            if (_isUpdatingView)
+                return;
             // 同时改变横纵轴缩放级别，以保证整个缩放过程只会触发一次刷新函数
             _mgr.OnZoomLevelChanged((int)hSlider.Value, (int)vSlider.Value);
         }
@@ -108,8 +111,16 @@ namespace SingingTool.Module.ScrollZoomBoard
             int vSliderValue = _mgr.CurrentVerticalZoomLevel;
 
             // 更新 Slider 的值
-            hSlider.Value = hSliderValue;
-            vSlider.Value = vSliderValue;
+            _isUpdatingView = true;
+            try
+            {
+                hSlider.Value = hSliderValue;
+                vSlider.Value = vSliderValue;
+            }
+            finally
+            {
+                _isUpdatingView = false;
+            }
 
             // 计算 Scrollbar 的范围
             // 获得内容在一倍缩放下的尺寸
