@@ -134,16 +134,16 @@ namespace SingingTool
             else
             {
                 bool rst;
-                // Runs on whatever thread crashed. A main window that is missing or not a
-                // MainWindow gets no save attempt, and the save's result is not checked before
-                // Shutdown.
+                // The question is asked on whatever thread crashed; the save and Shutdown run on
+                // the UI thread. A main window that is missing or not a MainWindow gets no save
+                // attempt, and the save's result is not checked before Shutdown.
                 if (MessageBoxResult.Yes == MessageBox.Show(@"应用程序中发生了无法处理的异常，将被强制关闭，关闭之前是否尝试保存当前工程？", ToolConstValues.AppName
                         , MessageBoxButton.YesNo, MessageBoxImage.Error))
                 {
-                    (Current.MainWindow as MainWindow)?.MainMenu_File_SaveAs(out rst);
+                    Current.Dispatcher.Invoke(() => (Current.MainWindow as MainWindow)?.MainMenu_File_SaveAs(out rst));
                 }
             }
-            Shutdown();
+            Current.Dispatcher.Invoke(() => Shutdown());
         }
     }
 }
