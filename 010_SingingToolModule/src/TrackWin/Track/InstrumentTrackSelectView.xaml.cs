@@ -148,14 +148,16 @@ namespace SingingTool.Module.TrackWin.Track
 
         private void SelectedAreaMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (_trk == null || !_trk.Selected || !_isLeftMouseDown)
+            if (!_isLeftMouseDown)
             {
                 return;
             }
 
-            // The offset is committed only on release. If the clip is deselected mid-drag, this
-            // returns early and the capture and down flag remain set.
-            InstrumentController.Instance.UpdateInstrumentTrackOffset();
+            // The offset is committed only on release, and only while the clip is still selected.
+            if (_trk != null && _trk.Selected)
+            {
+                InstrumentController.Instance.UpdateInstrumentTrackOffset();
+            }
             _isLeftMouseDown = false;
             selectedArea.ReleaseMouseCapture();
 
