@@ -337,10 +337,9 @@ namespace SingingTool.Module.TrackWin.Track
                 // 否则取全部采样点后重新采样
                 else
                 {
-                    var oneNoteSmpStartPos = offsetWaveSampleCnt;
-                    // Sample-level drawing starts from the segment's first sample, not the visible
-                    // start, yet is placed from `start`. This keeps x and sample index in step
-                    // only when the segment begins inside the view.
+                    var oneNoteSmpStartPos = offsetWaveSampleCnt + Convert.ToInt32(posWavLen * (start - bpmStart));
+                    // Sample-level drawing starts from the sample at the visible start and is
+                    // placed from `start`, so x and sample index stay in step.
                     var oneNoteSmpEndPos = Math.Min(offsetWaveSampleCnt + Convert.ToInt32(posWavLen * (end - bpmStart)), wavesSampleCnt);
                     for (int j = oneNoteSmpStartPos; j < oneNoteSmpEndPos; j++)
                     {
@@ -382,6 +381,7 @@ namespace SingingTool.Module.TrackWin.Track
 
             left_sink.Dispose();
             leftPath.Dispose();
+            waveBrush.Dispose();
 
             if (right_sink != null)
             {
@@ -397,17 +397,21 @@ namespace SingingTool.Module.TrackWin.Track
         protected override void DoRender(SharpDX.Direct2D1.RenderTarget renderTarget)
         {
             _mutex.WaitOne();
-
-            if (_instTrack != null)
+            try
             {
-                renderTarget.Clear(null);
+                if (_instTrack != null)
+                {
+                    renderTarget.Clear(null);
 
-                var offset = InstrumentController.Instance.GetOffsetInPos(_instTrack);
-                DrawWave(renderTarget, offset);
+                    var offset = InstrumentController.Instance.GetOffsetInPos(_instTrack);
+                    DrawWave(renderTarget, offset);
 
+                }
             }
-
-            _mutex.ReleaseMutex();
+            finally
+            {
+                _mutex.ReleaseMutex();
+            }
         }
 
 
