@@ -278,6 +278,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
                     SolidColorBrush borderBrush = new SolidColorBrush(renderTarget, borderColor);
     
                     renderTarget.DrawGeometry(preRenderGeometry, borderBrush, 1.5f);
+                    borderBrush.Dispose();
                 }
             }
         }
@@ -319,7 +320,9 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
                         //预览底图
                         var fillBrush = new SolidColorBrush(renderTarget, borderColor, new BrushProperties { Opacity = 0.2f });
                         renderTarget.FillGeometry(preRenderGeometry, fillBrush);
+                        fillBrush.Dispose();
                     }
+                    borderBrush.Dispose();
                 }
             }
         }

@@ -209,6 +209,8 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
             SolidColorBrush lineBrush = new SolidColorBrush(renderTarget, new RawColor4(0f, 0f, 1f, 0.3f));
             renderTarget.FillRectangle(rect, fillBrush);
             renderTarget.DrawRectangle(rect, lineBrush);
+            fillBrush.Dispose();
+            lineBrush.Dispose();
         }
 
         private RawVector2 GetRawVector2ByNode(LineParamNode node, double pixPerPos, double visibleOffsetPos, double actualHeight)
