@@ -85,6 +85,7 @@ namespace SingingTool.Module.Loading
 		private void PlayLoadingDlg_Closing(object sender, CancelEventArgs e)
 		{
             _isClosing = true;
+            FastPlayController.LoadingStatusChangedEvent -= PlayController_LoadingStatusChangedEvent;
 
             _timer.Stop();
 
