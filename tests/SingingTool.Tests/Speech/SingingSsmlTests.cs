@@ -14,11 +14,12 @@ namespace SingingTool.Tests.Speech
     {
         private static readonly XNamespace Mstts = "http://www.w3.org/2001/mstts";
 
-        // 你 sung from 0.2 s after a silence, with three 5 ms pitch frames.
+        // 你 sung from 0.2 s after a silence, with three 5 ms pitch frames; ei_ is not in the
+        // phone set and is left out of the template.
         private static SingingSynthesisParams Params(string scoreBase64 = null)
         {
             var durations = new PhoneDuration();
-            foreach (var (phone, start) in new[] { ("sil", 0f), ("n", 0.2f), ("i_", 0.3f), ("i_", 0.5f) })
+            foreach (var (phone, start) in new[] { ("sil", 0f), ("n", 0.2f), ("i_", 0.3f), ("ei_", 0.4f), ("i_", 0.5f) })
             {
                 durations.PhoneDurationItemList.Add(new PhoneDurationItem { PhoneItem = new Phone { Data = phone }, StartTimeInSec = start });
             }

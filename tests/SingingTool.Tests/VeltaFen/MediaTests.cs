@@ -31,6 +31,8 @@ namespace SingingTool.Tests.VeltaFen
             Assert.Equal(4000, cut.Count);
             Assert.Equal(4000, cut.First());
             Assert.Equal(7999, cut.Last());
+            // Trims that together cover the whole second leave nothing.
+            Assert.Null(wave.SubStream(0.75f, 0.5f));
         }
 
         [Fact]

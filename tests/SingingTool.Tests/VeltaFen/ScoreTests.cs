@@ -99,6 +99,12 @@ namespace SingingTool.Tests.VeltaFen
             Assert.Equal(Lyric.Substring(0, 19), clips[0].ToLyric());
             Assert.Equal(Lyric.Substring(17, 13), clips[1].ToLyric());
             Assert.Equal(1.5f, clips[2].Header.RemovedSilenceTimeInSec);
+
+            // The removed silence of a long first fragment stays with its own clips.
+            template = new ScoreTemplate();
+            template.Fragments.Add(Fragment(0, 30, 1.5f));
+            template.Fragments.Add(Fragment(32, 2, 0));
+            Assert.Equal(new[] { 1.5f, 0, 0 }, template.Split().Select(c => c.Header.RemovedSilenceTimeInSec));
         }
 
         private const string Lyric = "abcdefghijklmnopqrstuvwxyzABCDEFGH";

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using SingingTool.Const;
@@ -53,7 +54,13 @@ namespace SingingTool.Tests.Controller.Notes
             File.WriteAllText(junkPath, "no project");
             Assert.False(App.OpenAppProjectFile(junkPath, out newer));
             Assert.False(newer);
+
+            // Where the decimal separator is a comma, a new project still starts at 90 BPM.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             App.NewAppModel("");
+            CultureInfo.CurrentCulture = culture;
+            Assert.Equal(9000, App.AppModel.ReadOnlyTempoList[0].Tempo);
         }
 
         [Fact]
