@@ -196,11 +196,10 @@ namespace SingingTool.Module.TrackWin.Track
             }
 
             // 因为歌手类型变化，音轨会影响到这里，所以要重新找到BPM变化点，然后重新算
-            int headBarCount = AppController.Instance.GetInvalidHeadBarsLenInPos();
+            int headBarsLenInPos = AppController.Instance.GetInvalidHeadBarsLenInPos();
 
-            // Despite the name this is in position units, not pixels: head-bar length plus the
-            // track offset.
-            int actualSingerStartPosInPixel = headBarCount + posOffset;
+            // In position units: head-bar length plus the track offset.
+            int actualSingerStartPos = headBarsLenInPos + posOffset;
 
             var tempoList = AppController.Instance.AppModel.ReadOnlyTempoList;
             IList<SongTempo> reCacBpmChgPos = new List<SongTempo>();
@@ -208,7 +207,7 @@ namespace SingingTool.Module.TrackWin.Track
             // position zero. Every tempo change at or before that point only sets the opening
             // tempo; later ones are copied after it, so sample counting always starts at the first
             // audible sample.
-            int reCacSingerPos = actualSingerStartPosInPixel >= 0 ? actualSingerStartPosInPixel : 0;
+            int reCacSingerPos = actualSingerStartPos >= 0 ? actualSingerStartPos : 0;
             var hdrTmo = new SongTempo() { Pos = reCacSingerPos };
             reCacBpmChgPos.Add(hdrTmo);
             foreach (var s in tempoList)
@@ -228,9 +227,9 @@ namespace SingingTool.Module.TrackWin.Track
             var offsetWaveSampleCnt = 0;
             // When the track starts before zero, the samples that fall before zero are skipped.
             // For example, -0.5 s at 44100 Hz skips 22050 samples.
-            if (actualSingerStartPosInPixel < 0)
+            if (actualSingerStartPos < 0)
             {
-                offsetWaveSampleCnt = (int)(-(TimeController.Instance.GetTime(actualSingerStartPosInPixel)) * _instTrack.SampleRate);
+                offsetWaveSampleCnt = (int)(-(TimeController.Instance.GetTime(actualSingerStartPos)) * _instTrack.SampleRate);
             }
             for (int i = 0; i < reCacBpmChgPos.Count; i++)
             {
