@@ -32,8 +32,7 @@ namespace AzureToolKit.Core
             }
             // InsertOrReplace overwrites any row with the same service and client version keys, so
             // re-uploading a release replaces its URL.
-            var q = TableOperation.InsertOrReplace(version);
-            await _cloudTable.ExecuteAsync(q).ConfigureAwait(false);
+            await _cloudTable.ExecuteAsync(TableOperation.InsertOrReplace(version)).ConfigureAwait(false);
         }
 
         public IEnumerable<VersionInfo> ListAll()
@@ -50,9 +49,9 @@ namespace AzureToolKit.Core
                     return await _cloudTable.ExecuteQuerySegmentedAsync(new TableQuery<VersionInfo>(), token);
                 }).Result;
                 token = rs.ContinuationToken;
-                foreach (var i in rs)
+                foreach (var row in rs)
                 {
-                    yield return i;
+                    yield return row;
                 }
             } while (token != null);
         }

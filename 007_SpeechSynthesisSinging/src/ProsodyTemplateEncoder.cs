@@ -77,14 +77,14 @@ namespace Speech.Synthesis.Singing
             PhoneDuration alignmentList, BinaryWriter templateWriter, string language)
         {
             List<short> phonemeIds = new List<short>();
-            List<uint> timestampIds = new List<uint>();
+            List<uint> ticks = new List<uint>();
             var phoneSet = this.GetPhoneSetInternal(language);
 
             uint timestamp = 0;
             foreach (var item in alignmentList.PhoneDurationItemList)
             {
                 // Times are in 5 ms ticks: 0.125 s becomes Round(25.0) = 25.
-                timestamp = (uint)System.Math.Round(item.StartTimeInSec * 200);
+                timestamp = (uint)System.Math.Round(item.StartTimeInSec * MusicUtility.Interval);
                 string phone = item.PhoneItem.Data.ToLowerInvariant();
                 // The aligner's "sp" pause is stored as silence so that it finds the "sil" id.
                 if (phone == "sp")
@@ -97,7 +97,7 @@ namespace Speech.Synthesis.Singing
                 if (phoneSet.TryGetValue(phone, out var val))
                 {
                     phonemeIds.Add(val);
-                    timestampIds.Add(timestamp);
+                    ticks.Add(timestamp);
                 }
             }
 
@@ -112,9 +112,9 @@ namespace Speech.Synthesis.Singing
                 templateWriter.Write(phoneId);
             }
 
-            foreach (var timestampId in timestampIds)
+            foreach (var tick in ticks)
             {
-                templateWriter.Write(timestampId);
+                templateWriter.Write(tick);
             }
 
             uint paddingSize = 0;

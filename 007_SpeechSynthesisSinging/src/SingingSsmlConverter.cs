@@ -73,9 +73,7 @@ namespace Speech.Synthesis.Singing
             var echoScened = param.EchoScene == EchoScene.None ? emotionAdded : string.Format(EchoSettingTemplate, emotionAdded, Enum.GetName(typeof(EchoScene), param.EchoScene));
             // The voice element is always written, even when VoiceFont is null.
             var voicingAdded = string.Format(VoicingTemplate, echoScened, param.VoiceFont);
-            var speaked = string.Format(SpeakTemplate, voicingAdded, param.Language);
-
-            return speaked;
+            return string.Format(SpeakTemplate, voicingAdded, param.Language);
         }
 
         private void ProcessParam(SingingSynthesisParams singingParam)
@@ -84,8 +82,7 @@ namespace Speech.Synthesis.Singing
             // TemplateBase64 already given is kept.
             if (singingParam.PhoneDurations?.PhoneDurationItemList?.Any() == true)
             {
-                byte[] tmpl;
-                tmpl = this.templateEncoder.GenerateProsodyTemplate(
+                byte[] tmpl = this.templateEncoder.GenerateProsodyTemplate(
                     singingParam.PhoneDurations,
                     singingParam.Language.ToLower(),
                     singingParam.F0ValueList?.F0Value);

@@ -112,7 +112,7 @@ namespace Speech.Synthesis.Singing
                 if (previsitPlain[index].Name == "mstts:prosody_template")
                 {
                     var tmpl = string.Empty;
-                    var sc = string.Empty;
+                    var score = string.Empty;
                     var tmplAttr = previsitPlain[index].Attributes?["templateStream"];
                     var scoreAttr = previsitPlain[index].Attributes?["scoreStream"];
                     if (!string.IsNullOrEmpty(tmplAttr?.Value))
@@ -121,9 +121,9 @@ namespace Speech.Synthesis.Singing
                     }
                     if (!string.IsNullOrEmpty(scoreAttr?.Value))
                     {
-                        sc = scoreAttr.Value;
+                        score = scoreAttr.Value;
                     }
-                    var dumpedTmpl = new InMemoryTemplatePack(tmpl, sc);
+                    var dumpedTmpl = new InMemoryTemplatePack(tmpl, score);
                     currentFont.Add(dumpedTmpl);
                     var append = doc.CreateAttribute("template");
                     append.Value = dumpedTmpl.TemplateName;
@@ -142,9 +142,9 @@ namespace Speech.Synthesis.Singing
                         var font = previsitPlain[index].Attributes["name"].Value;
                         // A voice that appears more than once gathers the packs from all its
                         // elements into one list.
-                        if (dumpDict.TryGetValue(font, out var y))
+                        if (dumpDict.TryGetValue(font, out var earlierPacks))
                         {
-                            currentFont.AddRange(y);
+                            currentFont.AddRange(earlierPacks);
                         }
 
                         // A voice element without a name leaves its packs to the next named voice
@@ -196,13 +196,13 @@ namespace Speech.Synthesis.Singing
         }
 
         /// <summary>
-        /// The caller owns intData and must dispose it to release the template streams.
+        /// The caller owns dump and must dispose it to release the template streams.
         /// </summary>
-        public string Normalize(string ssmlText, out ISingingTemplateDump intData)
+        public string Normalize(string ssmlText, out ISingingTemplateDump dump)
         {
             Dictionary<string, IList<ITemplatePack>> dumpDict = new Dictionary<string, IList<ITemplatePack>>();
             var normalized = this.NormalizeNExtractFontTemplateMapping(ssmlText, dumpDict);
-            intData = new SingingTemplateDump(dumpDict);
+            dump = new SingingTemplateDump(dumpDict);
 
             return normalized;
         }

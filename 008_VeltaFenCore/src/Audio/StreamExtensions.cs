@@ -19,8 +19,8 @@ namespace VeltaFen.Core.Audio
             stream.Position = 0;
 
             var wavReader = new WaveFileReader(stream);
-            Stream cStream = new MemoryStream();
-            var wavWriter = new WaveFileWriter(new IgnoreDisposeStream(cStream), wavReader.WaveFormat);
+            Stream trimmedStream = new MemoryStream();
+            var wavWriter = new WaveFileWriter(new IgnoreDisposeStream(trimmedStream), wavReader.WaveFormat);
 
             var sampleRate = wavReader.WaveFormat.SampleRate;
             // Whole sample frames keep the cut aligned to BlockAlign; at 16 kHz mono 16-bit, 0.5 s
@@ -28,10 +28,10 @@ namespace VeltaFen.Core.Audio
             var startPos = (int) (startRemovedLengthInSec * sampleRate) * wavReader.WaveFormat.BlockAlign;
             // Derived from the combined trim so the end cut is measured in frames; with 0.5 s and
             // 0.25 s at 16 kHz, 2-byte frames, 24000 - 16000 = 8000 bytes.
-            var length = (int) ((startRemovedLengthInSec + endRemovedLengthInSec) * sampleRate) * wavReader.WaveFormat.BlockAlign - startPos;
+            var endRemovedBytes = (int) ((startRemovedLengthInSec + endRemovedLengthInSec) * sampleRate) * wavReader.WaveFormat.BlockAlign - startPos;
             // The end offset inside the data chunk; when the trims cover the whole clip this is
             // not positive.
-            var endPos = wavReader.Length - length;
+            var endPos = wavReader.Length - endRemovedBytes;
 
             if (endPos > startPos)
             {
@@ -50,8 +50,8 @@ namespace VeltaFen.Core.Audio
                 // Disposing the writer finalises the header sizes; the wrapper keeps the memory
                 // stream open for the caller.
                 wavWriter?.Dispose();
-                cStream.Position = 0;
-                return cStream;
+                trimmedStream.Position = 0;
+                return trimmedStream;
             }
             return null;
         }

@@ -31,8 +31,8 @@ namespace VeltaFen.Core.Music {
 
         private const float MinLegalF0 = 4.0f;
         private const int MiddelAPitch = 69;
-        private const float MiddleAMel = 6.0868f;
-        private const double HalfStepMel = 5.776226E-2;
+        private const float MiddleALogF0 = 6.0868f;
+        private const double HalfStepLogF0 = 5.776226E-2;
         /// <summary>
         /// A segment longer than this is cut into chunks of at most this many characters by
         /// DivideLyric.
@@ -123,8 +123,7 @@ namespace VeltaFen.Core.Music {
             SyllableFeature sf = new SyllableFeature {
                 NoteFeatures = { nf }
             };
-            PhoneFeature pf = new PhoneFeature("sil", 1);
-            sf.PhoneFeatures.Add(pf);
+            sf.PhoneFeatures.Add(new PhoneFeature("sil", 1));
 
             return sf;
         }
@@ -149,13 +148,13 @@ namespace VeltaFen.Core.Music {
         /// semitone count; for example, 12 semitones doubles the base. A negative index marks a
         /// rest and gives 0, and an unknown octave sign also gives 0.
         /// </summary>
-        public static float GetF0(float baseF0, int noteIndex, string pitch ,int lineCount) {
+        public static float GetF0(float baseF0, int noteIndex, string octaveSign ,int lineCount) {
             float f0;
             if (noteIndex >= 0)
             {
-                if (OctaveSignToPitchOffset.ContainsKey(pitch))
+                if (OctaveSignToPitchOffset.ContainsKey(octaveSign))
                 {
-                    f0 = Convert.ToSingle(Math.Round(baseF0 * Math.Pow(2.0, (noteIndex + OctaveSignToPitchOffset[pitch]) / 12f), 7));
+                    f0 = Convert.ToSingle(Math.Round(baseF0 * Math.Pow(2.0, (noteIndex + OctaveSignToPitchOffset[octaveSign]) / 12f), 7));
                 }
                 else {
                     string.Format("the {0} line : the pitch is wrong!", lineCount);
@@ -174,13 +173,13 @@ namespace VeltaFen.Core.Music {
 
         /// <summary>
         /// Maps a frequency to a MIDI-style pitch number around 69 from the natural log, with one
-        /// step per HalfStepMel; values under MinLegalF0 count as unvoiced and give 0.
+        /// step per HalfStepLogF0; values under MinLegalF0 count as unvoiced and give 0.
         /// </summary>
         public static int F0ToPitch(float f0) {
             if (f0 < MinLegalF0)
                 return 0;
             var logf0 = Math.Log(f0);
-            return MiddelAPitch + (int)Math.Round((logf0 - MiddleAMel) / HalfStepMel);
+            return MiddelAPitch + (int)Math.Round((logf0 - MiddleALogF0) / HalfStepLogF0);
         }
 
         
@@ -222,9 +221,8 @@ namespace VeltaFen.Core.Music {
         /// pinyin entries, or the index runs past the list.
         /// </summary>
         public static List<string> GeneratePhoneList(QuantifiedScore score) {
-            var ls = score.ToLyric();
             List<string> phoneList = new List<string>();
-            var pinyinSeq = _cNDictionary.Translate(ls);
+            var pinyinSeq = _cNDictionary.Translate(score.ToLyric());
 
             var qns = score.Notes;
             int index = 0;
@@ -320,24 +318,24 @@ namespace VeltaFen.Core.Music {
         /// </summary>
         public static List<ScoreCharacter> GenerateScoreCharacterList(QuantifiedScore score, List<string> phoneList) {
             
-            var height = "2";
+            var leadingSilenceTime = "2";
             var scoreCharacterList = new List<ScoreCharacter>();
 
             var scoreCharacter = new ScoreCharacter();
             scoreCharacter.PhoneSeq.Add("sil");
             // The leading silence's Time is set from the string "2", which parses to 2.
-            scoreCharacter.Time = Convert.ToSingle(height);
+            scoreCharacter.Time = Convert.ToSingle(leadingSilenceTime);
             scoreCharacterList.Add(scoreCharacter);
 
             int lineCount = 1;
             int index = 0;
-            float beatTime = Convert.ToSingle(SecondsPerMinute / score.Header.Tempo);
+            float beatTime = SecondsPerMinute / score.Header.Tempo;
             float baseF0 = NameToPitch[score.Header.BasePitch];
             float accBeats = 0;
 
             int noteIndex = 0;
-            string pitch = string.Empty;
-            float time = 0;
+            string octaveSign = string.Empty;
+            float beats = 0;
             float f0 = 0;
             var tonePhone = string.Empty;
 
@@ -345,12 +343,12 @@ namespace VeltaFen.Core.Music {
 
                 if (!string.IsNullOrEmpty(note.Lyric) && note.NoteType != NoteType.Rest) {
                     noteIndex = NumberToPitchOffset[note.ToNoteValueString()];
-                    pitch = note.ToOctaveSignEnum().ToString();
-                    time = Convert.ToSingle(note.NoteDuration) / score.Header.Measure;
-                    accBeats += time;
+                    octaveSign = note.ToOctaveSignEnum().ToString();
+                    beats = note.NoteDuration / score.Header.Measure;
+                    accBeats += beats;
 
                     scoreCharacter = new ScoreCharacter();
-                    scoreCharacter.Beats = time;
+                    scoreCharacter.Beats = beats;
                     scoreCharacter.BeatTime = beatTime;
                     scoreCharacter.AccBeats = accBeats;
 
@@ -363,41 +361,41 @@ namespace VeltaFen.Core.Music {
                     if (scoreCharacterList.Count != 0)
                         scoreCharacterList.Last().PhoneSeq.Add(tonePhone);
 
-                    f0 = GetF0(baseF0, noteIndex, pitch, lineCount);
+                    f0 = GetF0(baseF0, noteIndex, octaveSign, lineCount);
                     scoreCharacter.F0List.Add(f0);
-                    scoreCharacter.F0Beats.Add(time);
+                    scoreCharacter.F0Beats.Add(beats);
 
 
                     scoreCharacterList.Add(scoreCharacter);
                 } else {
                     noteIndex = NumberToPitchOffset[note.ToNoteValueString()];
-                    pitch = note.ToOctaveSignEnum().ToString();
-                    time = Convert.ToSingle(note.NoteDuration) / score.Header.Measure;
-                    accBeats += time;
+                    octaveSign = note.ToOctaveSignEnum().ToString();
+                    beats = note.NoteDuration / score.Header.Measure;
+                    accBeats += beats;
                     scoreCharacter = scoreCharacterList.Last();
                     if (IsSilence(scoreCharacter.PhoneSeq[0])) {
-                        scoreCharacter.Beats += time;
+                        scoreCharacter.Beats += beats;
                         scoreCharacter.AccBeats = accBeats;
 
-                        scoreCharacter.F0Beats.Add(time);
+                        scoreCharacter.F0Beats.Add(beats);
                     } else if (noteIndex < 0) {
                         scoreCharacter = new ScoreCharacter();
-                        scoreCharacter.Beats = time;
+                        scoreCharacter.Beats = beats;
                         scoreCharacter.AccBeats = accBeats;
                         scoreCharacter.PhoneSeq.Add("sil");
 
                         scoreCharacter.F0List.Add(0);
-                        scoreCharacter.F0Beats.Add(time);
+                        scoreCharacter.F0Beats.Add(beats);
 
                         scoreCharacter.BeatTime = beatTime;
 
                         scoreCharacterList.Add(scoreCharacter);
                     } else {
-                        scoreCharacter.Beats += time;
+                        scoreCharacter.Beats += beats;
                         scoreCharacter.AccBeats = accBeats;
-                        f0 = GetF0(baseF0, noteIndex, pitch, lineCount);
+                        f0 = GetF0(baseF0, noteIndex, octaveSign, lineCount);
                         scoreCharacter.F0List.Add(f0);
-                        scoreCharacter.F0Beats.Add(time);
+                        scoreCharacter.F0Beats.Add(beats);
                     }
                 }
                 lineCount++;
@@ -411,10 +409,10 @@ namespace VeltaFen.Core.Music {
         /// neighbouring characters share boundaries without drift. For example, 2 accumulated beats
         /// with 1 beat at 0.5 s per beat gives (200-100)*0.005 = 0.5 s.
         /// </summary>
-        public static float CalcuTime(float accBeats, float time, float beats) {
+        public static float CalcuTime(float accBeats, float secondsPerBeat, float beats) {
             return Convert.ToSingle(Math.Round(
-                       (Math.Round(accBeats * time * Interval)
-                        - Math.Round((accBeats - beats) * time * Interval))
+                       (Math.Round(accBeats * secondsPerBeat * Interval)
+                        - Math.Round((accBeats - beats) * secondsPerBeat * Interval))
                        * SecondsPerFrame, 6));
         }
 

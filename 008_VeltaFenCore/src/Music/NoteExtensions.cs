@@ -8,9 +8,9 @@ namespace VeltaFen.Core.Music
         /// <summary>
         /// Returns 0f for every note. GetPitchValue below likewise returns 0 for every note.
         /// </summary>
-        public static float GetNumberedNotation<TDuration>(this Note<TDuration> notation)
+        public static float GetNumberedNotation<TDuration>(this Note<TDuration> note)
         {
-            var noteType = notation.NoteType;
+            var noteType = note.NoteType;
             return 0f;
         }
         public static int GetPitchValue<TDuration>(this Note<TDuration> notation)

@@ -10,7 +10,7 @@ namespace VeltaFen.Core.Music
             return 0;
         }
 
-        public static string BuildPianoKeyString(this Key Note)
+        public static string BuildPianoKeyString(this Key noteKey)
         {
             return string.Empty;
         }

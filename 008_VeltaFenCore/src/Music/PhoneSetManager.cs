@@ -35,23 +35,23 @@ namespace VeltaFen.Core.Music
             {
                 if(node.Name == "phone")
                 {
-                    XElement node2 = XElement.Parse(node.OuterXml);
-                    if (node2 != null)
+                    XElement element = XElement.Parse(node.OuterXml);
+                    if (element != null)
                     {
                         string phone = null;
-                        byte numberAlignment = 0;
+                        byte phoneId = 0;
                         // Expects name then id as the first two attributes in that order; a phone
                         // missing either one, or with id 0, is skipped.
-                        if (node2.FirstAttribute.Name.LocalName == "name")
+                        if (element.FirstAttribute.Name.LocalName == "name")
                         {
-                            phone = node2.FirstAttribute.Value;
+                            phone = element.FirstAttribute.Value;
                         }
-                        if(node2.FirstAttribute.NextAttribute.Name.LocalName == "id")
+                        if(element.FirstAttribute.NextAttribute.Name.LocalName == "id")
                         {
                             // byte.Parse throws on ids above 255 or on text that is not a number.
-                            numberAlignment = byte.Parse(node2.FirstAttribute.NextAttribute.Value);
+                            phoneId = byte.Parse(element.FirstAttribute.NextAttribute.Value);
                         }
-                        if(phone!=null & numberAlignment!=0)
+                        if(phone!=null & phoneId!=0)
                         {
                             // The "-sil-" spelling, in any case, is stored as "sil" so that
                             // IsSilence matches it.
@@ -61,7 +61,7 @@ namespace VeltaFen.Core.Music
                             }
                             // Add throws on a duplicate phone name, including a second silence
                             // entry.
-                            phoneDatas.Add(phone, numberAlignment);
+                            phoneDatas.Add(phone, phoneId);
                         }
 
                     }

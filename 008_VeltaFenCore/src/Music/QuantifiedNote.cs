@@ -92,17 +92,17 @@ namespace VeltaFen.Core.Music
                 // if key index in dictionary
                 if (MusicUtility.PianoKeyIndexTable.ContainsKey(basePitch))
                 {
-                    var BasePitchIndexInterval = MusicUtility.PianoKeyIndexTable[basePitch];
-                    var basePitchIntervalIndex = keyIndex - BasePitchIndexInterval;
+                    var basePitchKeyIndex = MusicUtility.PianoKeyIndexTable[basePitch];
+                    var intervalFromBasePitch = keyIndex - basePitchKeyIndex;
 
                     // Intervals above the highest reachable offset clamp to B in Line4.
-                    if (basePitchIntervalIndex > totalMaxPitchOffset)
+                    if (intervalFromBasePitch > totalMaxPitchOffset)
                     {
                         Key.Octave = Octave.Line4;
                         Key.KeyNotation = Notation.B;
                         Key.Accidental = Accidental.Natural;
                     }
-                    else if (basePitchIntervalIndex < minOctaveSignPitchOffset)
+                    else if (intervalFromBasePitch < minOctaveSignPitchOffset)
                     {
                         Key.Octave = Octave.Contra;
                         Key.KeyNotation = Notation.C;
@@ -112,10 +112,10 @@ namespace VeltaFen.Core.Music
                     {
                         // Adding the largest octave-sign offset shifts the interval so it is
                         // non-negative before the division and modulo.
-                        var octaveOffset = (basePitchIntervalIndex + maxOctaveSignPitchOffset) / 12 - MusicUtility.MaxOctaceIndexOffset;
+                        var octaveOffset = (intervalFromBasePitch + maxOctaveSignPitchOffset) / 12 - MusicUtility.MaxOctaceIndexOffset;
                         // The remainder is the semitone within the octave, looked up in
                         // NumberToPitchOffset to recover the numbered note.
-                        var noteValue = (basePitchIntervalIndex + maxOctaveSignPitchOffset) % 12;
+                        var noteValue = (intervalFromBasePitch + maxOctaveSignPitchOffset) % 12;
 
                         switch (octaveOffset)
                         {

@@ -82,14 +82,14 @@ namespace VeltaFen.Core.Music
                             relativeratioWithBefore = syllables[index].Duration / syllables[index - 1].Duration;
                         }
                         float relativeratioWithNext = syllables[index].Duration / syllables[index + 1].Duration;
-                        float relativeRatio = CalculateProbability(Math.Max(relativeratioWithBefore, relativeratioWithNext), RelativeLengthProbabilityMapping);
+                        float relativeProbability = CalculateProbability(Math.Max(relativeratioWithBefore, relativeratioWithNext), RelativeLengthProbabilityMapping);
                         canditateBreathDuration += absoluteLength;
                         float distanceProbability = CalculateProbability(canditateBreathDuration, DistanceProbabilityMapping);
                         // The weights add up to 1, so the score is a weighted mean of values ≤ 0.
                         // Example: 1.05 s gives -0.223, ratio 2 gives -1.609 and 3.15 s since the
                         // last breath gives -0.916. That makes 0.2*-0.223 + 0.5*-1.609 +
                         // 0.3*-0.916 ≈ -1.124, which is not above -0.8, so there is no breath.
-                        if (absoluteProbability * AbsoluteWeight + relativeRatio * RelativeWeight + distanceProbability * DistanceWeight > ProbabilityBar)
+                        if (absoluteProbability * AbsoluteWeight + relativeProbability * RelativeWeight + distanceProbability * DistanceWeight > ProbabilityBar)
                         {
                             predictedBreathSyllableIndices.Add(syllables[index + 1].IndexInOriginNoteList);
                             canditateBreathDuration = 0;

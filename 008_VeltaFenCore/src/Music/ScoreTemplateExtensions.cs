@@ -34,8 +34,7 @@ namespace VeltaFen.Core.Music
                     // closed, so the next fragment starts a fresh one.
                     if (item.DurationInSec > MaxScoreTimeInSec)
                     {
-                        var finaLlist = SplitNoteFeatureGroup(item);
-                        list.AddRange(finaLlist);
+                        list.AddRange(SplitNoteFeatureGroup(item));
                         clip = new ScoreTemplate();
                     }
                     else
@@ -79,8 +78,8 @@ namespace VeltaFen.Core.Music
                 int count = fragmentFeature.Syllables.Count;
                 if (fragmentFeature.DurationInSec + fragment.Syllables[i].DurationInSec >= MaxScoreTimeInSec && count > 2)
                 {
-                    SyllableFeature llast = fragmentFeature.Syllables.Last();
-                    SyllableFeature lnext = fragmentFeature.Syllables[count - 2];
+                    SyllableFeature lastSyllable = fragmentFeature.Syllables.Last();
+                    SyllableFeature secondLastSyllable = fragmentFeature.Syllables[count - 2];
                     SyllableFeature item = MusicUtility.CreateSilenceFeature(fragmentFeature.EndTimeInSec);
                     fragmentFeature.Syllables.Add(item);
                     clip2.Fragments.Add(fragmentFeature);
@@ -99,10 +98,10 @@ namespace VeltaFen.Core.Music
                     };
                     // The leading silence is placed so it ends where the repeated syllables start,
                     // rounded to milliseconds.
-                    item = MusicUtility.CreateSilenceFeature((float)Math.Round(lnext.NoteFeatures.First().StartTimeInSec - item.DurationInSec, 3));
+                    item = MusicUtility.CreateSilenceFeature((float)Math.Round(secondLastSyllable.NoteFeatures.First().StartTimeInSec - item.DurationInSec, 3));
                     fragmentFeature.Syllables.Add(item);
-                    fragmentFeature.Syllables.Add(lnext);
-                    fragmentFeature.Syllables.Add(llast);
+                    fragmentFeature.Syllables.Add(secondLastSyllable);
+                    fragmentFeature.Syllables.Add(lastSyllable);
                     fragmentFeature.Syllables.Add(fragment.Syllables[i]);
                 }
                 else

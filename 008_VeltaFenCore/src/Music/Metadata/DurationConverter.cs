@@ -49,8 +49,8 @@ namespace VeltaFen.Core.Music.Metadata
                                     {
                                         // The inner objects are flattened into one pair list in
                                         // reading order, so repeated keys are kept, not merged.
-                                        List<KeyValuePair<string, string>> s = JsonConvert.DeserializeObject<Dictionary<string, string>>(song.ToString()).ToList<KeyValuePair<string, string>>();
-                                        foreach (KeyValuePair<string, string> item_2 in s)
+                                        List<KeyValuePair<string, string>> pairs = JsonConvert.DeserializeObject<Dictionary<string, string>>(song.ToString()).ToList<KeyValuePair<string, string>>();
+                                        foreach (KeyValuePair<string, string> item_2 in pairs)
                                         {
                                             tenantList.Add(item_2);
                                         }

@@ -87,15 +87,13 @@ namespace VeltaFen.Core.Music.Schema
             this.NoteFeatures = new List<NoteFeature>();
             foreach (NoteFeature noteFeature in syllableFeature.NoteFeatures)
             {
-                NoteFeature nF = new NoteFeature(noteFeature);
-                this.NoteFeatures.Add(nF);
+                this.NoteFeatures.Add(new NoteFeature(noteFeature));
             }
             
             this.PhoneFeatures = new List<PhoneFeature>();
             foreach (PhoneFeature phoneFeature in syllableFeature.PhoneFeatures)
             {
-                PhoneFeature pF = new PhoneFeature(phoneFeature);
-                this.PhoneFeatures.Add(pF);
+                this.PhoneFeatures.Add(new PhoneFeature(phoneFeature));
             }
         }
     }
