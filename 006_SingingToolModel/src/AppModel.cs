@@ -54,7 +54,7 @@ namespace SingingTool.Model
         {
             // Returns 0 when no model is set or the beat list is empty, so positions then show
             // unshifted.
-            var invalid = 0;
+            var headBarsLen = 0;
             if (_currentAppModel !=null && (_currentAppModel.BeatList.Count > 0))
             {
                 var beatSize = _currentAppModel.BeatList[0].BeatSize;
@@ -62,10 +62,10 @@ namespace SingingTool.Model
                 // whole note: 4/4 gives 1920 / 4 * 4 = 1920, and 3/8 gives 1920 / 8 * 3 = 720.
                 // Integer division truncates first, so a denominator that does not divide 1920
                 // loses precision.
-                invalid = 1920 / beatSize.Y * beatSize.X;
+                headBarsLen = 1920 / beatSize.Y * beatSize.X;
             }
 
-            return invalid;
+            return headBarsLen;
         }
         #endregion
 

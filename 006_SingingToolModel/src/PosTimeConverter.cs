@@ -1,3 +1,4 @@
+using SingingTool.Const;
 using SingingTool.Model.SingingGeneralConcept;
 using System.Collections.Generic;
 
@@ -21,9 +22,8 @@ namespace SingingTool.Model
         public void Reset(ISongTempo headTempo)
         {
             // Collapses the map to a single tempo at pos 0 using the head tempo's value.
-            SongTempo tempo = new SongTempo(0, headTempo.Tempo);
             IList<ISongTempo> tempoList = new List<ISongTempo>();
-            tempoList.Add(tempo);
+            tempoList.Add(new SongTempo(0, headTempo.Tempo));
 
             this.Reset(tempoList as IReadOnlyList<ISongTempo>);
         }
@@ -77,7 +77,7 @@ namespace SingingTool.Model
                     float tempoValue = leftTempo.Tempo * 0.01f;
                     // There are 480 pos per beat: at 120 BPM one pos is 0.5 / 480 s, so a segment
                     // 1920 pos long lasts 2 s.
-                    time += (60.0f / tempoValue) / 480 * (rightTempo.Pos - leftTempo.Pos);
+                    time += (60.0f / tempoValue) / ToolConstValues.NposPerQuarter * (rightTempo.Pos - leftTempo.Pos);
                     _tempoTimes.Add(time);
                 }
             }
@@ -120,7 +120,7 @@ namespace SingingTool.Model
         /// </summary>
         private float GetTime(float pos, int leftTempoStartPos, float leftTempoStartTime, float bpm)
         {
-            return leftTempoStartTime + 60.0f / bpm / 480 * (pos - leftTempoStartPos);
+            return leftTempoStartTime + 60.0f / bpm / ToolConstValues.NposPerQuarter * (pos - leftTempoStartPos);
         }
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace SingingTool.Model
         {
             // The offset within a segment is truncated to a whole pos, so GetPos(GetTime(p)) can
             // come out slightly below p.
-            return (float)leftTempoStartPos + (int)((time - leftTempoStartTime) / (60.0f / bpm / 480));
+            return (float)leftTempoStartPos + (int)((time - leftTempoStartTime) / (60.0f / bpm / ToolConstValues.NposPerQuarter));
         }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Numerics;
 using NAudio.Midi;
+using SingingTool.Const;
 using SingingTool.Controller.Interface;
 using SingingTool.Controller.NoteAct;
 using SingingTool.Library.RedoUndo;
@@ -18,7 +19,7 @@ namespace SingingTool.Controller
     /// </summary>
     public class MidiController : BaseController
     {
-        private const int TicksPerQuarter = 480;
+        private const int TicksPerQuarter = ToolConstValues.NposPerQuarter;
 
         /// <summary>
         /// The keyboard names key 0 C-2 (ToolConstValues.PianoGroupStartIndex), so MIDI note 60,

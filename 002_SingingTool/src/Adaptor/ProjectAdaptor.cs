@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using SingingTool.Const;
 using SingingTool.Model;
 using AppModel = SingingTool.Model.AppModel;
 using Proto = SingingTool.Model.Proto;
@@ -182,7 +183,7 @@ namespace SingingTool.Adaptor
 
       Console.WriteLine("read audio path:" + audioPath);
 
-      var trkm = new Proto::InstrumentTrack
+      return new Proto::InstrumentTrack
       {
         Name = trk.Name,
         InstrumentFilePath = audioPath,
@@ -195,7 +196,6 @@ namespace SingingTool.Adaptor
         ChannelCount = trk.ChannelCount,
         OffsetInPos = trk.OffsetInPos
       };
-      return trkm;
     }
 
     private static Proto::SingingTrack BuildSingingTrack(SingingTrack trk)
@@ -217,7 +217,7 @@ namespace SingingTool.Adaptor
       trkm.EditedGenderLine.Add(BuildLineParamNodeList(trk.EditedGenderLine));
       foreach (var note in trk.NoteList)
       {
-        var noteNte = new Proto::Note
+        var protoNote = new Proto::Note
         {
           ActualStartPos = note.ActualStartPos,
           WidthPos = note.WidthPos,
@@ -231,7 +231,7 @@ namespace SingingTool.Adaptor
         // When the source part is null, the message field is left unset rather than sent empty.
         if (note.NotePhoneInfo != null)
         {
-          noteNte.NotePhoneInfo = new Proto.NotePhoneInfo
+          protoNote.NotePhoneInfo = new Proto.NotePhoneInfo
           {
             HeadPhoneTimeInSec = note.NotePhoneInfo.HeadPhoneTimeInSec,
             MidPartOverTailPartRatio = note.NotePhoneInfo.MidPartOverTailPartRatio
@@ -239,7 +239,7 @@ namespace SingingTool.Adaptor
         }
         if (note.VibratoPercentInfo != null)
         {
-          noteNte.VibratoPercentInfo = new Proto.VibratoPercentInfo
+          protoNote.VibratoPercentInfo = new Proto.VibratoPercentInfo
           {
             StartPercent = note.VibratoPercentInfo.StartPercent,
             EndPercent = note.VibratoPercentInfo.EndPercent
@@ -247,20 +247,20 @@ namespace SingingTool.Adaptor
         }
         if (note.Vibrato != null)
         {
-          noteNte.Vibrato = new Proto.VibratoStyle { IsAntiPhase = note.Vibrato.IsAntiPhase };
+          protoNote.Vibrato = new Proto.VibratoStyle { IsAntiPhase = note.Vibrato.IsAntiPhase };
 
           if (note.Vibrato.AmpLine != null)
           {
-            noteNte.Vibrato.AmpLine.Add(BuildLineParamNodeList(note.Vibrato.AmpLine));
+            protoNote.Vibrato.AmpLine.Add(BuildLineParamNodeList(note.Vibrato.AmpLine));
           }
           if (note.Vibrato.FreqLine != null)
           {
-            noteNte.Vibrato.FreqLine.Add(BuildLineParamNodeList(note.Vibrato.FreqLine));
+            protoNote.Vibrato.FreqLine.Add(BuildLineParamNodeList(note.Vibrato.FreqLine));
           }
         }
 
 
-        trkm.NoteList.Add(noteNte);
+        trkm.NoteList.Add(protoNote);
       }
       return trkm;
     }
@@ -325,25 +325,25 @@ namespace SingingTool.Adaptor
       for (; i < beatCount; i++)
       {
         var beat = beatList[i];
-        int barIdxOfFirstRecord = beat.BarIndex;
+        int barIdxOfThisRecord = beat.BarIndex;
         // The last record's signature runs on with no end.
-        int barIdxOfLastRecord = int.MaxValue;
+        int barIdxOfNextRecord = int.MaxValue;
         if (i + 1 < beatCount)
         {
-          barIdxOfLastRecord = beatList[i + 1].BarIndex;
+          barIdxOfNextRecord = beatList[i + 1].BarIndex;
         }
 
         var beatSize = beat.BeatSize;
 
-        if (barIndex > barIdxOfLastRecord)
+        if (barIndex > barIdxOfNextRecord)
         {
           // The whole bar count is multiplied before dividing, so integer truncation happens once
           // per segment.
-          pos += ((barIdxOfLastRecord - barIdxOfFirstRecord) * posPerBeatAtSizeBase * beatSize.X / beatSize.Y);
+          pos += ((barIdxOfNextRecord - barIdxOfThisRecord) * posPerBeatAtSizeBase * beatSize.X / beatSize.Y);
         }
-        else if (barIndex >= barIdxOfFirstRecord && barIndex <= barIdxOfLastRecord)
+        else if (barIndex >= barIdxOfThisRecord && barIndex <= barIdxOfNextRecord)
         {
-          pos += ((barIndex - barIdxOfFirstRecord) * posPerBeatAtSizeBase * beatSize.X / beatSize.Y);
+          pos += ((barIndex - barIdxOfThisRecord) * posPerBeatAtSizeBase * beatSize.X / beatSize.Y);
           pos += beatIndex * posPerBeatAtSizeBase / beatSize.Y;
           break;
         }
@@ -357,14 +357,13 @@ namespace SingingTool.Adaptor
     public static float GetF0(int pitch)
     {
       // -100 means no pitch and maps to 0 Hz.
-      if (pitch == -100) return 0.0f;
-      float baseL = 100;
-      float number = 68.5F * baseL;
+      if (pitch == ToolConstValues.DirectCurrentPitchValue) return 0.0f;
+      float baseL = ToolConstValues.PitchSizePerKey;
+      float pitchAt220Hz = 68.5F * baseL;
       // Units are hundredths of a semitone. 6850 gives 220 Hz, and 8050 (12 semitones higher)
       // gives 440 Hz.
-      float semitone = (pitch - number) / (float)baseL;
-      float f0 = 220 * (float)Math.Exp(Math.Log(2) * semitone / 12.0);
-      return f0;
+      float semitone = (pitch - pitchAt220Hz) / baseL;
+      return 220 * (float)Math.Exp(Math.Log(2) * semitone / 12.0);
     }
 
 

@@ -43,11 +43,11 @@ namespace SingingTool.Library.Audio
             Float2ByteTransfer t32 = new Float2ByteTransfer();
 
             // A trailing odd byte is ignored.
-            var inputSize = input.Length / 2;
-            var output = new byte[inputSize * 4];
+            var sampleCount = input.Length / 2;
+            var output = new byte[sampleCount * 4];
 
             int outIndex = 0;
-            for (int i = 0; i < inputSize; i++)
+            for (int i = 0; i < sampleCount; i++)
             {
                 var sanpleValue = System.BitConverter.ToInt16(input, i * 2);
 
@@ -68,11 +68,11 @@ namespace SingingTool.Library.Audio
             Float2ByteTransfer t32 = new Float2ByteTransfer();
 
             // Up to two trailing bytes are ignored.
-            var inputSize = input.Length / 3;
-            var output = new byte[inputSize * 4];
+            var sampleCount = input.Length / 3;
+            var output = new byte[sampleCount * 4];
 
             int outIndex = 0;
-            for (int i = 0; i < inputSize; i++)
+            for (int i = 0; i < sampleCount; i++)
             {
                 var startIndex = i * 3;
                 // Little-endian 24-bit; casting the top byte to sbyte sign-extends it, e.g. bytes
@@ -101,9 +101,7 @@ namespace SingingTool.Library.Audio
             for (int i = 0; i < inputSize; i++)
             {
                 // 8-bit samples are unsigned around 128: 0 gives -1.0 and 255 about 0.992.
-                float sanpleValue = (input[i] - Bit8MaxValue / 2) / (float)(Bit8MaxValue / 2);
-
-                t32.floatValue = sanpleValue;
+                t32.floatValue = (input[i] - Bit8MaxValue / 2) / (float)(Bit8MaxValue / 2);
 
                 output[outIndex++] = t32.byteValue_0;
                 output[outIndex++] = t32.byteValue_1;

@@ -19,8 +19,7 @@ namespace SingingTool.Library.Audio
             string text = "float[] reverbDelayTimes = {";
             for (int i = 0; i<= 18; i++)
             {
-                float v = CalcReverbDelayTimeInSec(44100, i);
-                text += v.ToString();
+                text += CalcReverbDelayTimeInSec(44100, i).ToString();
                 text += "f";
 
                 if (i != 18)

@@ -182,15 +182,15 @@ namespace SingingTool.Library.UI
             // Either case forces a rebuild even when every field above looks ready.
             var pSurfaceUnsafeFieldInfo = _d3DImg.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Single(pi => pi.Name == "_pUserSurfaceUnsafe");
 
-            var pSurfaceInitialized = pSurfaceUnsafeFieldInfo.GetValue(_d3DImg);
+            var userSurfacePointer = pSurfaceUnsafeFieldInfo.GetValue(_d3DImg);
 
-            if (long.Parse(pSurfaceInitialized.ToString()) == 0)
+            if (long.Parse(userSurfacePointer.ToString()) == 0)
             {
                 result = false;
             }
             else if (_3d9Surface != null)
             {
-                if (pSurfaceInitialized.ToString() != _3d9Surface.NativePointer.ToString())
+                if (userSurfacePointer.ToString() != _3d9Surface.NativePointer.ToString())
                 {
                     result = false;
                 }

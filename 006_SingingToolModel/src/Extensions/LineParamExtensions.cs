@@ -46,7 +46,7 @@ namespace SingingTool.Model.Extensions {
         }
 
         private static bool IsInDirectCurrentPitchValueRange(LineParamNode node) {
-            return node.Value != ToolConstValues.DirectCurrentPitchValue && node.Value < 3500;
+            return node.Value != ToolConstValues.DirectCurrentPitchValue && node.Value < ToolConstValues.DirectCurrentPitchThreshold;
         }
 
     }

@@ -111,11 +111,11 @@ namespace SingingTool.Model.Line {
             LinkedListNode<LineParamNode> toSrcNode) {
             // Nodes are unlinked from their own list before being added here, since a
             // LinkedListNode can belong to only one list.
-            var tempLineParam = fromSrcNode.List;
+            var srcList = fromSrcNode.List;
             // toSrcNode itself is not moved; the range is half-open.
             for (var i = fromSrcNode; i != toSrcNode;) {
                 var temp = i.Next;
-                tempLineParam.Remove(i);
+                srcList.Remove(i);
                 _nodeLinkedList.AddBefore(theNode, i);
                 i = temp;
             }
