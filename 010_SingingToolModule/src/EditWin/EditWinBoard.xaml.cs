@@ -94,8 +94,8 @@ namespace SingingTool.Module.EditWin
                     // Pixels are converted to positions, then the scrolled offset is added.
                     // Example: at 0.25 pix per position, x=100 and an offset of 960 give a play
                     // position of 1360.
-                    int p = (int)(pos.X / CurrentHorizontalPixPerUnit() + CurrentHorizontalOffsetUnit);
-                    AppController.Instance.SetPlayPos(p);
+                    int playPos = (int)(pos.X / CurrentHorizontalPixPerUnit() + CurrentHorizontalOffsetUnit);
+                    AppController.Instance.SetPlayPos(playPos);
                 }                
             }
         }
@@ -114,11 +114,11 @@ namespace SingingTool.Module.EditWin
 
         private void EditWinController_ChangeEditWinZoomEvent(object sender, ToolEventArgs e)
         {
-            double newPianoKeyHeightInPix = EditWinController.Instance.GetPianoRollerPixPerPos();
+            double newPixPerPos = EditWinController.Instance.GetPianoRollerPixPerPos();
             double newKeyHeightInPix = EditWinController.Instance.GetPianoRollerKeyHeightInPix();
             // The visible area is stored in model units, positions wide and keys high, so it is
             // recomputed whenever the pixel scale changes.
-            EditWinController.Instance.SetVisibleAreaSize(pianoRoller.ActualWidth / newPianoKeyHeightInPix, pianoRoller.ActualHeight / newKeyHeightInPix);
+            EditWinController.Instance.SetVisibleAreaSize(pianoRoller.ActualWidth / newPixPerPos, pianoRoller.ActualHeight / newKeyHeightInPix);
             UpdateView();
         }
 
@@ -128,10 +128,10 @@ namespace SingingTool.Module.EditWin
             IAppStatus status = EditWinController.Instance.AppStatus;
             // The key at the vertical centre is taken from the status before the new size is
             // applied. After resizing, that same key is scrolled back to the centre.
-            double lastCenterKey = (double)(status.EditAreaHeightInKey * 0.5 + status.EditAreaKeyOffset);
-            double newPianoKeyHeightInPix = EditWinController.Instance.GetPianoRollerPixPerPos();
+            double lastCenterKey = status.EditAreaHeightInKey * 0.5 + status.EditAreaKeyOffset;
+            double newPixPerPos = EditWinController.Instance.GetPianoRollerPixPerPos();
             double newKeyHeightInPix = EditWinController.Instance.GetPianoRollerKeyHeightInPix();
-            EditWinController.Instance.SetVisibleAreaSize(pianoRoller.ActualWidth / newPianoKeyHeightInPix, pianoRoller.ActualHeight / newKeyHeightInPix);
+            EditWinController.Instance.SetVisibleAreaSize(pianoRoller.ActualWidth / newPixPerPos, pianoRoller.ActualHeight / newKeyHeightInPix);
             EditWinController.Instance.VerticalScrollToMakeKeyAtCenter(lastCenterKey);
         }
 
@@ -197,11 +197,11 @@ namespace SingingTool.Module.EditWin
 
             // 高亮当前位置的钢琴琴键
             Point pos = e.GetPosition(noteBoard);
-            double keyInPix = EditWinController.Instance.GetPianoRollerKeyHeightInPix();
+            double keyHeightInPix = EditWinController.Instance.GetPianoRollerKeyHeightInPix();
             Point posPiano = e.GetPosition(pianoView);
             // Key indices count down from the top visible key. Row 0 in pixels is
-            // VisibleTopPianoKeyIndex, and each keyInPix step lower is one key down.
-            int key = ToolConstValues.VisibleTopPianoKeyIndex - (int)(pos.Y / keyInPix);
+            // VisibleTopPianoKeyIndex, and each keyHeightInPix step lower is one key down.
+            int key = ToolConstValues.VisibleTopPianoKeyIndex - (int)(pos.Y / keyHeightInPix);
             // The highlighted key is computed from the note board position, but the highlight is
             // emphasised only while the pointer is over the keyboard itself.
             pianoView.HighLightKey(key, posPiano.X > 0 && posPiano.X < pianoView.ActualWidth && posPiano.Y > 0 && posPiano.Y < pianoView.ActualHeight);
@@ -383,7 +383,7 @@ namespace SingingTool.Module.EditWin
             int zoomLevel = CurrentHorizontalZoomLevel;
             // One quarter note is 480 positions, so pixels per position is quarter-note width /
             // 480. Example: a 96 pix quarter gives 0.2 pix per position.
-            const double quarterNotePerPos = 1.0/480;      // <--这个是4/1920
+            const double quarterNotePerPos = 1.0 / ToolConstValues.NposPerQuarter;      // <--这个是4/1920
             // zoomLevel indexes the width table directly, so it must lie in
             // 0..HorizontalZoomLevelCount-1.
             return ToolConstValues.EditWinQuarterNoteWidthVec[zoomLevel] * quarterNotePerPos;

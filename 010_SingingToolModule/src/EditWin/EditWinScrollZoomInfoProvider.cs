@@ -36,7 +36,7 @@ namespace SingingTool.Module.EditWin
             var index = CurrentHorizontalZoomLevel;
             // The width table is per quarter note and a quarter note spans 480 position units, so
             // a 96 px entry gives 0.2 px per unit.
-            return Const.ToolConstValues.EditWinQuarterNoteWidthVec[index] / 480d;
+            return Const.ToolConstValues.EditWinQuarterNoteWidthVec[index] / Const.ToolConstValues.NposPerQuarter;
         }
 
         /// <summary>

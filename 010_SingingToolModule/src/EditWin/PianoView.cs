@@ -108,7 +108,7 @@ namespace SingingTool.Module.EditWin
             this.Background = Brushes.Black;
             // Key names run upward from index 0, whose octave number is -2, and the octave number
             // rises by one every 12 keys; the final group is cut short at PianoKeysInTotal.
-            var octave = -2;//最低音的octave;
+            var octave = ToolConstValues.PianoGroupStartIndex;//最低音的octave;
             for (int i = 0; i < ToolConstValues.PianoKeysInTotal; i += 12)
             {
                 for (int j = 0; j < 12; j++)
@@ -294,8 +294,7 @@ namespace SingingTool.Module.EditWin
                 for (int i = -1; i <= 1; i++)
                 {
                     int keyIndex = centerKeyIndex + i;
-                    var keyY = CalcNoteYforKeyIndex(keyIndex, this._noteHeightInPix, keyYOff);
-                    rect.Y = keyY;
+                    rect.Y = CalcNoteYforKeyIndex(keyIndex, this._noteHeightInPix, keyYOff);
                     var wholeKeyRect = this.GetKeyRect(keyIndex, rect, blackKeyWidth);
                     if (wholeKeyRect.Contains(mousePos))
                     {
@@ -320,8 +319,7 @@ namespace SingingTool.Module.EditWin
                 for (int i = -1; i <= 1; i++)
                 {
                     int keyIndex = centerKeyIndex + i;
-                    var keyY = CalcNoteYforKeyIndex(keyIndex, this._noteHeightInPix, keyYOff);
-                    rect.Y = keyY;
+                    rect.Y = CalcNoteYforKeyIndex(keyIndex, this._noteHeightInPix, keyYOff);
                     if (this.GetKeyRect(keyIndex, rect, blackKeyWidth).Contains(mousePos))
                     {
                         inKeyIndex = keyIndex;
@@ -360,8 +358,7 @@ namespace SingingTool.Module.EditWin
             for (int offset = 0; offset < keyCount; offset++)
             {
                 int keyIndex = topAtKeyIndex - offset;
-                var x = CalcNoteYforKeyIndex(keyIndex, this._noteHeightInPix, yOff);
-                rect.Y = x;
+                rect.Y = CalcNoteYforKeyIndex(keyIndex, this._noteHeightInPix, yOff);
                 if (content != DrawContent.PitchName)
                 {
                     bool isBlack = content == DrawContent.BlackKey;
@@ -451,43 +448,43 @@ namespace SingingTool.Module.EditWin
             }
             else
             {
-                var tinKeyIndex = keyIndex % 12;
-                if (tinKeyIndex == 0)
+                var indexInGroup = keyIndex % 12;
+                if (indexInGroup == 0)
                 {
                     theKeyRect.Y = theKeyRect.Y + this._noteHeightInPix - normalKeyHeight;
                     theKeyRect.Height = normalKeyHeight;
                 }
-                else if (tinKeyIndex == 2)
+                else if (indexInGroup == 2)
                 {
                     // Each white key is placed by stacking white-key heights up from the group's
                     // bottom edge, so seven white keys fill twelve rows; semitone 11 keeps its
                     // row's Y and starts at the group's top edge.
-                    theKeyRect.Y = theKeyRect.Y + this._noteHeightInPix * (tinKeyIndex + 1) - normalKeyHeight * 2;
+                    theKeyRect.Y = theKeyRect.Y + this._noteHeightInPix * (indexInGroup + 1) - normalKeyHeight * 2;
                     theKeyRect.Height = normalKeyHeight;
                 }
-                else if (tinKeyIndex == 4)
+                else if (indexInGroup == 4)
                 {
-                    theKeyRect.Y = theKeyRect.Y + this._noteHeightInPix * (tinKeyIndex + 1) - normalKeyHeight * 3;
+                    theKeyRect.Y = theKeyRect.Y + this._noteHeightInPix * (indexInGroup + 1) - normalKeyHeight * 3;
                     theKeyRect.Height = normalKeyHeight;
                 }
-                else if (tinKeyIndex == 5)
+                else if (indexInGroup == 5)
                 {
-                    theKeyRect.Y = theKeyRect.Y + this._noteHeightInPix * (tinKeyIndex + 1) - normalKeyHeight * 4;
+                    theKeyRect.Y = theKeyRect.Y + this._noteHeightInPix * (indexInGroup + 1) - normalKeyHeight * 4;
                     theKeyRect.Height = normalKeyHeight;
                 }
-                else if (tinKeyIndex == 7)
+                else if (indexInGroup == 7)
                 {
-                    theKeyRect.Y = theKeyRect.Y + this._noteHeightInPix * (tinKeyIndex + 1) - normalKeyHeight * 5.01;
+                    theKeyRect.Y = theKeyRect.Y + this._noteHeightInPix * (indexInGroup + 1) - normalKeyHeight * 5.01;
                     // These 1.01 factors stretch the keys slightly to close rounding gaps, and
                     // their placement is shifted by the same amount.
                     theKeyRect.Height = normalKeyHeight * 1.01;
                 }
-                else if (tinKeyIndex == 9)
+                else if (indexInGroup == 9)
                 {
-                    theKeyRect.Y = theKeyRect.Y + this._noteHeightInPix * (tinKeyIndex + 1) - normalKeyHeight * 6.02;
+                    theKeyRect.Y = theKeyRect.Y + this._noteHeightInPix * (indexInGroup + 1) - normalKeyHeight * 6.02;
                     theKeyRect.Height = normalKeyHeight * 1.01;
                 }
-                else if (tinKeyIndex == 11)
+                else if (indexInGroup == 11)
                 {
                     theKeyRect.Height = normalKeyHeight;
                 }
@@ -505,27 +502,27 @@ namespace SingingTool.Module.EditWin
             var p11 = new Point(rect.X + rect.Width - radius, rect.Y);
             var p12 = new Point(rect.X + rect.Width, rect.Y);
             var p13 = new Point(rect.X + rect.Width, rect.Y + radius);
-            var p211 = new Point[] { p11, p12, p13 };
+            var topRightCorner = new Point[] { p11, p12, p13 };
             var p21 = new Point(rect.X + rect.Width, rect.Y + rect.Height - radius);
             var p22 = new Point(rect.X + rect.Width, rect.Y + rect.Height);
             var p23 = new Point(rect.X + rect.Width - radius, rect.Y + rect.Height);
-            var p221 = new Point[] { p21, p22, p23 };
+            var bottomRightCorner = new Point[] { p21, p22, p23 };
             using (var ctx = result.Open())
             {
                 ctx.BeginFigure(rect.Location, true, false);
-                ctx.LineTo(p211[0], true, false);
-                ctx.PolyBezierTo(p211, true, false);
-                ctx.LineTo(p221[0], true, false);
-                ctx.PolyBezierTo(p221, true, false);
+                ctx.LineTo(topRightCorner[0], true, false);
+                ctx.PolyBezierTo(topRightCorner, true, false);
+                ctx.LineTo(bottomRightCorner[0], true, false);
+                ctx.PolyBezierTo(bottomRightCorner, true, false);
                 ctx.LineTo(rect.BottomLeft, true, false);
                 ctx.Close();
             }
             return result;
         }
 
-        private void DrawTextInRectCenter(String text, Rect rect, Brush txtPen, DrawingContext dc)
+        private void DrawTextInRectCenter(String text, Rect rect, Brush textBrush, DrawingContext dc)
         {
-            FormattedText formatedText = new FormattedText(text, this._cultureInfo, FlowDirection.LeftToRight, this._typeface, this._fontSize, txtPen, this._pixPerDip);
+            FormattedText formatedText = new FormattedText(text, this._cultureInfo, FlowDirection.LeftToRight, this._typeface, this._fontSize, textBrush, this._pixPerDip);
             // The text is centred on both axes inside the rectangle.
             dc.DrawText(formatedText, new Point(rect.X + rect.Width * 0.5 - formatedText.Width * 0.5, rect.Y + (rect.Height - formatedText.Height) * 0.5));
         }

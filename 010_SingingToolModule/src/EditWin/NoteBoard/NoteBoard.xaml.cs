@@ -464,8 +464,8 @@ namespace SingingTool.Module.EditWin.NoteBoard
                     CalcTopLeftPointAndBottomRightPoint(_selectingArea.StartPoint, _selectingArea.EndPoint,
                         out topLeftPoint, out bottomRightPoint);
                     _selectingArea.Visibility = Visibility.Visible;
-                    _selectingArea.SetValue(Canvas.LeftProperty, (double)topLeftPoint.X);
-                    _selectingArea.SetValue(Canvas.TopProperty, (double)topLeftPoint.Y);
+                    _selectingArea.SetValue(Canvas.LeftProperty, topLeftPoint.X);
+                    _selectingArea.SetValue(Canvas.TopProperty, topLeftPoint.Y);
                     _selectingArea.Width = bottomRightPoint.X - topLeftPoint.X;
                     _selectingArea.Height = bottomRightPoint.Y - topLeftPoint.Y;
                 }
@@ -503,26 +503,26 @@ namespace SingingTool.Module.EditWin.NoteBoard
                             // one. A leftward drag draws nothing.
                             if (IsRightDragValid(ref _startPoint, ref thisPoint, quantizePix))
                             {
-                                int posInNote = ParsePosToFitQuantizeFloor(_startPoint.X);
+                                int noteStartPos = ParsePosToFitQuantizeFloor(_startPoint.X);
                                 int keyIndex = CalcKeyIndexForPointY(_startPoint.Y, noteHeight);
                                 // The start is floored and the end is rounded. Example: quantize
                                 // 120 at 0.1 px per pos, start X=30 gives 240. End X=33 rounds
                                 // 2.75 to 3, so 360 and the width is 120. End X=30 rounds 2.5 to
                                 // 2, so 240 and the width is 0, which the next step replaces with
                                 // one quantize unit.
-                                int widthPost = ParsePosToFitQuantizeRound(thisPoint.X) - posInNote;
-                                if (widthPost <= 0)
+                                int widthPos = ParsePosToFitQuantizeRound(thisPoint.X) - noteStartPos;
+                                if (widthPos <= 0)
                                 {
-                                    widthPost = quantizePos;
+                                    widthPos = quantizePos;
                                 }
                                 // Notes are drawn only on visible keys, from
                                 // InvisiblePianoBottomKeysCount up to but not including that plus
                                 // VisiblePianoKeysCount.
-                                if (widthPost > 0 && keyIndex >= ToolConstValues.InvisiblePianoBottomKeysCount &&
+                                if (widthPos > 0 && keyIndex >= ToolConstValues.InvisiblePianoBottomKeysCount &&
                                     keyIndex < ToolConstValues.InvisiblePianoBottomKeysCount +
                                     ToolConstValues.VisiblePianoKeysCount)
                                 {
-                                    bool successDraw = EditWinController.Instance.DrawNote(posInNote, widthPost, keyIndex);
+                                    bool successDraw = EditWinController.Instance.DrawNote(noteStartPos, widthPos, keyIndex);
                                     // The pitch is played only when the controller actually added
                                     // the note.
                                     if ((AppController.Instance.AppConfig as AppConfig).IsSingingWhenAddNote && successDraw)
@@ -1018,7 +1018,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
             double pixPerPos = EditWinController.Instance.GetPianoRollerPixPerPos();
             int quantizeLengthInPos = CalcQuantizePos();
             double quantizePix = pixPerPos * quantizeLengthInPos;
-            int posInNote = ParsePosToFitQuantizeFloor(startPoint.X);
+            int noteStartPos = ParsePosToFitQuantizeFloor(startPoint.X);
             int keyIndex = CalcKeyIndexForPointY(startPoint.Y, noteHeight);
             // This matches the mouse-up rule: a plain click that only clears a selection shows no
             // outline.
@@ -1028,7 +1028,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
             }
             else if (IsRightDragValid(ref startPoint, ref currPoint, quantizePix))
             {
-                int widthPos = ParsePosToFitQuantizeRound(currPoint.X) - posInNote;
+                int widthPos = ParsePosToFitQuantizeRound(currPoint.X) - noteStartPos;
                 _inputingNoteIndicator.BorderBrush = Brushes.White;
                 if (widthPos <= 0)
                 {
@@ -1036,8 +1036,8 @@ namespace SingingTool.Module.EditWin.NoteBoard
                 }
                 _inputingNoteIndicator.Width = widthPos * pixPerPos;
                 _inputingNoteIndicator.Height = noteHeight;
-                _inputingNoteIndicator.SetValue(Canvas.LeftProperty, (double)(posInNote * pixPerPos));
-                _inputingNoteIndicator.SetValue(Canvas.TopProperty, (double)CalcNoteYforKeyIndex(keyIndex, noteHeight));
+                _inputingNoteIndicator.SetValue(Canvas.LeftProperty, noteStartPos * pixPerPos);
+                _inputingNoteIndicator.SetValue(Canvas.TopProperty, CalcNoteYforKeyIndex(keyIndex, noteHeight));
             }
             else
             {
@@ -1046,8 +1046,8 @@ namespace SingingTool.Module.EditWin.NoteBoard
                 _inputingNoteIndicator.BorderBrush = Brushes.Red;
                 _inputingNoteIndicator.Width = 2;
                 _inputingNoteIndicator.Height = noteHeight;
-                _inputingNoteIndicator.SetValue(Canvas.LeftProperty, (double)(posInNote * pixPerPos));
-                _inputingNoteIndicator.SetValue(Canvas.TopProperty, (double)CalcNoteYforKeyIndex(keyIndex, noteHeight));
+                _inputingNoteIndicator.SetValue(Canvas.LeftProperty, noteStartPos * pixPerPos);
+                _inputingNoteIndicator.SetValue(Canvas.TopProperty, CalcNoteYforKeyIndex(keyIndex, noteHeight));
             }
         }
 
@@ -1070,8 +1070,7 @@ namespace SingingTool.Module.EditWin.NoteBoard
 
         private void InitActingNotesIndicatorWithSelectedNotes(INote anchorNote)
         {
-            IList<INote> notes = GetAllSelectedNotes();
-            _actingNotesMgr.InitIndicators(notes, anchorNote);
+            _actingNotesMgr.InitIndicators(GetAllSelectedNotes(), anchorNote);
         }
         
         private void CalcActingNotePositionOffset(ref Point startPoint, ref Point currPoint, 
@@ -1087,8 +1086,8 @@ namespace SingingTool.Module.EditWin.NoteBoard
                 // Adds the pixel drag to the anchor's current pixel start, then snaps to the
                 // nearest grid line. posOffset is the snapped difference in pos, so every selected
                 // note moves by whole quantize units.
-                var anchorStartPos = pixPerPos * _actingNotesMgr.AnchorNote.StartPos + (currPoint.X - startPoint.X);
-                posOffset = ParsePosToFitQuantizeRound(anchorStartPos) - _actingNotesMgr.AnchorNote.StartPos;
+                var anchorStartPix = pixPerPos * _actingNotesMgr.AnchorNote.StartPos + (currPoint.X - startPoint.X);
+                posOffset = ParsePosToFitQuantizeRound(anchorStartPix) - _actingNotesMgr.AnchorNote.StartPos;
                 // This is negative because dragging down lowers the key. The truncation needs a
                 // full row of drag before the key changes. Example: noteHeight 20, 35 px down
                 // gives -1.
@@ -1142,8 +1141,8 @@ namespace SingingTool.Module.EditWin.NoteBoard
             }
             // Holds the anchor's dragged end in pixels: its end position in pixels plus the
             // horizontal drag.
-            var anchorStartPos = pixPerPos * anchorNote.StartPos + pixPerPos * anchorNote.WidthPos + (currPoint.X - startPoint.X);
-            int fixedAnchorEndPos = ParsePosToFitQuantizeRound(anchorStartPos);
+            var anchorEndPix = pixPerPos * anchorNote.StartPos + pixPerPos * anchorNote.WidthPos + (currPoint.X - startPoint.X);
+            int fixedAnchorEndPos = ParsePosToFitQuantizeRound(anchorEndPix);
             // Example: StartPos 250, quantize 120 gives (370)/120*120 = 360. This is the first
             // grid line strictly after the start, using integer division.
             if (fixedAnchorEndPos <= anchorNote.StartPos)
@@ -1180,8 +1179,8 @@ namespace SingingTool.Module.EditWin.NoteBoard
             }
 
             int anchorEndPos = anchorNote.StartPos + anchorNote.WidthPos;
-            double anchorStartPos = pixPerPos * anchorNote.StartPos + (currPoint.X - startPoint.X);
-            int fixedAnchorStartPos = ParsePosToFitQuantizeFloor(anchorStartPos);
+            double anchorStartPix = pixPerPos * anchorNote.StartPos + (currPoint.X - startPoint.X);
+            int fixedAnchorStartPos = ParsePosToFitQuantizeFloor(anchorStartPix);
             // Example: end 480, quantize 120 gives 360, and end 500 gives (380)/120*120 = 360. For
             // an end below one unit the integer division truncates toward zero, and the Max below
             // then holds the start at 0.
@@ -1224,8 +1223,8 @@ namespace SingingTool.Module.EditWin.NoteBoard
                 {
                     indicator.Width = pixPerPos * indicator.Note.WidthPos;
                     indicator.Height = noteHeight;
-                    indicator.SetValue(Canvas.LeftProperty, (double)(pixPerPos * (indicator.Note.StartPos + posOffset)));
-                    indicator.SetValue(Canvas.TopProperty, (double)CalcNoteYforKeyIndex(indicator.Note.KeyIndex + keyOffset, noteHeight));
+                    indicator.SetValue(Canvas.LeftProperty, pixPerPos * (indicator.Note.StartPos + posOffset));
+                    indicator.SetValue(Canvas.TopProperty, CalcNoteYforKeyIndex(indicator.Note.KeyIndex + keyOffset, noteHeight));
                 }
                 // Sends the anchor's prospective key to signal receivers under
                 // ActingAnchorNoteToKey on every preview layout.
@@ -1240,8 +1239,8 @@ namespace SingingTool.Module.EditWin.NoteBoard
                 {
                     indicator.Width = pixPerPos * (indicator.Note.WidthPos + note2widthOffsetDict[indicator.Note]);
                     indicator.Height = noteHeight;
-                    indicator.SetValue(Canvas.LeftProperty, (double)(pixPerPos * indicator.Note.StartPos));
-                    indicator.SetValue(Canvas.TopProperty, (double)CalcNoteYforKeyIndex(indicator.Note.KeyIndex, noteHeight));
+                    indicator.SetValue(Canvas.LeftProperty, pixPerPos * indicator.Note.StartPos);
+                    indicator.SetValue(Canvas.TopProperty, CalcNoteYforKeyIndex(indicator.Note.KeyIndex, noteHeight));
                 }
             }
             else if (_noteActingType == NoteActingType.LeftOffset)
@@ -1257,8 +1256,8 @@ namespace SingingTool.Module.EditWin.NoteBoard
                     // fixed while the left edge is dragged.
                     indicator.Width = pixPerPos * (indicator.Note.WidthPos - startPosOffset);
                     indicator.Height = noteHeight;
-                    indicator.SetValue(Canvas.LeftProperty, (double)(pixPerPos * (indicator.Note.StartPos + startPosOffset)));
-                    indicator.SetValue(Canvas.TopProperty, (double)CalcNoteYforKeyIndex(indicator.Note.KeyIndex, noteHeight));
+                    indicator.SetValue(Canvas.LeftProperty, pixPerPos * (indicator.Note.StartPos + startPosOffset));
+                    indicator.SetValue(Canvas.TopProperty, CalcNoteYforKeyIndex(indicator.Note.KeyIndex, noteHeight));
                 }
             }
         }
@@ -1271,8 +1270,8 @@ namespace SingingTool.Module.EditWin.NoteBoard
         {
             double pixPerPos = EditWinController.Instance.GetPianoRollerPixPerPos();
             double noteHeight = EditWinController.Instance.GetPianoRollerKeyHeightInPix();
-            _noteLyricInputView.SetValue(Canvas.LeftProperty, (double)(pixPerPos * onNote.StartPos));
-            _noteLyricInputView.SetValue(Canvas.TopProperty, (double)CalcNoteYforKeyIndex(onNote.KeyIndex, noteHeight));
+            _noteLyricInputView.SetValue(Canvas.LeftProperty, pixPerPos * onNote.StartPos);
+            _noteLyricInputView.SetValue(Canvas.TopProperty, CalcNoteYforKeyIndex(onNote.KeyIndex, noteHeight));
             AddViewOnTopOfCanvas(_noteLyricInputView);
             _noteLyricInputView.Visibility = Visibility.Visible;
         }
@@ -1417,8 +1416,8 @@ namespace SingingTool.Module.EditWin.NoteBoard
             // zoom.
             view.Width = note.WidthPos * pixPerPos;
             view.Height = noteHeight;
-            view.SetValue(Canvas.LeftProperty, (double)(note.StartPos * pixPerPos));
-            view.SetValue(Canvas.TopProperty, (double)CalcNoteYforKeyIndex(note.KeyIndex, noteHeight));
+            view.SetValue(Canvas.LeftProperty, note.StartPos * pixPerPos);
+            view.SetValue(Canvas.TopProperty, CalcNoteYforKeyIndex(note.KeyIndex, noteHeight));
         }
 
         public Panel ViewContainer()

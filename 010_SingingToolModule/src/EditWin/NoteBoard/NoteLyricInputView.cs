@@ -55,14 +55,14 @@ namespace SingingTool.Module.EditWin.NoteBoard
             textBox.FontSize = Height * 0.5;//use half
             // The worker thread only queues ShowTextBox back onto the UI dispatcher, so focus and
             // capture are taken after this method returns and the current input finishes.
-            System.Threading.Thread uiTh = new System.Threading.Thread(() =>
+            System.Threading.Thread focusThread = new System.Threading.Thread(() =>
             {
                 this.Dispatcher.Invoke(() => {
                     ShowTextBox();
                 });
             }
             );
-            uiTh.Start();
+            focusThread.Start();
         }
         private void ShowTextBox()
         {

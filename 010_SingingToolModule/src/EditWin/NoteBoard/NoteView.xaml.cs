@@ -336,10 +336,10 @@ namespace SingingTool.Module.EditWin.NoteBoard
         public string GetToolTipContentForNote(INote note)
         {
             string content = string.Empty;
-            var act = AppController.Instance.GetActiveSingingTrack() as SingingTrack;
-            if(act == null) { return content; }
+            var activeTrack = AppController.Instance.GetActiveSingingTrack() as SingingTrack;
+            if(activeTrack == null) { return content; }
             // The track's singer id is assumed to be present in AllSingers.
-            var aisinger = AISingerController.Instance.AllSingers[act.AISingerId];
+            var aisinger = AISingerController.Instance.AllSingers[activeTrack.AISingerId];
             if (note.KeyIndex > aisinger.HighPitchKeyIndex || note.KeyIndex < aisinger.LowPitchKeyIndex)
             {
                 content = "超过歌手舒适音域";

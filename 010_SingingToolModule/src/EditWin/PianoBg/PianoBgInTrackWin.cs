@@ -100,18 +100,6 @@ namespace SingingTool.Module.EditWin.PianoBg
             // TrackWinController.Instance.
             IScrollZoomInfoProvider scrollZoomInfoProvider = TrackWinController.Instance.TrackWinScrollZoomInfoProvider;
 
-            double pixPerPos = scrollZoomInfoProvider.CurrentHorizontalPixPerUnit();
-            double pixPerHeight = scrollZoomInfoProvider.CurrentVerticalPixPerUnit();
-
-            double horizOffsetPos = scrollZoomInfoProvider.CurrentHorizontalOffsetUnit;
-            double vertOffsetHeightUnit = scrollZoomInfoProvider.CurrentVerticalOffsetUnit;
-
-
-            double quantize = (EditWinController.Instance).QuantizeLengthInPos;
-            double pixPerQuantize = quantize * pixPerPos;
-
-
-
             // The beat list is read from EditWinController's AppModel, the same source the edit
             // window uses.
             IReadOnlyList<ISongBeat> beatList = (EditWinController.Instance).AppModel.ReadOnlyBeatList;

@@ -47,15 +47,14 @@ namespace SingingTool.Module.EditWin.PianoBg
             Pen pen,     
             double visiableRectWidth, double visiableRectHeight)
         {
-            double noteHeight = pixPerNoteHeight;
 
             
 
             double y;
-            int keyIndex= (int)(visiableRectOffsetY / noteHeight);
+            int keyIndex= (int)(visiableRectOffsetY / pixPerNoteHeight);
             while (true)
             {
-                y = noteHeight * keyIndex - visiableRectOffsetY;
+                y = pixPerNoteHeight * keyIndex - visiableRectOffsetY;
 
                 if (y > visiableRectHeight)
                     break;
@@ -75,16 +74,15 @@ namespace SingingTool.Module.EditWin.PianoBg
           Brush bgBrush,
           double visiableRectWidth, double visiableRectHeight)
         {
-            double noteHeight = pixPerNoteHeight;
 
           
-            int keyIndex = (int)(visiableRectOffsetY / noteHeight);
+            int keyIndex = (int)(visiableRectOffsetY / pixPerNoteHeight);
             double y;
             Rect r = new Rect() {X=0, Width=visiableRectWidth, Height= pixPerNoteHeight };
             for(int i=keyIndex; ; i++)
             {
                 
-                y = noteHeight * i - visiableRectOffsetY;
+                y = pixPerNoteHeight * i - visiableRectOffsetY;
 
                 // C# % keeps the sign, so rows below VisibleTopPianoKeyIndex give a negative mod,
                 // match no case and are not filled.

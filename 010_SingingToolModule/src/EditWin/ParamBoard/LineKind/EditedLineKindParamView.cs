@@ -11,6 +11,7 @@ using System;
 using SingingTool.Model.Line;
 using SharpDX;
 using SingingTool.Helper;
+using SingingTool.Const;
 
 namespace SingingTool.Module.EditWin.ParamBoard.LineKind
 {
@@ -209,11 +210,11 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
             }
         }
         /// <summary>
-        /// 生成显示列表，储存在scaledPointList0中。
+        /// 生成显示列表，储存在scaledPointList中。
         /// </summary>
-         private void BuildScaledPointList(LineParam inLineParam, LineParam scaledPointList0)
+         private void BuildScaledPointList(LineParam inLineParam, LineParam scaledPointList)
         {
-		    scaledPointList0.Clear();
+		    scaledPointList.Clear();
 			
 			double pixPerTick = _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit();
             double visibleOffsetTick = _scrollZoomInfoProvider.CurrentHorizontalOffsetUnit;
@@ -227,17 +228,17 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
 			}
             // The start node is the last one left of the view, about 3 px before the edge, so the
             // first segment enters from off-screen.
-            LinkedListNode<LineParamNode> startNodePos = inLineParam.GetMostRightNodePosLessThanX((int)(visibleOffsetTick - 3 / pixPerTick));  //起始显示的结点位置
-            RawVector2 preRawVec = GetRawVector2ByNode(startNodePos.Value, pixPerTick, visibleOffsetTick, ActualHeight);
+            LinkedListNode<LineParamNode> currentNode = inLineParam.GetMostRightNodePosLessThanX((int)(visibleOffsetTick - 3 / pixPerTick));  //起始显示的结点位置
+            RawVector2 preRawVec = GetRawVector2ByNode(currentNode.Value, pixPerTick, visibleOffsetTick, ActualHeight);
             LineParamNode pre = new LineParamNode((int)(preRawVec.X * _drawingXYtoIntScale), (int)(preRawVec.Y * _drawingXYtoIntScale));
-            scaledPointList0.PushBack(pre);
-            LineParamNode preInItr = startNodePos.Value;
+            scaledPointList.PushBack(pre);
+            LineParamNode lastKeptNode = currentNode.Value;
             // Thresholds for dropping points: a node less than one tick-pixel to the right of the
             // last kept node and within 2000/ActualHeight in value is skipped. With a height of
             // 200 that is 10 value units.
-            double leftShow = 1 / pixPerTick;
-            double bottomShow = 1 / (ActualHeight / 2000);
-            for (var itr = inLineParam.End; startNodePos != itr; startNodePos = startNodePos.Next)
+            double minPosDiff = 1 / pixPerTick;
+            double minValueDiff = 1 / (ActualHeight / ToolConstValues.LineKindInRange);
+            for (var itr = inLineParam.End; currentNode != itr; currentNode = currentNode.Next)
             {
                 // Stops after the first kept point past the right edge (width + 3), so the last
                 // segment still reaches the border.
@@ -245,15 +246,15 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
                 {
                     break;
                 }
-                if (startNodePos.Value.Pos - preInItr.Pos <= leftShow && Math.Abs(startNodePos.Value.Value - preInItr.Value) <= bottomShow)
+                if (currentNode.Value.Pos - lastKeptNode.Pos <= minPosDiff && Math.Abs(currentNode.Value.Value - lastKeptNode.Value) <= minValueDiff)
                 {
                     continue;
                 }
-                RawVector2 rawVector2 = GetRawVector2ByNode(startNodePos.Value, pixPerTick, visibleOffsetTick, ActualHeight);
+                RawVector2 rawVector2 = GetRawVector2ByNode(currentNode.Value, pixPerTick, visibleOffsetTick, ActualHeight);
                 LineParamNode scaledPoint = new LineParamNode((int)(rawVector2.X * _drawingXYtoIntScale), (int)(rawVector2.Y * _drawingXYtoIntScale));
-                scaledPointList0.PushBack(scaledPoint);
+                scaledPointList.PushBack(scaledPoint);
                 preRawVec = rawVector2;
-                preInItr = startNodePos.Value;
+                lastKeptNode = currentNode.Value;
             }
         }
 
@@ -370,7 +371,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
         private RawVector2 GetInterpolatePointInRowVector2(RawVector2 leftPoint, RawVector2 rightPoint, float interpX)
         {
             RawVector2 ret;
-            ret.X = (float)interpX;
+            ret.X = interpX;
             float b = (interpX - leftPoint.X) / (rightPoint.X - leftPoint.X);
             ret.Y = rightPoint.Y * b + (1 - b) * leftPoint.Y;
 

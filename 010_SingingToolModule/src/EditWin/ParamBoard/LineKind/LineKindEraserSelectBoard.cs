@@ -215,12 +215,11 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
 
         private RawVector2 GetRawVector2ByNode(LineParamNode node, double pixPerPos, double visibleOffsetPos, double actualHeight)
         {
-            RawVector2 vector2 = new RawVector2()
+            return new RawVector2()
             {
                 X = (float)LineKindParamPointConverter.GetPointX(node.Pos, pixPerPos, visibleOffsetPos),
                 Y = (float)LineKindParamPointConverter.GetPointY(node.Value, actualHeight),
             };
-            return vector2;
         }
 
         protected override void HandleRenderException(Exception e)

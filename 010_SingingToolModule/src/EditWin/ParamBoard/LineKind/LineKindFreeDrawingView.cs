@@ -5,6 +5,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using SharpDX.Direct2D1;
 using SharpDX.Mathematics.Interop;
+using SingingTool.Const;
 using SingingTool.Controller;
 using SingingTool.Controller.Util;
 using SingingTool.Library;
@@ -198,11 +199,11 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
             double minPosDiff = 1.0 / pixPerPos;
             // This assumes a value range of 2000 over the view height. At 400 pixels high the
             // value threshold is 5.
-            double minValueDiff = 1.0 / (ActualHeight / 2000);
+            double minValueDiff = 1.0 / (ActualHeight / ToolConstValues.LineKindInRange);
 
             LinkedListNode<LineParamNode> endNode = lineParam.End;
             if (isEditingLine) endNode = endNode.Previous;
-            using (SolidColorBrush bg = new SolidColorBrush(renderTarget, new RawColor4(1f, 1f, 1f, 1f)))
+            using (SolidColorBrush lineBrush = new SolidColorBrush(renderTarget, new RawColor4(1f, 1f, 1f, 1f)))
             {
                 while (curNode != endNode)
                 {
@@ -216,7 +217,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
                     }
 
                     RawVector2 p1 = GetRawVector2ByNode(curNode.Value, pixPerPos, visibleOffsetPos, ActualHeight);
-                    renderTarget.DrawLine(p0, p1, bg, 2.5f);
+                    renderTarget.DrawLine(p0, p1, lineBrush, 2.5f);
 
                     p0 = p1;
                     frontNode = curNode.Value;
@@ -227,12 +228,11 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
 
         private RawVector2 GetRawVector2ByNode(LineParamNode node, double pixPerPos, double visibleOffsetPos, double actualHeight)
         {
-            RawVector2 vector2 = new RawVector2()
+            return new RawVector2()
             {
                 X = (float)LineKindParamPointConverter.GetPointX(node.Pos, pixPerPos, visibleOffsetPos),
                 Y = (float)LineKindParamPointConverter.GetPointY(node.Value, actualHeight),
             };
-            return vector2;
         }
 
         protected override void HandleRenderException(Exception e)

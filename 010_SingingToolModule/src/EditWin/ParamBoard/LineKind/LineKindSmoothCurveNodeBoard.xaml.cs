@@ -179,22 +179,22 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
             // Assumes the sender is always a node view with a bound node; any other sender would
             // fail here.
             SmoothPitchCurveNodeView view = sender as SmoothPitchCurveNodeView;
-            var key = view.GetBindedData() as SingingTool.Model.SmoothCurve.ISmoothCurveNode;
+            var curveNode = view.GetBindedData() as SingingTool.Model.SmoothCurve.ISmoothCurveNode;
             // Both drag and release move the node, so the last drag position is kept as the final
             // one.
             if (signalName.Equals(SmoothPitchCurveNodeView.LeftMouseMove) || signalName.Equals(SmoothPitchCurveNodeView.LeftMouseUp))
             {
                 Point point = (data as MouseEventArgs).GetPosition(EditCanvas);
                 LineParamNode node = LineKindParamPointConverter.GetNodeByPoint(point, this.ActualHeight, _scrollZoomInfoProvider);
-                SmoothLineKindController.Instance.MoveNode(key, node.Pos, node.Value);
-                LayoutSmoothLineKindNodeView(view, key);
+                SmoothLineKindController.Instance.MoveNode(curveNode, node.Pos, node.Value);
+                LayoutSmoothLineKindNodeView(view, curveNode);
                 LayoutBtnPanel();
             }
             else if (signalName.Equals(SmoothPitchCurveNodeView.RightMouseUp))
             {
                 // Right-click deletes the node; the controller's change event then rebuilds the
                 // markers.
-                SmoothLineKindController.Instance.DeleteNode(key);
+                SmoothLineKindController.Instance.DeleteNode(curveNode);
             }
             return true;
         }
@@ -203,8 +203,8 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
         {
             // The merge tolerance is two pixels in position units, cut down to a whole number. At
             // 0.5 pixels per unit it is 4; at 3 or more pixels per unit it becomes 0.
-            int scale = (int)(2 / _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit()); // 曲线和原始折线偏移两个像素以下合并
-            SmoothLineKindController.Instance.SubmitEditCurve(scale);
+            int tolerancePos = (int)(2 / _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit()); // 曲线和原始折线偏移两个像素以下合并
+            SmoothLineKindController.Instance.SubmitEditCurve(tolerancePos);
             // Nodes are cleared only after submit, so the curve is applied before the markers go
             // away.
             SmoothLineKindController.Instance.DeleteAllNodes();

@@ -7,6 +7,7 @@ using SingingTool.Library.UI;
 using SingingTool.Controller;
 using SingingTool.Library;
 using SingingTool.Model;
+using SingingTool.Const;
 
 namespace SingingTool.Module.EditWin.ParamBoard.Phone
 {
@@ -151,12 +152,12 @@ namespace SingingTool.Module.EditWin.ParamBoard.Phone
             double horPixPerUnit = _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit();
             PosTimeConverter converter = PhoneParamController.Instance.GetPosTimeConverter();
 
-            double offsetUnit = currentPoint.X - startPoint.X;
+            double offsetPix = currentPoint.X - startPoint.X;
 
             // The move is done in pixels: the current left edge plus the mouse travel, converted
             // back to a time.
-            double newLeft = horPixPerUnit * converter.GetPos(phone.StartTimeInSec);
-            result = converter.GetTime((float)((newLeft + offsetUnit) / horPixPerUnit)) - phone.StartTimeInSec;
+            double currentLeftPix = horPixPerUnit * converter.GetPos(phone.StartTimeInSec);
+            result = converter.GetTime((float)((currentLeftPix + offsetPix) / horPixPerUnit)) - phone.StartTimeInSec;
 
             // 不能移动到前面音素的结束处，否则会报错。
             IPhoneItem prePhone = phone.ReadOnlyPrevItem;
@@ -167,14 +168,14 @@ namespace SingingTool.Module.EditWin.ParamBoard.Phone
                 // -0.2 s, is limited to -0.074999 s.
                 if (phone.StartTimeInSec + result - prePhone.StartTimeInSec < 0.025001)
                 {
-                    result = prePhone.StartTimeInSec + (float)0.025001 - phone.StartTimeInSec;
+                    result = prePhone.StartTimeInSec + ToolConstValues.MinPhoneTimeLenInSec - phone.StartTimeInSec;
                 }
             }
             else
             {
                 if (postPhone.StartTimeInSec - (phone.StartTimeInSec + result) < 0.025001)
                 {
-                    result = postPhone.StartTimeInSec - (float)0.025001 - phone.StartTimeInSec;
+                    result = postPhone.StartTimeInSec - ToolConstValues.MinPhoneTimeLenInSec - phone.StartTimeInSec;
                 }
             }
 
@@ -201,8 +202,8 @@ namespace SingingTool.Module.EditWin.ParamBoard.Phone
         public bool HandleViewSignal(string signalName, object sender, object data)
         {
             MouseEventArgs mouseEventArgs = data as MouseEventArgs;
-            PhoneView button = sender as PhoneView;
-            IPhoneItem phone = button.Phone;
+            PhoneView phoneView = sender as PhoneView;
+            IPhoneItem phone = phoneView.Phone;
 
             if (signalName.Equals(PhoneView.LeftMouseDown_left))
             {
@@ -215,7 +216,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.Phone
                 // A zero offset leaves the views and the model untouched.
                 if (startTimeOffset != 0)
                 {
-                    UpdatePrevPhoneViewAndCurrPhoneView(startTimeOffset, phone, button);
+                    UpdatePrevPhoneViewAndCurrPhoneView(startTimeOffset, phone, phoneView);
                 }
             }
             else if (signalName.Equals(PhoneView.LeftMouseUp_left))
@@ -257,8 +258,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.Phone
             {
                 IPhoneItem postPhone = phone.ReadOnlyNextItem;
 
-                float width = GetPhoneViewWidth(phone.StartTimeInSec, postPhone.StartTimeInSec, (float)horPixPerUnit);
-                view.Width = width;
+                view.Width = GetPhoneViewWidth(phone.StartTimeInSec, postPhone.StartTimeInSec, (float)horPixPerUnit);
             }
             else
             {

@@ -55,9 +55,9 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
                 scaledMergedPoint.PushBack(new LineParamNode(pos, value));
             }
 
-            // true means the scan is currently inside a run of points at or below codeThreshold in
+            // true means the scan is currently inside a run of points at or below directCurrentScaledY in
             // screen Y. Those points are not merged.
-            bool isInEditedPointRows = true;
+            bool isInDirectCurrentRows = true;
             LinkedListNode<LineParamNode> node = scaledEditedPoint.Begin;
             LinkedListNode<LineParamNode> rowStart = node;
             LinkedListNode<LineParamNode> rowEnd = node;
@@ -67,30 +67,30 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
             // This is the scaled screen Y of the DirectCurrentPitchValue level, minus one pixel
             // (10 units). Y grows downward, so edited points with a smaller Y sit above that level
             // and are treated as real edits.
-            int codeThreshold = (int)(PitchPointConverter.GetPointY((int)ToolConstValues.DirectCurrentPitchValue, pixPerKey, visibleOffsetKey) * _drawingXYtoIntScale) - (int)_drawingXYtoIntScale;
+            int directCurrentScaledY = (int)(PitchPointConverter.GetPointY(ToolConstValues.DirectCurrentPitchValue, pixPerKey, visibleOffsetKey) * _drawingXYtoIntScale) - (int)_drawingXYtoIntScale;
 
             //查找非绝对音高线的点序列
-            if (node.Value.Value < codeThreshold)
+            if (node.Value.Value < directCurrentScaledY)
             {
                 rowStart = node;
-                isInEditedPointRows = false;
+                isInDirectCurrentRows = false;
             }
             node = node.Next;
             for (; node != scaledEditedPoint.End; node = node.Next)
             {
-                if (isInEditedPointRows)
+                if (isInDirectCurrentRows)
                 {
                     //寻找不是绝对音高的行
-                    if (node.Value.Value < codeThreshold)
+                    if (node.Value.Value < directCurrentScaledY)
                     {
-                        isInEditedPointRows = false;
+                        isInDirectCurrentRows = false;
                         rowStart = node;
                     }
                 }
                 else
                 {
                     //当前行是编辑音高点的行，寻找绝对音高行
-                    if (node.Value.Value >= codeThreshold)
+                    if (node.Value.Value >= directCurrentScaledY)
                     {
                         // The run ends at the node before the first point that is back at or below
                         // the threshold.
@@ -102,14 +102,14 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
                         if (rowEnd != rowStart)
                         {
                             MergePartOfNodes(scaledMergedPoint, rowStart, rowEnd);
-                            isInEditedPointRows = true;  //添加完成后，从绝对音高区域开始循环。
+                            isInDirectCurrentRows = true;  //添加完成后，从绝对音高区域开始循环。
                         }
                     }
                 }
             }
 
-            //退出循环的时候可能会isInEditedPointRows还不为true
-            if (!isInEditedPointRows)
+            //退出循环的时候可能会isInDirectCurrentRows还不为true
+            if (!isInDirectCurrentRows)
             {
                 // The edited line ended while still inside a run, so that last run is flushed up
                 // to the final node.
@@ -143,13 +143,13 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
         }
 
         /// <summary>
-        /// Converts inLineParam into scaled screen points and writes them to scaledPointList0,
+        /// Converts inLineParam into scaled screen points and writes them to scaledPointList,
         /// clearing any previous contents. It starts just left of the view, stops once a point is
         /// past the right edge plus 3 px, and drops near-duplicate points.
         /// </summary>
-        private void BuildScaledPointList(LineParam inLineParam, LineParam scaledPointList0)
+        private void BuildScaledPointList(LineParam inLineParam, LineParam scaledPointList)
         {
-            scaledPointList0.Clear();
+            scaledPointList.Clear();
             double pixPerPos = _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit();
             double pixPerKey = _scrollZoomInfoProvider.CurrentVerticalPixPerUnit();
             double visibleOffsetPos = _scrollZoomInfoProvider.CurrentHorizontalOffsetUnit;
@@ -168,13 +168,13 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
             LineParamNode currentScaledNode = new LineParamNode(
                 (int)(currentPoint.X * _drawingXYtoIntScale),
                 (int)(currentPoint.Y * _drawingXYtoIntScale));
-            scaledPointList0.PushBack(currentScaledNode);
+            scaledPointList.PushBack(currentScaledNode);
 
             LineParamNode lastNode = currentNode.Value;
             // These thresholds are one screen pixel expressed in position units and in pitch
             // units. A node closer than both to the last kept node is skipped.
-            double lastPointX = 1 / pixPerPos;
-            double lastPointY = 1 / (pixPerKey / ToolConstValues.PitchSizePerKey);
+            double minPosDiff = 1 / pixPerPos;
+            double minPitchDiff = 1 / (pixPerKey / ToolConstValues.PitchSizePerKey);
 
             for (var node = inLineParam.End; currentNode != node; currentNode = currentNode.Next)
             {
@@ -185,15 +185,15 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
 
                 //连续的直流点不需要绘制，只保留直线的头尾点。
                 if (currentNode.IsAbnormalPitchValueAndCanNotBeFixed(inLineParam)
-                    || (currentNode.Value.Pos - lastNode.Pos <= lastPointX 
-                        && Math.Abs(currentNode.Value.Value - lastNode.Value) <= lastPointY))
+                    || (currentNode.Value.Pos - lastNode.Pos <= minPosDiff 
+                        && Math.Abs(currentNode.Value.Value - lastNode.Value) <= minPitchDiff))
                     continue;
 
                 Point nextPoint = GetPointByNode(
                                       currentNode.Value, pixPerPos, visibleOffsetPos, pixPerKey, visibleOffsetKey);
                 currentScaledNode = new LineParamNode(
                     (int)(nextPoint.X * _drawingXYtoIntScale), (int)(nextPoint.Y * _drawingXYtoIntScale));
-                scaledPointList0.PushBack(currentScaledNode);
+                scaledPointList.PushBack(currentScaledNode);
 
                 currentPoint = nextPoint;
                 lastNode = currentNode.Value;
@@ -223,7 +223,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
             RawVector2 leftPoint, RawVector2 rightPoint, float interpX)
         {
             RawVector2 point = new RawVector2();
-            point.X = (float)interpX;
+            point.X = interpX;
 
             float interpFactor = (interpX - leftPoint.X) / (rightPoint.X - leftPoint.X);
             point.Y = rightPoint.Y * interpFactor + (1 - interpFactor) * leftPoint.Y;

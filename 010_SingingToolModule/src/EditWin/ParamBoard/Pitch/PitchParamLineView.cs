@@ -98,16 +98,13 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
                 switch (PitchParamController.Instance.AppStatus.ToolType)
                 {
                     case ToolType.Pencil:
-                        LineParamNode node = GetNodeByPoint(point);
-                        _lineEditMgr.AddNewPoint(node);
+                        _lineEditMgr.AddNewPoint(GetNodeByPoint(point));
                         break;
                     case ToolType.Line:
-                        LineParamNode node2 = GetNodeByPoint(point);
-                        _lineEditMgr.UpdateNewPoint(node2);
+                        _lineEditMgr.UpdateNewPoint(GetNodeByPoint(point));
                         break;
                     case ToolType.Eraser:
-                        LineParamNode node3 = GetEraseNodeByPoint(point);
-                        _lineEditMgr.UpdateNewPoint(node3);
+                        _lineEditMgr.UpdateNewPoint(GetEraseNodeByPoint(point));
                         break;
                 }
                 UpdateView();
@@ -294,8 +291,8 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
             LineParamNode lastNode = currentNode.Value;
             // These one-pixel thresholds in position and pitch units thin out near-duplicate
             // nodes, the same way BuildScaledPointList does.
-            double lastPointX = 1 / pixPerPos;
-            double lastPointY = 1 / (pixPerKey / ToolConstValues.PitchSizePerKey);
+            double minPosDiff = 1 / pixPerPos;
+            double minPitchDiff = 1 / (pixPerKey / ToolConstValues.PitchSizePerKey);
 
             var lastNodeForDraw = lineParam.End;
             if (isEditingLine)
@@ -314,8 +311,8 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch
                     break;
 
                 //连续的直流点不需要绘制，只保留直线的头尾点。
-                if (currentNode.Value.Pos - lastNode.Pos <= lastPointX 
-                    && Math.Abs(currentNode.Value.Value - lastNode.Value) <= lastPointY)
+                if (currentNode.Value.Pos - lastNode.Pos <= minPosDiff 
+                    && Math.Abs(currentNode.Value.Value - lastNode.Value) <= minPitchDiff)
                     continue;
 
                 nextPoint = GetRawVector2ByNode(

@@ -140,18 +140,16 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.SmoothPitchCurve
         //布局锚点
         private void LayoutSmoothPitchCurveNodeView(SmoothPitchCurveNodeView v, ISmoothCurveNode node)
         {
-            // The names are swapped: linePrePos holds vertical pixels per unit and linePreKey
-            // holds horizontal pixels per unit.
-            double linePrePos = _scrollZoomInfoProvider.CurrentVerticalPixPerUnit();
-            double linePreKey = _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit();
+            double pixPerKey = _scrollZoomInfoProvider.CurrentVerticalPixPerUnit();
+            double pixPerPos = _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit();
 
             v.Width = _curveNodeViewWH;
             v.Height = _curveNodeViewWH;
             // Centres the square view on the node: left = pixPerPos * Pos - half the view width.
-            v.SetValue(Canvas.LeftProperty, linePreKey * node.Pos - 0.5 * _curveNodeViewWH);
+            v.SetValue(Canvas.LeftProperty, pixPerPos * node.Pos - 0.5 * _curveNodeViewWH);
             // Offset 0 is passed, so the point is in full-canvas coordinates without scrolling,
             // like the X above.
-            v.SetValue(Canvas.TopProperty, PitchPointConverter.GetPointY(node.Value, linePrePos, 0) - 0.5 * _curveNodeViewWH);
+            v.SetValue(Canvas.TopProperty, PitchPointConverter.GetPointY(node.Value, pixPerKey, 0) - 0.5 * _curveNodeViewWH);
         }
 
         //布局按钮面板
@@ -162,14 +160,14 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.SmoothPitchCurve
             btnPanel.Visibility = Visibility.Hidden;
             if(!rect.IsEmpty)
             {
-                double visibleOffsetKey = _scrollZoomInfoProvider.CurrentVerticalPixPerUnit();
-                double visibleOffsetPos = _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit() * _scrollZoomInfoProvider.CurrentHorizontalOffsetUnit;
-                double visibleOffsetKey1 = visibleOffsetKey * _scrollZoomInfoProvider.CurrentVerticalOffsetUnit;
+                double pixPerKey = _scrollZoomInfoProvider.CurrentVerticalPixPerUnit();
+                double visibleOffsetXPix = _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit() * _scrollZoomInfoProvider.CurrentHorizontalOffsetUnit;
+                double visibleOffsetYPix = pixPerKey * _scrollZoomInfoProvider.CurrentVerticalOffsetUnit;
 
                 // The rectangle is shifted by the scroll offset in pixels so the panel lines up
                 // with the anchor views.
-                rect.X += visibleOffsetPos;
-                rect.Y += visibleOffsetKey1;
+                rect.X += visibleOffsetXPix;
+                rect.Y += visibleOffsetYPix;
 
                 btnPanel.Visibility = Visibility.Visible;
                 // The panel is right-aligned with the area, using its fixed XAML width of 80.
@@ -261,8 +259,8 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.SmoothPitchCurve
         private void okBtn_Click(object sender, RoutedEventArgs e)
         {
             //几个像素以内应该可以认为是相同的位置，哪怕误差有一个通常的手抖范围
-            int tailorPriBlunderCount = (int)(2 / _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit());
-            SmoothPitchCurveController.Instance.SubmitEditCurve(tailorPriBlunderCount);
+            int tolerancePos = (int)(2 / _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit());
+            SmoothPitchCurveController.Instance.SubmitEditCurve(tolerancePos);
             // Anchors are cleared only after the curve has been submitted.
             SmoothPitchCurveController.Instance.DeleteAllNodes();
         }

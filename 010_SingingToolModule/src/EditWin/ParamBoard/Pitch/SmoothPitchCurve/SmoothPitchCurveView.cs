@@ -119,14 +119,14 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.SmoothPitchCurve
 
             // The visible range is in horizontal units, for example an offset of 100 with 800
             // pixels at 4 pixels per unit gives indices 100 to 300.
-            int startIndex = (int)_scrollZoomInfoProvider.CurrentHorizontalOffsetUnit;
-            int endIndex = startIndex + (int)(ActualWidth / _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit());
+            int startPos = (int)_scrollZoomInfoProvider.CurrentHorizontalOffsetUnit;
+            int endPos = startPos + (int)(ActualWidth / _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit());
             // Asks for at most about one point per 2 pixels; at 0.5 pixels per unit this is a step
             // of 4 units, and at 4 pixels per unit it truncates to 0.
             int minStep = (int)(2 / _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit());
 
             IList<LineParamNode> smoothPointList =
-                SmoothPitchCurveController.Instance.GetSmoothCurvePointListInRange(startIndex, endIndex, minStep);
+                SmoothPitchCurveController.Instance.GetSmoothCurvePointListInRange(startPos, endPos, minStep);
 
             // A polyline needs at least two points, and the first point is read below to begin the
             // figure.

@@ -144,14 +144,14 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.Vibrato {
         /// </summary>
         private void VibratoEditDlg_Loaded(object sender, RoutedEventArgs e) {
             //初始化曲线视图
-            VibratoControlPointMgr ampPointView = new VibratoControlPointMgr {
+            VibratoControlPointMgr ampPointMgr = new VibratoControlPointMgr {
                 EditingLineParam = EditingVibratoStyle.AmpLine
             };
-            ampLineView.SetPointMgr(ampPointView);
-            VibratoControlPointMgr freqPointView = new VibratoControlPointMgr {
+            ampLineView.SetPointMgr(ampPointMgr);
+            VibratoControlPointMgr freqPointMgr = new VibratoControlPointMgr {
                 EditingLineParam = EditingVibratoStyle.FreqLine
             };
-            freqLineView.SetPointMgr(freqPointView);
+            freqLineView.SetPointMgr(freqPointMgr);
             // -1 selects no preset: SelectionChanged then keeps the current curves and only pushes
             // them to the controller.
             int selIndex = -1;

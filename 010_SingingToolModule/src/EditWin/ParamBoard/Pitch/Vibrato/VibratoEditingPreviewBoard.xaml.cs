@@ -288,12 +288,12 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.Vibrato {
                 .Instance.GetBackAreaRectForNote(firstNote, _scrollZoomInfoProvider);
             btnPanel.Visibility = Visibility.Collapsed;
             if (!rect.IsEmpty) {
-                double ppv = _scrollZoomInfoProvider.CurrentVerticalPixPerUnit();
+                double pixPerKey = _scrollZoomInfoProvider.CurrentVerticalPixPerUnit();
                 // Controller rects come without scroll, so scroll offset in units times pixels per
                 // unit is added; e.g. offset 20 units at 5 px per unit shifts by 100 px.
                 double offsetX = _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit() *
                     _scrollZoomInfoProvider.CurrentHorizontalOffsetUnit;
-                double offsetY = ppv * _scrollZoomInfoProvider.CurrentVerticalOffsetUnit;
+                double offsetY = pixPerKey * _scrollZoomInfoProvider.CurrentVerticalOffsetUnit;
                 rect.X += offsetX;
                 rect.Y += offsetY;
 
@@ -308,10 +308,10 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.Vibrato {
                 .GetBackAreaRectForVibratoLine(_scrollZoomInfoProvider);
             BgBorder.Visibility = Visibility.Collapsed;
             if (!rect.IsEmpty) {
-                double ppv = _scrollZoomInfoProvider.CurrentVerticalPixPerUnit();
+                double pixPerKey = _scrollZoomInfoProvider.CurrentVerticalPixPerUnit();
                 double offsetX = _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit() *
                     _scrollZoomInfoProvider.CurrentHorizontalOffsetUnit;
-                double offsetY = ppv * _scrollZoomInfoProvider.CurrentVerticalOffsetUnit;
+                double offsetY = pixPerKey * _scrollZoomInfoProvider.CurrentVerticalOffsetUnit;
                 rect.X += offsetX;
                 rect.Y += offsetY;
                 // The end guide lines run 10 px past the box edge, the head line above it and the

@@ -109,12 +109,11 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.Vibrato
         {
             // Turns a node's position and pitch value into pixel coordinates relative to the
             // visible offset.
-            SharpDX.Mathematics.Interop.RawVector2 rawVector2 = new SharpDX.Mathematics.Interop.RawVector2
+            return new SharpDX.Mathematics.Interop.RawVector2
             {
                 X = (float)PitchPointConverter.GetPointX(node.Pos, pixPerPos, visibleOffsetPos),
                 Y = (float)PitchPointConverter.GetPointY(node.Value, pixPerKey, visibleOffsetKey)
             };
-            return rawVector2;
         }
 
         private void RenderVibratoForNote(INote note, RenderTarget renderTarget)
@@ -195,9 +194,9 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.Vibrato
 
             // Highlight rectangle around the note itself: translucent fill with a brighter
             // outline.
-            Rect damageRect = VibratoParamController.Instance.GetBackAreaRectForNote(note, _scrollZoomInfoProvider);
-            SharpDX.Mathematics.Interop.RawRectangleF hightlightRect = new SharpDX.Mathematics.Interop.RawRectangleF((float)damageRect.X,
-                (float)damageRect.Y, (float)damageRect.Right, (float)damageRect.Bottom);
+            Rect noteBackAreaRect = VibratoParamController.Instance.GetBackAreaRectForNote(note, _scrollZoomInfoProvider);
+            SharpDX.Mathematics.Interop.RawRectangleF hightlightRect = new SharpDX.Mathematics.Interop.RawRectangleF((float)noteBackAreaRect.X,
+                (float)noteBackAreaRect.Y, (float)noteBackAreaRect.Right, (float)noteBackAreaRect.Bottom);
             renderTarget.FillRectangle(hightlightRect, brushRect);
             renderTarget.DrawRectangle(hightlightRect, brushRectOutline, 1f);
 
@@ -207,9 +206,9 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.Vibrato
 
             // Second reference area for the whole vibrato line, outlined in light blue; it is
             // drawn again for every visible note.
-            Rect damageRect2 = VibratoParamController.Instance.GetBackAreaRectForVibratoLine(_scrollZoomInfoProvider);
-            SharpDX.Mathematics.Interop.RawRectangleF hightlightRect2 = new SharpDX.Mathematics.Interop.RawRectangleF((float)damageRect2.X,
-                (float)damageRect2.Y, (float)damageRect2.Right, (float)damageRect2.Bottom);
+            Rect vibratoLineBackAreaRect = VibratoParamController.Instance.GetBackAreaRectForVibratoLine(_scrollZoomInfoProvider);
+            SharpDX.Mathematics.Interop.RawRectangleF hightlightRect2 = new SharpDX.Mathematics.Interop.RawRectangleF((float)vibratoLineBackAreaRect.X,
+                (float)vibratoLineBackAreaRect.Y, (float)vibratoLineBackAreaRect.Right, (float)vibratoLineBackAreaRect.Bottom);
             renderTarget.FillRectangle(hightlightRect2, brushRect2);
             renderTarget.DrawRectangle(hightlightRect2, brushRectOutline2, 0.8f);
 
