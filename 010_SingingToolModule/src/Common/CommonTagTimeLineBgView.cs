@@ -69,7 +69,7 @@ namespace SingingTool.Module.Common
         {
             base.OnRender(drawingContext);
 #if !Open_Source_Version
-            IAppModel appModel = ((BaseController)AppController.Instance).AppModel;
+            IAppModel appModel = AppController.Instance.AppModel;
             if (appModel != null)
             {
                 IReadOnlyList<ISongBeat> beatLst = appModel.ReadOnlyBeatList;

@@ -64,7 +64,7 @@ namespace SingingTool.Module.Common
 
         private Pen _drawBeatLinePen = new Pen(new SolidColorBrush(Color.FromArgb(128, 107, 106, 106)), 1);
 
-        private Brush _txtPen = new SolidColorBrush(Color.FromArgb(255, 231, 231, 231));
+        private Brush _txtBrush = new SolidColorBrush(Color.FromArgb(255, 231, 231, 231));
 
         private Typeface _typeface = new Typeface("Segoe UI");
 
@@ -74,30 +74,30 @@ namespace SingingTool.Module.Common
         {
             base.OnRender(drawingContext);
 #if !Open_Source_Version
-            IAppModel appModel = ((BaseController)AppController.Instance).AppModel;
+            IAppModel appModel = AppController.Instance.AppModel;
             if (appModel != null)
             {
                 IReadOnlyList<ISongBeat> beatLst = appModel.ReadOnlyBeatList;
                 if (beatLst.Count > 0)
                 {
-                    double txtMarginLeft = 38;
-                    double txtMarginRight = 8;
+                    double minBarNumSpacing = 38;
+                    double beatLineHeight = 8;
                     double pixelsPerDip = VisualTreeHelper.GetDpi(this).PixelsPerDip;
                     TimeLinePainter.DrawTimeLine(drawingContext,
                         _drawBarLinePen,
                         _drawBeatLinePen,
                         ScrollZoomInfoProvider,
                         beatLst,
-                        0, ActualHeight - txtMarginRight,
+                        0, ActualHeight - beatLineHeight,
                         ActualHeight,
                         ActualWidth,
                         true, true);
                     TimeLinePainter.DrawBarNum(drawingContext,
-                        _txtPen,
+                        _txtBrush,
                         _typeface,
                         _fontSize,
                         pixelsPerDip,
-                        txtMarginLeft,
+                        minBarNumSpacing,
                         ScrollZoomInfoProvider,
                         beatLst,
                         5, ActualHeight - 2, ActualWidth);

@@ -82,15 +82,15 @@ namespace SingingTool.Module.Common
             double actW = canvas.ActualWidth;
             // Pixels per value unit; equal top and bottom bounds make this divide by zero and give
             // infinity.
-            double h = actH / (Mgr.VisibleValueTopBound - Mgr.VisibleValueBottomBound);
-            double w = actW / (Mgr.VisiblePosRightBound - Mgr.VisiblePosLeftBound);
+            double pixPerValue = actH / (Mgr.VisibleValueTopBound - Mgr.VisibleValueBottomBound);
+            double pixPerPos = actW / (Mgr.VisiblePosRightBound - Mgr.VisiblePosLeftBound);
 
             v.Width = _pointViewWH;
             v.Height = _pointViewWH;
             // Subtracting half the view size centres the square on the point instead of placing
             // its top-left corner there.
-            v.SetValue(Canvas.LeftProperty, w * (node.Value.Pos - Mgr.VisiblePosLeftBound) - 0.5 * _pointViewWH);
-            v.SetValue(Canvas.TopProperty, actH - h * (node.Value.Value - Mgr.VisibleValueBottomBound) - 0.5 * _pointViewWH);
+            v.SetValue(Canvas.LeftProperty, pixPerPos * (node.Value.Pos - Mgr.VisiblePosLeftBound) - 0.5 * _pointViewWH);
+            v.SetValue(Canvas.TopProperty, actH - pixPerValue * (node.Value.Value - Mgr.VisibleValueBottomBound) - 0.5 * _pointViewWH);
         }
 
         //更新控制点界面

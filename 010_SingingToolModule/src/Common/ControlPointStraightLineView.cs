@@ -28,10 +28,10 @@ namespace SingingTool.Module.Common
             double actW = this.ActualWidth;
             // Same mapping as the control point panel, without the half-size offset, so lines meet
             // the point centres.
-            double h = actH / (Mgr.VisibleValueTopBound - Mgr.VisibleValueBottomBound);
-            double w = actW / (Mgr.VisiblePosRightBound - Mgr.VisiblePosLeftBound);
-            point.X = w * (paramNode.Pos - Mgr.VisiblePosLeftBound);
-            point.Y = actH - h * (paramNode.Value - Mgr.VisibleValueBottomBound);
+            double pixPerValue = actH / (Mgr.VisibleValueTopBound - Mgr.VisibleValueBottomBound);
+            double pixPerPos = actW / (Mgr.VisiblePosRightBound - Mgr.VisiblePosLeftBound);
+            point.X = pixPerPos * (paramNode.Pos - Mgr.VisiblePosLeftBound);
+            point.Y = actH - pixPerValue * (paramNode.Value - Mgr.VisibleValueBottomBound);
             return point;
         }
 

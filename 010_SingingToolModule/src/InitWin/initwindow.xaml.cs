@@ -103,8 +103,7 @@ namespace SingingTool.Module.InitWin
                 // window is gone. Data that is not a string stores null.
                 ViewModel.Action = InitWinAction.OpenSampleProject;
 
-                var sampleName = data as string;
-                ViewModel.SelectedSampleName = sampleName;
+                ViewModel.SelectedSampleName = data as string;
 
                 Close();
             }

@@ -84,8 +84,7 @@ namespace SingingTool.Module.Loading
             {
                 // Any failure loading the picture is swallowed, so the text is still set and the
                 // dialog does not hang.
-                var tmpImg = AISingerController.Instance.GetSingerTrackImageNormal(singerId);
-                this.singerImg.Source = tmpImg;
+                this.singerImg.Source = AISingerController.Instance.GetSingerTrackImageNormal(singerId);
             }
             catch (Exception)
             {

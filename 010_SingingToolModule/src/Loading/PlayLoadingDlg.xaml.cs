@@ -38,8 +38,7 @@ namespace SingingTool.Module.Loading
             try
             {
                 var singerId = AppController.Instance.GetActiveSingingTrack().AISingerId;
-                var source = AISingerController.Instance.GetSingerTrackImageNormal(singerId);
-                singerImg.Source = source;
+                singerImg.Source = AISingerController.Instance.GetSingerTrackImageNormal(singerId);
             }
             catch (Exception)
             {

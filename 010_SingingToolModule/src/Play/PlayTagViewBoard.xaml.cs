@@ -121,9 +121,9 @@ namespace SingingTool.Module.Play
         private void LayoutPlayTagView(double playCursorPos)
         {
             double unitPixel = _owner.CurrentHorizontalPixPerUnit();
-            double hZoomStart = _owner.CurrentHorizontalOffsetUnit;
+            double hOffset = _owner.CurrentHorizontalOffsetUnit;
 
-            double leftPixVal = (playCursorPos - hZoomStart) * unitPixel;
+            double leftPixVal = (playCursorPos - hOffset) * unitPixel;
             var margin = this.playTagView.Margin;
             // Centers the tag on the cursor. ActualWidth is 0 before the first layout pass, so the
             // first placement can be off by half the width.

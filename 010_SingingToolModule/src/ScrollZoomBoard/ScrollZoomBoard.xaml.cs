@@ -124,25 +124,25 @@ namespace SingingTool.Module.ScrollZoomBoard
 
             // 计算 Scrollbar 的范围
             // 获得内容在一倍缩放下的尺寸
-            System.Windows.Size totalPixSize = _mgr.ContentUnitSizeInTotal;
+            System.Windows.Size totalUnitSize = _mgr.ContentUnitSizeInTotal;
 
             // 计算当前缩放等级下的内容尺寸
             double hPixPerUnit = _mgr.CurrentHorizontalPixPerUnit();
             double vPixPerUnit = _mgr.CurrentVerticalPixPerUnit();
 
             // 计算显示区域宽度
-            double hViewSize = (double)contentView.ActualWidth / hPixPerUnit;
+            double hViewSize = contentView.ActualWidth / hPixPerUnit;
             // The viewport is measured in content units: 800 px at 2 px per unit is 400 units.
             hScroll.ViewportSize = hViewSize;
             hScroll.Value = _mgr.CurrentHorizontalOffsetUnit;
             // Value is the left edge of the view, so the maximum is total minus viewport: 1000 -
             // 400 = 600.
-            hScroll.Maximum = totalPixSize.Width - hViewSize;
+            hScroll.Maximum = totalUnitSize.Width - hViewSize;
             // 计算显示区域高度
-            double vViewSize = (double)contentView.ActualHeight / vPixPerUnit;
+            double vViewSize = contentView.ActualHeight / vPixPerUnit;
             vScroll.ViewportSize = vViewSize;
             vScroll.Value = _mgr.CurrentVerticalOffsetUnit;
-            vScroll.Maximum = totalPixSize.Height - vViewSize;
+            vScroll.Maximum = totalUnitSize.Height - vViewSize;
 
             // 计算 Scrollbar 的步幅
             // 小步幅设置为内容区域单位的 10%

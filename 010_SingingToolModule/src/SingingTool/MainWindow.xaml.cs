@@ -313,16 +313,16 @@ namespace SingingTool
 
             if (stepInfo.StartPlayPosition != null)
             {
-                var bb = stepInfo.StartPlayPosition;
+                var startPos = stepInfo.StartPlayPosition;
                 AppController.Instance.SetPlayPos(
-                    AppController.Instance.GetPosWithBarBeatPos(bb.BarNum - 1 + 1, bb.BeatNum - 1, bb.PosIndex));
+                    AppController.Instance.GetPosWithBarBeatPos(startPos.BarNum - 1 + 1, startPos.BeatNum - 1, startPos.PosIndex));
             }
 
             if (stepInfo.EndPlayPosition != null)
             {
-                var bb = stepInfo.EndPlayPosition;
+                var endPos = stepInfo.EndPlayPosition;
                 PlayRangeController.Instance.SetPlayEndPos(AppController.Instance.GetPosWithBarBeatPos(
-                    bb.BarNum - 1 + 1, bb.BeatNum - 1, bb.PosIndex));
+                    endPos.BarNum - 1 + 1, endPos.BeatNum - 1, endPos.PosIndex));
             }
 
         }
@@ -438,8 +438,8 @@ namespace SingingTool
                 {
                     // After ConfigureAwait(false) the rest of this method may run on a thread-pool
                     // thread. The update window is therefore shown through Dispatcher.Invoke.
-                    bool hasChildScreenWithUpdate = await UpdateController.Instance.CheckNeedUpdateAsync(cts.Token).ConfigureAwait(false);
-                    if (hasChildScreenWithUpdate)
+                    bool mustUpdate = await UpdateController.Instance.CheckNeedUpdateAsync(cts.Token).ConfigureAwait(false);
+                    if (mustUpdate)
                     {
                         await UpdateController.Instance.GetUpdateUrl().ConfigureAwait(false);
                         new Thread(() =>
@@ -566,12 +566,12 @@ namespace SingingTool
             }
             catch (Exception exception)
             {
-                var lastException = exception == null ? "Unknown crash" : exception.ToString();
-                LogController.Instance.LogException("no vc_redist", lastException);
+                var exceptionText = exception == null ? "Unknown crash" : exception.ToString();
+                LogController.Instance.LogException("no vc_redist", exceptionText);
 
                 // Matches on the exception text, so a DllNotFoundException wrapped inside another
                 // exception is caught too.
-                if (lastException.Contains("DllNotFoundException"))
+                if (exceptionText.Contains("DllNotFoundException"))
                 {
                     MessageBox.Show("运行失败，请先安装软件包中的VC_redist.x64.exe，以获得最新的运行库",
                         ToolConstValues.AppName, MessageBoxButton.OK, MessageBoxImage.Error);
@@ -646,8 +646,8 @@ namespace SingingTool
                 }
                 else if (model.Action == InitWinAction.OpenSampleProject)
                 {
-                    var bret = GuidanceController.Instance.StartSampleGuiding(model.SelectedSampleName);
-                    if (!bret)
+                    var isSampleStarted = GuidanceController.Instance.StartSampleGuiding(model.SelectedSampleName);
+                    if (!isSampleStarted)
                     {
                         CreateNewProject();
                     }
@@ -1004,8 +1004,7 @@ namespace SingingTool
 
         private void SaveAs_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            bool b;
-            MainMenu_File_SaveAs(out b);
+            MainMenu_File_SaveAs(out _);
         }
 
         private void ImportMidi_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -1329,10 +1328,10 @@ namespace SingingTool
             get
             {
                 string title = "";
-                var alicp = AppController.Instance.AppModel;
-                if (!string.IsNullOrEmpty(alicp.ProjectFilePath))
+                var appModel = AppController.Instance.AppModel;
+                if (!string.IsNullOrEmpty(appModel.ProjectFilePath))
                 {
-                    title = System.IO.Path.GetFileNameWithoutExtension(alicp.ProjectFilePath);
+                    title = System.IO.Path.GetFileNameWithoutExtension(appModel.ProjectFilePath);
                 }
                 else
                 {
@@ -1417,8 +1416,7 @@ namespace SingingTool
                 if (nowFocusElem is TextBox)
                 {
                     var tb = nowFocusElem as TextBox;
-                    var relativePointInTextBox = e.GetPosition(tb);
-                    var pt = relativePointInTextBox;
+                    var pt = e.GetPosition(tb);
                     if (pt.X < 0 || pt.X > tb.ActualWidth || pt.Y < 0 || pt.Y > tb.ActualHeight)
                     {
                         virtualBtn.Focus();
@@ -1662,10 +1660,9 @@ namespace SingingTool
 
         private void SetSingMethod_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            bool isCanExecute = EditWinController.Instance.HasSelectedNote() && 
+            e.CanExecute = EditWinController.Instance.HasSelectedNote() && 
                                 !IsPlaying() && 
                                 AppController.Instance.AppStatus.EditMode == EditMode.EditNote;
-            e.CanExecute = isCanExecute;
         }
 
         private void SetSingMethod_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -1714,8 +1711,7 @@ namespace SingingTool
 
         private void AIInteractiveSetting_Click(object sender, RoutedEventArgs e)
         {
-            bool isChecked = AIInteractiveSetting.IsChecked;
-            PreferenceController.Instance.ChangeAIInteractiveSetting(isChecked);
+            PreferenceController.Instance.ChangeAIInteractiveSetting(AIInteractiveSetting.IsChecked);
         }
 
         private void ExportAllTrackAsMp3FileCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -1823,20 +1819,20 @@ namespace SingingTool
         /// </summary>
         private bool TryRecoverBackupFile()
         {
-            bool shouldReturn = false;
+            bool isRecovered = false;
             if (BackupController.Instance.DetectExistBackupFile(out IAppModel bakModel))
             {
                 var fileName = System.IO.Path.GetFileName(AppController.Instance.AppModel.ProjectFilePath);
                 var isNewModel = string.IsNullOrEmpty(fileName);
                 fileName = isNewModel ? "新工程" : fileName;
-                var should = MessageBox.Show(string.Format("是否恢复上次意外退出时的备份文件[{0}]？", fileName), "发现备份文件",
+                var answer = MessageBox.Show(string.Format("是否恢复上次意外退出时的备份文件[{0}]？", fileName), "发现备份文件",
                     MessageBoxButton.YesNo, MessageBoxImage.Warning);
-                if (should == MessageBoxResult.Yes)
+                if (answer == MessageBoxResult.Yes)
                 {
                     Mouse.OverrideCursor = Cursors.Wait;
                     BackupController.Instance.RecoverBackupModel(bakModel);
                     AITriggerController.Instance.TriggerOpenProjectFinishedEvent();
-                    shouldReturn = true;
+                    isRecovered = true;
 
                     // When the current model already has a file path, the recovered model is saved
                     // straight to it. A new project stays unsaved.
@@ -1854,7 +1850,7 @@ namespace SingingTool
             }
 
             BackupController.Instance.DoWorkWithBackupConfig();
-            return shouldReturn;
+            return isRecovered;
         }
 
         private void EditAllLyricsCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -1939,8 +1935,7 @@ namespace SingingTool
             viewBounds.Width = view.ActualWidth;
             viewBounds.Height = view.ActualHeight;
             GeneralTransform viewInWindow = view.TransformToVisual(this.maskBoard);
-            var rect = viewInWindow.TransformBounds(viewBounds);
-            return rect;
+            return viewInWindow.TransformBounds(viewBounds);
         }
 
         private void UserGuidanceCmd_CanExecute(object sender, CanExecuteRoutedEventArgs e)

@@ -115,7 +115,7 @@ namespace SingingTool.Module.TempoAndBeat
                 tagView.BindData(beat);
                 tagView.SetTagText(beat.BeatSize.ToString());
                 int pos = BeatController.Instance.GetPosWithBarBeat(beat.BarIndex, 0);
-                tagView.SetValue(Canvas.LeftProperty, (double)(scale * pos));
+                tagView.SetValue(Canvas.LeftProperty, scale * pos);
                 canvas.Children.Add(tagView);
             }
         }
@@ -133,10 +133,10 @@ namespace SingingTool.Module.TempoAndBeat
         private int GetIndexOfBeat(ISongBeat Beat)
         {
             int index = -1;
-            var tempoList = BeatController.Instance.GetBeatList();
-            for (int i = 0; i < tempoList.Count; i++)
+            var beatList = BeatController.Instance.GetBeatList();
+            for (int i = 0; i < beatList.Count; i++)
             {
-                if (tempoList[i] == Beat)
+                if (beatList[i] == Beat)
                 {
                     index = i;
                 }
@@ -194,7 +194,7 @@ namespace SingingTool.Module.TempoAndBeat
                         _previousSelectHitBeatIndex = GetIndexOfBeat(selectedBeat);
                     }
                     _startPoint = param.GetPosition(canvas);
-                    InitMovingTagsIndicatorWithHittedTempo(selectedBeat);
+                    InitMovingTagsIndicatorWithHittedBeat(selectedBeat);
                     _canBeMoved = true;
                 }
             }
@@ -241,7 +241,7 @@ namespace SingingTool.Module.TempoAndBeat
             return true;
         }
 
-        private void InitMovingTagsIndicatorWithHittedTempo(ISongBeat hittedBeat)
+        private void InitMovingTagsIndicatorWithHittedBeat(ISongBeat hittedBeat)
         {
             var selectedBeats = BeatController.Instance.GetAllSelectedBeats();
             if(selectedBeats.Count > 0)
@@ -262,17 +262,17 @@ namespace SingingTool.Module.TempoAndBeat
         private int CalcMovingBeatBarOffset(ref Point startPoint, ref Point currPoint)
         {
             int barOffset = 0;
-            var spanBeat = BeatController.Instance.GetBeatList()[0];
-            if (_indicatorMgr.LeftMostData != spanBeat)
+            var firstBeat = BeatController.Instance.GetBeatList()[0];
+            if (_indicatorMgr.LeftMostData != firstBeat)
             {
                 double scale = ScrollZoomInfoProvider.CurrentHorizontalPixPerUnit();
                 if (_indicatorMgr.AnchorData != null)
                 {
-                    var mostLeftData = _indicatorMgr.AnchorData as ISongBeat;
+                    var anchorBeat = _indicatorMgr.AnchorData as ISongBeat;
                     // The offset is measured from the bar of the pressed tag, so the pointer bar
                     // minus the anchor bar gives the shift; for example, pointer in bar 7 with the
                     // anchor at bar 4 gives +3.
-                    barOffset = ParseBarIndexFromPoint(currPoint.X, scale) - mostLeftData.BarIndex;
+                    barOffset = ParseBarIndexFromPoint(currPoint.X, scale) - anchorBeat.BarIndex;
                     barOffset = RestrictMoveBarOffset(barOffset, (_indicatorMgr.LeftMostData as ISongBeat).BarIndex);
                 }
             }
@@ -391,7 +391,7 @@ namespace SingingTool.Module.TempoAndBeat
                 ISongBeat beat = tagIndicator.BindedData as ISongBeat;
                 tagIndicator.SetTagText(beat.BeatSize.ToString());
                 int pos = BeatController.Instance.GetPosWithBarBeat(beat.BarIndex + barOffset, 0);
-                tagIndicator.SetValue(Canvas.LeftProperty, (double)(scale * pos));
+                tagIndicator.SetValue(Canvas.LeftProperty, scale * pos);
             }
         }
 

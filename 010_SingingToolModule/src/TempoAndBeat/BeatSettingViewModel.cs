@@ -1,3 +1,4 @@
+using SingingTool.Const;
 using SingingTool.Library.UI;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -41,7 +42,7 @@ namespace SingingTool.Module.TempoAndBeat {
             }
         }
 
-        private ObservableCollection<int> _beatYlist = new ObservableCollection<int>() { 1, 2, 4, 8, 16, 32 };
+        private ObservableCollection<int> _beatYlist = new ObservableCollection<int>(ToolConstValues.BeatYValueSelections);
         public ObservableCollection<int> BeatYlist { get { return _beatYlist; } }
 
         private bool _isEnableEditPosition;

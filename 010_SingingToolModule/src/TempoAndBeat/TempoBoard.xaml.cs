@@ -386,12 +386,12 @@ namespace SingingTool.Module.TempoAndBeat
                     // This cast truncates, so 120.005 becomes 12000.
                     int tempoInt = (int)(tempoData.TempoValue.ActualNum * 100);
 
-                    SongTempo to = new SongTempo(posInTotal, tempoInt);
+                    SongTempo newTempo = new SongTempo(posInTotal, tempoInt);
 
                     // The edit is keyed by the original tempo instance, so the controller can
                     // replace it with the new position and value.
                     IDictionary<ISongTempo, SongTempo> editDict = new Dictionary<ISongTempo, SongTempo>();
-                    editDict.Add(hittedTempo, to); 
+                    editDict.Add(hittedTempo, newTempo); 
 
                     Controller.TempoController.Instance.EditTempos(editDict);
                 }
@@ -413,18 +413,18 @@ namespace SingingTool.Module.TempoAndBeat
             // populate the context menu to be shown.
             ContextMenu cm = new ContextMenu();
 
-            MenuItem setEventMenuItem = new MenuItem()
+            MenuItem setTempoMenuItem = new MenuItem()
             {
                 Header = "设置曲速",
                 Command = _setTempoCmd
             };
-            cm.Items.Add(setEventMenuItem);
-            MenuItem deleteEventMenuItem = new MenuItem()
+            cm.Items.Add(setTempoMenuItem);
+            MenuItem deleteTempoMenuItem = new MenuItem()
             {
                 Header = "删除曲速",
                 Command = _deleteTempoCmd
             };
-            cm.Items.Add(deleteEventMenuItem);
+            cm.Items.Add(deleteTempoMenuItem);
 
             cm.CommandBindings.Add(new CommandBinding(_setTempoCmd, SetTempoCmd_Executed, SetTempoCmd_CanExecute));
             cm.CommandBindings.Add(new CommandBinding(_deleteTempoCmd, DeleteTempoCmd_Executed, DeleteTempoCmd_CanExecute));

@@ -135,16 +135,13 @@ namespace SingingTool.Module.ToolPanel
             }
 
             // 再生位置
-            string songPos = $"{(bar - 1).ToString()}:{beat.ToString()}:{tickTxt}";
-            songPosTextBlock.Text = songPos;
+            songPosTextBlock.Text = $"{(bar - 1).ToString()}:{beat.ToString()}:{tickTxt}";
 
             // テンポ
-            string tempo = AppController.Instance.GetTempoStringForPlayCursor();
-            tempoTextBlock.Text = tempo;
+            tempoTextBlock.Text = AppController.Instance.GetTempoStringForPlayCursor();
 
             // 拍子
-            string beatTxt = AppController.Instance.GetBeatStringForPlayCursor();
-            beatTextBlock.Text = beatTxt;
+            beatTextBlock.Text = AppController.Instance.GetBeatStringForPlayCursor();
         }
 
         // 再生位置が変更された

@@ -171,10 +171,10 @@ namespace SingingTool.Module.TrackWin
             if (TrackWinController.Instance.AppStatus.PlaybackStatus == PlaybackStatus.Playing)
             {
                 //播放状态下视图区自动滚动调整
-                var actualViewPos = (double)e.Param;
-                double cursorIndex = AppController.Instance.AppStatus.PlayCursorPos;
+                var newPlayPos = (double)e.Param;
+                double oldPlayPos = AppController.Instance.AppStatus.PlayCursorPos;
                 ScrollZoomLogicUtil.ScrollWhenPlayPosChanged(TrackWinController.Instance, playViewOwnerInTrackWin,
-                    actualViewPos,cursorIndex,playTagViewBoard.ActualWidth);
+                    newPlayPos,oldPlayPos,playTagViewBoard.ActualWidth);
             }
         }
 
@@ -227,10 +227,10 @@ namespace SingingTool.Module.TrackWin
 
                 // If the dialog closes with no selection, aiSingerId stays null and is still
                 // passed to AddSingingTrack.
-                AISingerSelectViewModel viewMode = selector.DataContext as AISingerSelectViewModel;
-                if (viewMode.SelectedSinger != null)
+                AISingerSelectViewModel viewModel = selector.DataContext as AISingerSelectViewModel;
+                if (viewModel.SelectedSinger != null)
                 {
-                    aiSingerId = viewMode.SelectedSinger.Id;
+                    aiSingerId = viewModel.SelectedSinger.Id;
                 }
             }
             else
@@ -261,9 +261,9 @@ namespace SingingTool.Module.TrackWin
         {
             // Offset in pixels equals pixels per track times the track offset. For example, 40 px
             // times 2.5 tracks gives 100 px.
-            var zoomHandler = TrackWinController.Instance.TrackWinScrollZoomInfoProvider;
-            var vPixelPerChannel = zoomHandler.CurrentVerticalPixPerUnit();
-            var channelOffset = zoomHandler.CurrentVerticalOffsetUnit;
+            var zoomInfo = TrackWinController.Instance.TrackWinScrollZoomInfoProvider;
+            var vPixelPerChannel = zoomInfo.CurrentVerticalPixPerUnit();
+            var channelOffset = zoomInfo.CurrentVerticalOffsetUnit;
             TrackListControlPanelScroller.ScrollToVerticalOffset(vPixelPerChannel * channelOffset);
         }
 
@@ -275,10 +275,10 @@ namespace SingingTool.Module.TrackWin
         public void HorizontalScrollByTouchPad(int delta)
         {
             //在轨道区直接按横向处理
-            double newPosInPix = TrackWinController.Instance.AppStatus.TrackAreaPosOffset + delta;
+            double newPosOffset = TrackWinController.Instance.AppStatus.TrackAreaPosOffset + delta;
             double channelOffset = TrackWinController.Instance.AppStatus.TrackAreaChannelOffset;
 
-            TrackWinController.Instance.SetVisibleAreaOffset(newPosInPix, channelOffset);
+            TrackWinController.Instance.SetVisibleAreaOffset(newPosOffset, channelOffset);
         }
 
     }

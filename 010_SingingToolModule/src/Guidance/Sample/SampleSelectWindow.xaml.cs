@@ -34,8 +34,7 @@ namespace SingingTool.Module.Guidance.Sample
             {
                 // A non-string payload becomes null, so SelectedSampleName can be null after
                 // closing.
-                string name = data as string;
-                SelectedSampleName = name;
+                SelectedSampleName = data as string;
                 Close();
             }
             // True is returned for every signal, including ones this window ignores.

@@ -316,7 +316,7 @@ namespace SingingTool.Controller
             List<string> lyricList = LyricValidationUtil.ConvertToNoteLyricList(lyrics);
 
             var noteList = track.NoteList;
-            int testCount = lyricList.Count;
+            int lyricCount = lyricList.Count;
             int fromIndex = 0;
             while (fromIndex < noteList.Count && noteList[fromIndex].ActualStartPos < fromPos)
             {
@@ -324,7 +324,7 @@ namespace SingingTool.Controller
             }
             
             Dictionary<Note, string> noteLyricMap = new Dictionary<Note, string>();                
-            for (int i = fromIndex, j = Math.Min(noteList.Count, fromIndex + testCount); i < j; i++)
+            for (int i = fromIndex, j = Math.Min(noteList.Count, fromIndex + lyricCount); i < j; i++)
             {
                 var lyric = lyricList[i - fromIndex];
                 // Add throws if the same Note instance appears twice in the list.

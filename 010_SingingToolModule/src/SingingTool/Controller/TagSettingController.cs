@@ -137,14 +137,13 @@ namespace SingingTool.Controller
             {
                 // The dialog shows beats one-based, so one is subtracted from the beat before
                 // converting back; bar and position index are passed as entered.
-                int pos1 = AppController.Instance.GetPosWithBarBeatPos(
+                int tempoPos = AppController.Instance.GetPosWithBarBeatPos(
                     data.BarNum.ActualNum - 1 + 1, data.BeatNum.ActualNum - 1, data.PosIndex.ActualNum);
                 // The tempo is stored as an integer hundred times the entered value, e.g. 120.5
                 // becomes 12050; further decimals are truncated.
                 int tempoValue = (int)(data.TempoValue.ActualNum * 100);
-                SongTempo t = new SongTempo(pos1, tempoValue);
                 
-                TempoController.Instance.InsertTempo(t);
+                TempoController.Instance.InsertTempo(new SongTempo(tempoPos, tempoValue));
             }
         }
 
@@ -173,8 +172,7 @@ namespace SingingTool.Controller
             if (dlg.DialogResult == true)
             {
                 // The bar number from the dialog is passed through unchanged.
-                SongBeat b = new SongBeat(viewModel.BeatX.ActualNum, viewModel.BeatY,viewModel.StartBarIndex.ActualNum - 1 + 1);
-                BeatController.Instance.InsertBeat(b);
+                BeatController.Instance.InsertBeat(new SongBeat(viewModel.BeatX.ActualNum, viewModel.BeatY,viewModel.StartBarIndex.ActualNum - 1 + 1));
             }
         }
     }

@@ -198,12 +198,12 @@ namespace SingingTool.Module.TrackWin.Track
                 return;
             }
 
-            var handler = _scrollZoomInfoProvider;
+            var zoomInfo = _scrollZoomInfoProvider;
             //水平方向滚动
-            var pixelPerPos = handler.CurrentHorizontalPixPerUnit();
+            var pixelPerPos = zoomInfo.CurrentHorizontalPixPerUnit();
             // Scroll in pixels equals pixels per position times the position offset, which keeps
             // the clip aligned with the track area.
-            scrollViewer.ScrollToHorizontalOffset(pixelPerPos * handler.CurrentHorizontalOffsetUnit);
+            scrollViewer.ScrollToHorizontalOffset(pixelPerPos * zoomInfo.CurrentHorizontalOffsetUnit);
         }
 
         private void UpdateGridContainer()

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 
+using SingingTool.Const;
 using SingingTool.Controller;
 using SingingTool.Model;
 using SingingTool.Model.SingingGeneralConcept;
@@ -159,23 +160,23 @@ namespace SingingTool.Module.TrackWin.Track
             // 获得绘制相关信息
             var posPixel = _scrollZoomInfoProvider.CurrentHorizontalPixPerUnit();
             var pixInPos = 1 / posPixel;
-            var leftedPos = _scrollZoomInfoProvider.CurrentHorizontalOffsetUnit;
-            var leftedPixInt = leftedPos * posPixel;
+            var viewLeftPos = _scrollZoomInfoProvider.CurrentHorizontalOffsetUnit;
+            var viewLeftPix = viewLeftPos * posPixel;
             var actualWidth = ActualWidth;
-            double winCenterYPos = 0;
-            double winCenterYNeg = 0;
+            double leftLaneCenterY = 0;
+            double rightLaneCenterY = 0;
             double yZoomFactor;
 
             if (isStereo)
             {
-                winCenterYPos = ActualHeight * 0.25;
-                winCenterYNeg = ActualHeight * 0.75;
+                leftLaneCenterY = ActualHeight * 0.25;
+                rightLaneCenterY = ActualHeight * 0.75;
                 yZoomFactor = ActualHeight * 0.25;
             }
             else
             {
-                winCenterYPos = ActualHeight * 0.5;
-                winCenterYNeg = 0;
+                leftLaneCenterY = ActualHeight * 0.5;
+                rightLaneCenterY = 0;
                 yZoomFactor = ActualHeight * 0.5;
             }
 
@@ -202,24 +203,24 @@ namespace SingingTool.Module.TrackWin.Track
             int actualSingerStartPos = headBarsLenInPos + posOffset;
 
             var tempoList = AppController.Instance.AppModel.ReadOnlyTempoList;
-            IList<SongTempo> reCacBpmChgPos = new List<SongTempo>();
+            IList<SongTempo> segmentTempos = new List<SongTempo>();
             // Builds a tempo list that starts at the track's own start, never earlier than
             // position zero. Every tempo change at or before that point only sets the opening
             // tempo; later ones are copied after it, so sample counting always starts at the first
             // audible sample.
-            int reCacSingerPos = actualSingerStartPos >= 0 ? actualSingerStartPos : 0;
-            var hdrTmo = new SongTempo() { Pos = reCacSingerPos };
-            reCacBpmChgPos.Add(hdrTmo);
+            int trackStartPos = actualSingerStartPos >= 0 ? actualSingerStartPos : 0;
+            var headTempo = new SongTempo() { Pos = trackStartPos };
+            segmentTempos.Add(headTempo);
             foreach (var s in tempoList)
             {
-                if (s.Pos <= reCacSingerPos)
+                if (s.Pos <= trackStartPos)
                 {
                     // 如果歌头就改变了Tempo
-                    hdrTmo.Tempo = s.Tempo;
+                    headTempo.Tempo = s.Tempo;
                 }
                 else
                 {
-                    reCacBpmChgPos.Add(new SongTempo(s));
+                    segmentTempos.Add(new SongTempo(s));
                 }
             }
 
@@ -231,16 +232,16 @@ namespace SingingTool.Module.TrackWin.Track
             {
                 offsetWaveSampleCnt = (int)(-(TimeController.Instance.GetTime(actualSingerStartPos)) * _instTrack.SampleRate);
             }
-            for (int i = 0; i < reCacBpmChgPos.Count; i++)
+            for (int i = 0; i < segmentTempos.Count; i++)
             {
                 // 每张新BPM表段都要重新算
-                var oneBpmChg = reCacBpmChgPos[i];
+                var oneBpmChg = segmentTempos[i];
                 // Seconds per position unit at this tempo, taking 480 position units per beat. At
                 // 120 BPM this gives 60/120/480, about 0.00104 s.
-                var peerNoteResolution = 6000f / oneBpmChg.Tempo / 480d;
+                var secondsPerPos = 6000f / oneBpmChg.Tempo / (double)ToolConstValues.NposPerQuarter;
                 // Samples per pixel. If this is 2 or more, each pixel column gets a min/max pair;
                 // below 2, every sample becomes its own point.
-                var posWavLen = pixInPos * peerNoteResolution * _instTrack.SampleRate;
+                var samplesPerPixel = pixInPos * secondsPerPos * _instTrack.SampleRate;
 
                 #region 缩略的计算
 
@@ -253,13 +254,13 @@ namespace SingingTool.Module.TrackWin.Track
                 var bpmStart = oneBpmChg.Pos * posPixel;
                 // The view's right edge in absolute pixels, one pixel past the visible width. It
                 // becomes the next tempo segment's start when there is one.
-                var viewStart = leftedPixInt + actualWidth + 1;
-                var start = leftedPixInt > bpmStart ? leftedPixInt : bpmStart;
-                var end = viewStart;
-                if ((i + 1) < reCacBpmChgPos.Count)
+                var segmentEndPix = viewLeftPix + actualWidth + 1;
+                var start = viewLeftPix > bpmStart ? viewLeftPix : bpmStart;
+                var end = segmentEndPix;
+                if ((i + 1) < segmentTempos.Count)
                 {
-                    viewStart = reCacBpmChgPos[i + 1].Pos * posPixel;
-                    end = (end < viewStart ? end : viewStart);
+                    segmentEndPix = segmentTempos[i + 1].Pos * posPixel;
+                    end = (end < segmentEndPix ? end : segmentEndPix);
                 }
                 // end是本片段BPM的结束，以及视窗的结束的最小值（剪裁显示内容）
 
@@ -267,32 +268,32 @@ namespace SingingTool.Module.TrackWin.Track
                 {
                     // Even a segment that is not drawn must move the sample cursor forward by its
                     // full length, or every later segment would read the wrong samples.
-                    offsetWaveSampleCnt += Convert.ToInt32(posWavLen * (viewStart - bpmStart));
+                    offsetWaveSampleCnt += Convert.ToInt32(samplesPerPixel * (segmentEndPix - bpmStart));
                     continue;
                 }
                 // start是本片段BPM的开始，以及视窗的开始的最大值（剪裁显示内容）
 
-                if (posWavLen >= 2)
+                if (samplesPerPixel >= 2)
                 {
                     for (double j = start; j < end; j++)//每个像素点就一个了,不再做平均
                     {
                         // For wide pixels, reads about 64 samples per pixel at most instead of
                         // every sample, so the cost stays bounded when zoomed out.
-                        var skipCount = (int)(posWavLen / 64);
+                        var skipCount = (int)(samplesPerPixel / 64);
                         int skip = skipCount > 1 ? skipCount : 1;
-                        int oneNoteStarSmpPos = offsetWaveSampleCnt + (int)((j - bpmStart) * posWavLen);
-                        double oneNoteEndSmpPos = oneNoteStarSmpPos + posWavLen;
-                        double oneNoteEndSmpPosAct = oneNoteEndSmpPos <= wavesSampleCnt ? oneNoteEndSmpPos : wavesSampleCnt;
+                        int columnStartSample = offsetWaveSampleCnt + (int)((j - bpmStart) * samplesPerPixel);
+                        double columnEndSample = columnStartSample + samplesPerPixel;
+                        double clampedColumnEndSample = columnEndSample <= wavesSampleCnt ? columnEndSample : wavesSampleCnt;
 
                         // Pixels past the end of the samples draw nothing, but the loop still
                         // walks to the segment end.
-                        if (oneNoteStarSmpPos < oneNoteEndSmpPosAct)
+                        if (columnStartSample < clampedColumnEndSample)
                         {
                             double maxValue = double.MinValue;
                             double minValue = double.MaxValue;
                             double maxValueRight = double.MinValue;
                             double minValueRight = double.MaxValue;
-                            for (int k = oneNoteStarSmpPos; k < oneNoteEndSmpPosAct; k += skip)
+                            for (int k = columnStartSample; k < clampedColumnEndSample; k += skip)
                             {
                                 float smpValue = _instTrack.GetLeftChannelData(k);
                                 maxValue = maxValue >= smpValue ? maxValue : smpValue;
@@ -306,7 +307,7 @@ namespace SingingTool.Module.TrackWin.Track
 
                                 }
                             }
-                            xPointValue = (float)(j - leftedPixInt);
+                            xPointValue = (float)(j - viewLeftPix);
                             if (isStereo)
                             {
                                 // Each column adds a max point then a min point to the same
@@ -314,20 +315,20 @@ namespace SingingTool.Module.TrackWin.Track
                                 // vertical stroke. Only the very first point overall starts the
                                 // figure.
                                 AddPointToGeometrySink(left_sink,
-                                    xPointValue, (float)((maxValue * yZoomFactor) + winCenterYPos), validPointCount == 0);
+                                    xPointValue, (float)((maxValue * yZoomFactor) + leftLaneCenterY), validPointCount == 0);
                                 AddPointToGeometrySink(left_sink,
-                                    xPointValue, (float)((minValue * yZoomFactor) + winCenterYPos), false);
+                                    xPointValue, (float)((minValue * yZoomFactor) + leftLaneCenterY), false);
                                 AddPointToGeometrySink(right_sink,
-                                    xPointValue, (float)((maxValueRight * yZoomFactor) + winCenterYNeg), validPointCount == 0);
+                                    xPointValue, (float)((maxValueRight * yZoomFactor) + rightLaneCenterY), validPointCount == 0);
                                 AddPointToGeometrySink(right_sink,
-                                    xPointValue, (float)((minValueRight * yZoomFactor) + winCenterYNeg), false);
+                                    xPointValue, (float)((minValueRight * yZoomFactor) + rightLaneCenterY), false);
                             }
                             else
                             {
                                 AddPointToGeometrySink(left_sink,
-                                    xPointValue, (float)((maxValue * yZoomFactor) + winCenterYPos), validPointCount == 0);
+                                    xPointValue, (float)((maxValue * yZoomFactor) + leftLaneCenterY), validPointCount == 0);
                                 AddPointToGeometrySink(left_sink,
-                                    xPointValue, (float)((minValue * yZoomFactor) + winCenterYPos), false);
+                                    xPointValue, (float)((minValue * yZoomFactor) + leftLaneCenterY), false);
                             }
                             validPointCount += 2; // 因为最大值与最小值各用了一个点
                         }
@@ -336,30 +337,30 @@ namespace SingingTool.Module.TrackWin.Track
                 // 否则取全部采样点后重新采样
                 else
                 {
-                    var oneNoteSmpStartPos = offsetWaveSampleCnt + Convert.ToInt32(posWavLen * (start - bpmStart));
+                    var firstSample = offsetWaveSampleCnt + Convert.ToInt32(samplesPerPixel * (start - bpmStart));
                     // Sample-level drawing starts from the sample at the visible start and is
                     // placed from `start`, so x and sample index stay in step.
-                    var oneNoteSmpEndPos = Math.Min(offsetWaveSampleCnt + Convert.ToInt32(posWavLen * (end - bpmStart)), wavesSampleCnt);
-                    for (int j = oneNoteSmpStartPos; j < oneNoteSmpEndPos; j++)
+                    var endSample = Math.Min(offsetWaveSampleCnt + Convert.ToInt32(samplesPerPixel * (end - bpmStart)), wavesSampleCnt);
+                    for (int j = firstSample; j < endSample; j++)
                     {
-                        double xPos = start + (j - oneNoteSmpStartPos) * (1 / posWavLen);
+                        double xPos = start + (j - firstSample) * (1 / samplesPerPixel);
                         float smpValue = _instTrack.GetLeftChannelData(j);
-                        xPointValue = (float)(xPos - leftedPixInt);
+                        xPointValue = (float)(xPos - viewLeftPix);
                         AddPointToGeometrySink(left_sink,
-                            xPointValue, (float)((smpValue * yZoomFactor) + winCenterYPos), validPointCount == 0);
+                            xPointValue, (float)((smpValue * yZoomFactor) + leftLaneCenterY), validPointCount == 0);
                         if (isStereo)
                         {
                             smpValue = _instTrack.GetRightChannelData(j);
                             AddPointToGeometrySink(right_sink,
-                                xPointValue, (float)((smpValue * yZoomFactor) + winCenterYNeg), validPointCount == 0);
+                                xPointValue, (float)((smpValue * yZoomFactor) + rightLaneCenterY), validPointCount == 0);
                         }
                         validPointCount++;
                     }
                 }
 
-                // Moves the cursor to the next segment's start. For the last segment, viewStart is
+                // Moves the cursor to the next segment's start. For the last segment, segmentEndPix is
                 // the view's right edge.
-                offsetWaveSampleCnt += Convert.ToInt32(posWavLen * (viewStart - bpmStart));
+                offsetWaveSampleCnt += Convert.ToInt32(samplesPerPixel * (segmentEndPix - bpmStart));
                 #endregion 缩略的计算
             }
             // EndFigure is called only when BeginFigure was; the sinks are still disposed on every

@@ -43,8 +43,7 @@ namespace SingingTool.Module.TrackWin.Track
             // 目前只有主题色一种，就是当前唱的歌的颜色
             if (!_prevColorCode.Equals(colorCode))
             {
-                var brush = _brushConverter.ConvertFromString(colorCode) as Brush;
-                noteBorder.Background = brush;
+                noteBorder.Background = _brushConverter.ConvertFromString(colorCode) as Brush;
             }
         }
 

@@ -326,8 +326,7 @@ namespace SingingTool.Module.TrackWin.Track
                         actTrackHeight / visibleKeyCount * appStatus.EditAreaKeyOffset);
 
                     string colorCode = TrackWinController.Instance.GetSingerThemeColorCode(_singingTrack);
-                    var brush = _brushConverter.ConvertFromString(colorCode) as Brush;
-                    editAreaInActiveTrack.BorderBrush = brush;
+                    editAreaInActiveTrack.BorderBrush = _brushConverter.ConvertFromString(colorCode) as Brush;
                 }
             }
         }

@@ -154,7 +154,7 @@ namespace SingingTool.Module.TrackWin.Track
             ITrack track = BindingData as ITrack;
             if (track is ISingingTrack singingTrk)
             {
-                var colorCode = TrackWinController.Instance.GetSingerThemeColorCode(track as ISingingTrack);
+                var colorCode = TrackWinController.Instance.GetSingerThemeColorCode(singingTrk);
                 var backBrush = (Brush)_brushConverter.ConvertFromString(colorCode);
                 trkBgGrid.Background = backBrush;
                 trkBorder.BorderBrush = backBrush;
@@ -167,7 +167,7 @@ namespace SingingTool.Module.TrackWin.Track
                     trkBgGrid.Opacity = 0.2;
                 }
                 // activeTrack边框
-                if (TrackWinController.Instance.IsActiveSingingTrack(track as ISingingTrack))
+                if (TrackWinController.Instance.IsActiveSingingTrack(singingTrk))
                 {
                     trkBorder.Opacity = 1;
                 }
@@ -201,7 +201,7 @@ namespace SingingTool.Module.TrackWin.Track
             if (track is ISingingTrack singingTrk)
             {
                 singingTrkView.Visibility = Visibility.Visible;
-                singingTrkView.SingingTrack = track as ISingingTrack;
+                singingTrkView.SingingTrack = singingTrk;
             }
             else if (track is IInstrumentTrack instTrk)
             {

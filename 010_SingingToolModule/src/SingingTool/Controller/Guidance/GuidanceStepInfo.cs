@@ -100,7 +100,7 @@ namespace SingingTool.Controller.Guidance
         /// </summary>
         private static GuidanceStepInfo BuildStepInfo(SampleSkill skill, int stepIndex, int totalStepsCount)
         {
-            var info = new GuidanceStepInfo()
+            return new GuidanceStepInfo()
             {
                 MaskMode = GuideMaskMode.HighlightCenter,
                 HighlightElementInfo = new HighlightElementInfo()
@@ -135,7 +135,6 @@ namespace SingingTool.Controller.Guidance
 
                 HorizontalZoomLevel = skill.ZoomLevel,
             };
-            return info;
         }
         /// <summary>
         /// Expects "bar:beat:index" with three integers; fewer parts throw IndexOutOfRangeException
