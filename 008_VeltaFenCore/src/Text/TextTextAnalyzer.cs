@@ -3,7 +3,7 @@
 //     source: Text.TextAnalyzer.proto
 // </auto-generated>
 // Only the reflection class and SyllableGroup are kept here: RawText.cs, TextAnalyzer.cs and
-// TextAnalyzer.2.cs hold the other messages and the service.
+// TextAnalyzerGrpc.cs hold the other messages and the service.
 #pragma warning disable 1591, 0612, 3021, 8981
 #region Designer generated code
 
