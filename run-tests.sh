@@ -17,7 +17,7 @@ trap cleanup EXIT
 bash stubs/native/build.sh
 export LD_LIBRARY_PATH="$PWD/stubs/native/lib${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 
-# azurite stands in for Azure Table and Blob storage (001); never start it without --disableTelemetry.
+# azurite stands in for Azure Table and Blob storage (AzureToolKit.Core); never start it without --disableTelemetry.
 npm ci --prefix tests/services --no-audit --no-fund
 tests/services/node_modules/.bin/azurite --silent --disableTelemetry --location "$work/azurite" \
   --blobHost 127.0.0.1 --tableHost 127.0.0.1 --queueHost 127.0.0.1 &

@@ -354,7 +354,7 @@ namespace SingingTool.Tests.Controller.Shell
         [Fact]
         public void TheSampleOpensAndEachSkillHighlightsItsNotes()
         {
-            string src = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(ThisFile()), "../../../../010_SingingToolModule/src"));
+            string src = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(ThisFile()), "../../../../SingingTool.Module/src"));
             var samples = JsonConvert.DeserializeObject<List<SampleInfo>>(File.ReadAllText(Path.Combine(src, "SingingTool/Controller/Guidance/SampleDes.json")));
             SampleInfo sample = Assert.Single(samples);
             Assert.True(App.OpenAppProjectFile(Path.Combine(src, "Resource/Samples", sample.ProjectFileName + ".svip"), out _));

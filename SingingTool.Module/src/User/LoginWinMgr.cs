@@ -5,7 +5,7 @@ using SingingTool.Module.User;
 namespace SingingTool.Module
 {
     /// <summary>
-    /// The sign-in and sign-out windows of 004, shown modally over the main window; the sign-in
+    /// The sign-in and sign-out windows of SingingTool.Module.User, shown modally over the main window; the sign-in
     /// window stores the account in AccountConfig itself.
     /// </summary>
     public class LoginWinMgr : ILoginWinMgr
