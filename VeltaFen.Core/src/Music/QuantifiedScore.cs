@@ -130,11 +130,12 @@ namespace VeltaFen.Core.Music
         }
 
         /// <summary>
-        /// Groups each note with the following non-rest notes that have no lyric; it appends to
-        /// Syllables, so calling it twice duplicates them.
+        /// Groups each note with the following non-rest notes that have no lyric; Syllables is
+        /// rebuilt on each call.
         /// </summary>
         public void BuildSyllableList()
         {
+            Syllables.Clear();
             // build syllable list
             if ((Notes?.Count ?? 0) > 0)
             {

@@ -84,6 +84,8 @@ namespace SingingTool.Tests.VeltaFen
             var lines = "一二三四五六七八九十百千".Select((c, i) => $"1\tM\t{(i == 8 ? 8 : 2)}\t{c}{(i == 2 ? "，" : "")}");
             var score = new QuantifiedScore("header\t60\t4\t4\tC\t4\n" + string.Join("\n", lines));
             Assert.Equal(new[] { 3, 9 }, score.PredictBreath(0.1f, 0.1f));
+            // A second call on the same score finds the same breaths.
+            Assert.Equal(new[] { 3, 9 }, score.PredictBreath(0.1f, 0.1f));
         }
 
         [Fact]
