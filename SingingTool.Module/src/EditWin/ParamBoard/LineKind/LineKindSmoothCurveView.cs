@@ -35,6 +35,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
 
             AppController.ChangeLineParamInputMode += AppController_ChangeCurveParamInputMode;
             AppController.ChangeEditModeEvent += AppController_ChangeEditModeEvent;
+            AppController.ChangeEditParamType += AppController_ChangeEditParamType;
             SmoothLineKindController.ChangeLineKindControlPointEvent += SmoothLineKindController_ChangeLineKindControlPointEvent;
             SmoothLineKindController.MoveLineKindControlPointEvent += SmoothLineKindController_MoveLineKindControlPointEvent;
             BaseController.ChangeEditWinZoomEvent += BaseController_ChangeEditWinZoomEvent;
@@ -48,6 +49,11 @@ namespace SingingTool.Module.EditWin.ParamBoard.LineKind
         }
 
         private void AppController_ChangeEditModeEvent(object sender, ToolEventArgs e)
+        {
+            UpdateView();
+        }
+
+        private void AppController_ChangeEditParamType(object sender, ToolEventArgs e)
         {
             UpdateView();
         }

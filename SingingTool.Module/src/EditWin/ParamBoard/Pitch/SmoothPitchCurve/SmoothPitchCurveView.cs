@@ -44,6 +44,7 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.SmoothPitchCurve
 
             AppController.ChangeLineParamInputMode += AppController_ChangeCurveParamInputMode;
             AppController.ChangeEditModeEvent += AppController_ChangeEditModeEvent;
+            AppController.ChangeEditParamType += AppController_ChangeEditParamType;
 
             SmoothPitchCurveController.ChangePitchControlPointEvent += SmoothPitchCurveController_ChangePitchControlPointEvent;
             SmoothPitchCurveController.MovePitchControlPointEvent += SmoothPitchCurveController_MovePitchControlPointEvent;
@@ -79,6 +80,11 @@ namespace SingingTool.Module.EditWin.ParamBoard.Pitch.SmoothPitchCurve
         }
 
         private void AppController_ChangeEditModeEvent(object sender, ToolEventArgs e)
+        {
+            UpdateView();
+        }
+
+        private void AppController_ChangeEditParamType(object sender, ToolEventArgs e)
         {
             UpdateView();
         }
