@@ -229,22 +229,29 @@ namespace SingingTool.Library.UI
                     _isDeviceContextReadyToWork = true;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
                 // Zero sizes make the next readiness check fail, so the next pass tries a full
-                // rebuild. The repaint is posted from a new thread, so only that thread waits on
+                // rebuild. Only a context that was working gets a posted repaint, so a build that
+                // keeps failing is retried on the next repaint instead of in an endless loop. The
+                // repaint is posted from a new thread, so only that thread waits on
                 // Dispatcher.Invoke.
+                bool wasReadyToWork = _isDeviceContextReadyToWork;
                 _contextWidth = 0;
                 _contextHeight = 0;
                 _isDeviceContextReadyToWork = false;
                 _deviceContext = null;
-                new Thread(() =>
+                HandleRenderException(e);
+                if (wasReadyToWork)
                 {
-                    Dispatcher.Invoke(() =>
+                    new Thread(() =>
                     {
-                        InvalidateVisual();
-                    });
-                }).Start();
+                        Dispatcher.Invoke(() =>
+                        {
+                            InvalidateVisual();
+                        });
+                    }).Start();
+                }
             }
         }
         private void CreateAndBindTargets(int width, int height)
